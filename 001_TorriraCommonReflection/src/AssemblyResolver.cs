@@ -45,10 +45,11 @@ namespace Torrira.Common.Reflection
 			get { return AssemblyResolver.assemblyPath; }
 			set {
 				AssemblyResolver.assemblyPath = value;
-				// Appends a trailing backslash so the path joins directly with the file name; ""
-				// becomes "\", which resolves from the current drive's root. A null value throws
-				// here.
-				if (!AssemblyResolver.assemblyPath.EndsWith(@"\")) AssemblyResolver.assemblyPath += @"\";
+				// Appends a trailing directory separator so the path joins directly with the file
+				// name; "" becomes the separator alone, which resolves from the root. A null value
+				// throws here.
+				string separator = System.IO.Path.DirectorySeparatorChar.ToString();
+				if (!AssemblyResolver.assemblyPath.EndsWith(separator)) AssemblyResolver.assemblyPath += separator;
 			}
 		}
 	}
