@@ -236,7 +236,7 @@ namespace Torrira.WebService.DataManager.Client
                 // set back to 1 anyway.
                 if ((int)ultraNumericEditor_NumberResponsesMin.Value > (int)ultraNumericEditor_NumberResponsesMax.Value)
                 {
-                    messageboxText = this.ResourceProvider.GetString("QLib_NumberHigherMax");
+                    messageboxText = ResourceProvider.GetString("QLib_NumberHigherMax");
                 }
                 // Getting this property can change the editors: once at least one choice exists, a
                 // zero in either min or max puts both to 1 before the base check runs.
