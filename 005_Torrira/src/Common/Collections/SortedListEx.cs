@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+
+namespace Torrira.Common.Collections
+{
+    /// <summary>
+    /// A SortedList that also takes integer keys with string values; a missing key reads as null.
+    /// </summary>
+    [Serializable()]
+    public class SortedListEx : SortedList, ISortedListEx
+    {
+        public void Add(int _key, string _value)
+        {
+            base.Add(_key, _value);
+        }
+    }
+}
