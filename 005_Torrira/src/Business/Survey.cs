@@ -1,6 +1,5 @@
 using DirectoryServer;
 using DirectoryServer.ProjectManagement;
-using Torrira.Common.Exception;
 using Torrira.Logging;
 
 namespace Torrira.Business

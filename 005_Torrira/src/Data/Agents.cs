@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using Torrira.Common.DataAccessLayer;
+using Torrira.Common.DateAndTime;
 using Torrira.Common.Logging;
 using Torrira.Common.Sql;
 using DirectoryServer;

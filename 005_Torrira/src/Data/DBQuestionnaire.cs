@@ -5,7 +5,7 @@ using Torrira.Common.DataAccessLayer;
 using Torrira.Business;
 using System.Collections;
 using System.Collections.Generic;
-using Torrira.DirectoryServer;
+using DirectoryServer;
 
 
 namespace Torrira.Data

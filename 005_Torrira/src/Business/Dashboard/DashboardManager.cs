@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Diagnostics;
 using DirectoryServer;
-using DirectoryServer.DirSrvCDLL;
 using Torrira.Business.LogicalExpression.Sql;
 using Torrira.ClassLibrary.Helper;
 using Torrira.Common.Collections;

@@ -1,6 +1,5 @@
 using System;
 using Torrira.Common.DataAccessLayer;
-using Torrira.Common.Exception;
 using Torrira.Common.Logging;
 using Torrira.Service;
 using DirectoryServer;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Torrira.Data;
 using Torrira.Service.Framework;
-using Torrira.Common.Exception;
 using Torrira.Object;
 
 namespace Torrira.Business.Pronto

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 using Torrira.Service;
-using Torrira.Common.Exception;
 
 
 namespace Torrira.Common.DataAccess

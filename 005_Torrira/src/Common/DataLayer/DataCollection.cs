@@ -4,7 +4,6 @@ using System.Data;
 using System.Reflection;
 
 using Torrira.Service;
-using Torrira.Common.Exception;
 
 namespace Torrira.Common.DataLayer
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Torrira.Common.Exception;
 
 namespace Torrira.Common.DataLayer
 {

@@ -10,7 +10,6 @@ using Torrira.Common.Collections;
 using Torrira.Common.DataAccessLayer;
 using Torrira.Service;
 using DirectoryServer;
-using Torrira.Service.DirectoryServer;
 namespace Torrira.Common.DirSrvSecurity
 {
     [Serializable]

@@ -7,7 +7,6 @@ using Torrira.Business.IntegrationService;
 using Torrira.Business.IntegrationService.Data;
 using Torrira.Common.DataAccessLayer;
 using Torrira.Common.DateAndTime;
-using Torrira.Common.Exception;
 using Torrira.Common.Sql;
 using Torrira.Common.SyntaxParser;
 using Torrira.Data;

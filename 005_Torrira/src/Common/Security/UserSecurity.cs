@@ -11,7 +11,6 @@ using Torrira.Common.DirSrvSecurity;
 using Torrira.Common.Collections;
 using Torrira.Common.DataAccessLayer;
 using Torrira.Common.Logging;
-using Torrira.Common.Exception;
 using Torrira.UnifiedSecurity.Client;
 
 namespace Torrira.Common.Security

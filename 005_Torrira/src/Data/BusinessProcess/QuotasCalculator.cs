@@ -9,7 +9,6 @@ using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Shared;
 using System.Linq.Expressions;
 using Torrira.Common.DataAccessLayer;
-using Torrira.Common.Exception;
 
 namespace Torrira.Data.BusinessProcess
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using Torrira.Common.DataAccessLayer;
-using Torrira.Service.InternationalService;
+using Torrira.Service;
 
 namespace Torrira.Data.Questionnaire
 {

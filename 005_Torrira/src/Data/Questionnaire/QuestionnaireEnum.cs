@@ -43,6 +43,8 @@ namespace Torrira.Data.Questionnaire
         /// <summary>
         /// Error
         /// </summary>
-        Error
+        Error,
+        Discarded,
+        Commited
     }
 }

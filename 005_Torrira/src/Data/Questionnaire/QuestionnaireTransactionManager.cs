@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using Torrira.Data.GenericData;
 using Torrira.Common.DataAccessLayer;
-using Torrira.Service.InternationalService;
+using Torrira.Service;
 
 namespace Torrira.Data.Questionnaire
 {

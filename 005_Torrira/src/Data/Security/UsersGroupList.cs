@@ -1,8 +1,7 @@
 using System;
 using System.Collections;
-using VX = Torrira.DirectoryServer;
 using Torrira.Service;
-using Torrira.DirectoryServer;
+using DirectoryServer;
 
 namespace Torrira.Data.Security
 {

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Collections;
 using Torrira.Service;
-using Torrira.DirectoryServer;
+using DirectoryServer;
 
 namespace Torrira.Data.Security
 {

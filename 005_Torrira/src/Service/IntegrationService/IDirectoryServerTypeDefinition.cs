@@ -1,6 +1,3 @@
-using Torrira.Service.DirectoryServer;
-using Torrira.Service.DirectoryServer.Interfaces;
-using Torrira.Service.DirectoryServer.Object;
 
 namespace Torrira.Service.IntegrationService
 {

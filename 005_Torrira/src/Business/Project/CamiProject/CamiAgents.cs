@@ -89,7 +89,7 @@ namespace Torrira.Business.Project.CamiProject
 
         private void GetRespondentAgent()
         {
-            DataSet dsResp = GetRespondentsToSync();
+            System.Data.DataSet dsResp = GetRespondentsToSync();
 
             if (dsResp == null)
             {
@@ -103,7 +103,7 @@ namespace Torrira.Business.Project.CamiProject
 
         }
 
-        private DataSet GetRespondentsToSync()
+        private System.Data.DataSet GetRespondentsToSync()
         {
             // Only reachable without field names if a caller set doIncludeRespondents another way;
             // here it yields no respondent agents.

@@ -6,7 +6,6 @@ using System.Data;
 using DirectoryServer;
 using Torrira.GenericData;
 using DirectoryServer.ProjectManagement;
-using Torrira.Common.Exception;
 using Torrira.Common.DataAccessLayer;
 
 namespace Torrira.Data.Project.CamiProject

@@ -5,7 +5,6 @@ using System.IO;
 using System.Data;
 using System.Security;
 using Torrira.Common.DataAccessLayer;
-using Torrira.Data.Agent;
 using Torrira.Business.Project.CamiProject;
 using DirectoryServer.ProjectManagement;
 using DirectoryServer.CentralAdministration;

@@ -14,7 +14,6 @@ namespace Torrira.Service.IntegrationService.Proxies
     using Torrira.Business.Enums;
     using Torrira.Common.Logging;
     using Torrira.Common.Sql;
-    using Torrira.DirSrvCdll;
     using Torrira.Service.Internationalization;
     using Torrira.Service.IntegrationService.Data;
     using Torrira.Service.IntegrationService.Proxies.Acuity4DTO;
