@@ -1,0 +1,11 @@
+// Stand-in for the directory server's client library (the server can't be had here).
+namespace DirectoryServer
+{
+    public interface IVxUser
+    {
+        uint ID { get; }
+        string Name { get; }
+        string FullName { get; }
+        int TimeZone { get; }
+    }
+}
