@@ -3,7 +3,6 @@ using System.Data;
 using Torrira.Common;
 using Torrira.Common.Collections;
 using Torrira.Service;
-using Torrira.Common.Xml;
 
 namespace Torrira.Business.DataLayer
 {

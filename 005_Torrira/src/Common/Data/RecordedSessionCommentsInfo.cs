@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Torrira.Common.DataLayer;
-using Torrira.Common.ExceptionLayer;
 using Torrira.Service;
 
 namespace Torrira.Common.Data

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using Torrira.Common.DataLayer;
-using Torrira.Common.ExceptionLayer;
 using Torrira.Service;
 
 namespace Torrira.Common.Data

@@ -1,6 +1,5 @@
 using System;
 using Torrira.Common.DataLayer;
-using Torrira.Common.ExceptionLayer;
 using Torrira.Service;
 
 namespace Torrira.Common.Data
