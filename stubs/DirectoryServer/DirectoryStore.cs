@@ -1,7 +1,7 @@
 // Stand-in for the directory server (the product's server and its protocol can't be had here): the
 // directory lives in an XML file of nested <Item> elements, read once and written back on change.
 // The file is the appSettings key "DirectoryServerFile" (relative paths are taken from the
-// assembly's folder), by default directory.xml beside the assembly.
+// assembly's folder, before any shadow copy), by default directory.xml beside the assembly.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -24,7 +24,7 @@ namespace DirectoryServer
             get
             {
                 string file = ConfigurationManager.AppSettings["DirectoryServerFile"];
-                return Path.Combine(Path.GetDirectoryName(typeof(DirectoryStore).Assembly.Location), string.IsNullOrEmpty(file) ? "directory.xml" : file);
+                return Path.Combine(Path.GetDirectoryName(new Uri(typeof(DirectoryStore).Assembly.CodeBase).LocalPath), string.IsNullOrEmpty(file) ? "directory.xml" : file);
             }
         }
 
