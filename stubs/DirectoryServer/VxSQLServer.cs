@@ -1,5 +1,5 @@
 // Stand-in for the directory server's client library (the server can't be had here): a SQL server
-// from the fields HostName, UserName, Password and SystemDatabase of its SQL page.
+// from the fields HostName, UserName, Password, SystemDatabase and ConnectTimeout (seconds) of its SQL page.
 using System;
 using System.Data.SqlClient;
 using System.Linq;
@@ -15,6 +15,7 @@ namespace DirectoryServer
         private string m_userName;
         private string m_password;
         private string m_systemDatabase;
+        private string m_connectTimeout;
 
         internal VxSQLServer(XElement _page)
         {
@@ -23,6 +24,7 @@ namespace DirectoryServer
             m_userName = field("UserName");
             m_password = field("Password");
             m_systemDatabase = field("SystemDatabase");
+            m_connectTimeout = field("ConnectTimeout");
         }
 
         public string HostName
@@ -61,6 +63,10 @@ namespace DirectoryServer
             builder.DataSource = m_hostName;
             builder.InitialCatalog = _database;
             builder.IntegratedSecurity = _integratedSecurity;
+            if (m_connectTimeout != "")
+            {
+                builder.ConnectTimeout = int.Parse(m_connectTimeout);
+            }
             if (!_integratedSecurity)
             {
                 builder.UserID = m_userName;
