@@ -1,6 +1,5 @@
 using DirectoryServer;
 using DirectoryServer.ProjectManagement;
-using Torrira.Logging;
 
 namespace Torrira.Business
 {

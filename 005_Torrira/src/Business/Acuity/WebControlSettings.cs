@@ -1,5 +1,4 @@
 using System;
-using Torrira.Business.BusinessObjects;
 using System.Linq;
 
 namespace Torrira.Business.Acuity

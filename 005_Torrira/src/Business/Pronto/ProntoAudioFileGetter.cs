@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Torrira.Data;
-using Torrira.Service.Framework;
-using Torrira.Object;
 
 namespace Torrira.Business.Pronto
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Torrira.Data;
-using Torrira.Service.Framework;
 using System.IO;
 using System.Threading;
 

@@ -1,5 +1,4 @@
 using System;
-using Torrira.Business.BusinessObjects;
 
 namespace Torrira.Business.Quota
 {

@@ -2,7 +2,6 @@ using System;
 using Torrira.Service;
 using System.Data;
 using System.Data.SqlClient;
-using Torrira.Resources.Resource;
 
 namespace Torrira.Common.Data
 {

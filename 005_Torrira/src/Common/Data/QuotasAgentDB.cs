@@ -4,7 +4,6 @@ namespace Torrira.Common.Data
     using System.Data;
     using Torrira.Common.DataLayer;
     using Torrira.Service;
-    using Vx.Logic;
     using System.Data.SqlClient;
 
     /// <summary>

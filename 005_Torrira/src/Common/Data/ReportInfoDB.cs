@@ -4,7 +4,6 @@ namespace Torrira.Common.Data
     using System.Data;
     using Torrira.Common.DataLayer;
     using Torrira.Service;
-    using Vx.Logic;
 
     /// <summary>
     /// This class contains methods that are used to manipulate

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Torrira.Data.GenericData;
 using Torrira.Common.DataAccessLayer;
 using Torrira.Service;
 

@@ -1,4 +1,3 @@
-using Torrira.Business.BusinessObjects;
 
 namespace Torrira.Business.Acuity.DTO {
     /// <summary>

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using Torrira.Data;
 using Torrira.Service.Configuration;
-using Torrira.Web.DTO;
-using Vx.Data;
 
 
 namespace Torrira.Business.Respondents.Views {

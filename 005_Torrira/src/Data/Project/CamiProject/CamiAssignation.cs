@@ -4,7 +4,6 @@ using System.Text;
 
 using System.Data;
 using DirectoryServer;
-using Torrira.GenericData;
 using DirectoryServer.ProjectManagement;
 using Torrira.Common.DataAccessLayer;
 
