@@ -29,5 +29,17 @@ namespace Torrira.Tests
             Assert.False(task.Success);
             Assert.IsType<SqlException>(task.ExecutionError);
         }
+
+        [Fact]
+        public void TaskReportingItsOwnFailureKeepsItAndEndsAtFullProgress()
+        {
+            QuotasRecomputeCountersTask task = new QuotasRecomputeCountersTask(null, 13, ProjectId, true);
+
+            task.Execute();
+
+            Assert.False(task.Success);
+            Assert.IsType<SqlException>(task.ExecutionError);
+            Assert.Equal(100, task.Progress);
+        }
     }
 }
