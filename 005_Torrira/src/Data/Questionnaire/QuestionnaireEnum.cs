@@ -44,7 +44,13 @@ namespace Torrira.Data.Questionnaire
         /// Error
         /// </summary>
         Error,
+        /// <summary>
+        /// Discarded
+        /// </summary>
         Discarded,
+        /// <summary>
+        /// Commited
+        /// </summary>
         Commited
     }
 }
