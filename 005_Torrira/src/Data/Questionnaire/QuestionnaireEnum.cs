@@ -43,6 +43,14 @@ namespace Torrira.Data.Questionnaire
         /// <summary>
         /// Error
         /// </summary>
-        Error
+        Error,
+        /// <summary>
+        /// Discarded
+        /// </summary>
+        Discarded,
+        /// <summary>
+        /// Commited
+        /// </summary>
+        Commited
     }
 }

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Torrira.Data.GenericData;
 using Torrira.Common.DataAccessLayer;
-using Torrira.Service.InternationalService;
+using Torrira.Service;
 
 namespace Torrira.Data.Questionnaire
 {

@@ -4,9 +4,7 @@ using System.Text;
 
 using System.Data;
 using DirectoryServer;
-using Torrira.GenericData;
 using DirectoryServer.ProjectManagement;
-using Torrira.Common.Exception;
 using Torrira.Common.DataAccessLayer;
 
 namespace Torrira.Data.Project.CamiProject
