@@ -103,6 +103,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         public void SetDataBinding(object _dataSource, string _dataMember)
         {
+            this.DataSource = null;
             this.DataMember = _dataMember;
             this.DataSource = _dataSource;
         }

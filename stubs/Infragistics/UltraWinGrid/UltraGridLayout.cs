@@ -101,7 +101,7 @@ namespace Infragistics.Win.UltraWinGrid
             foreach (UltraGridColumn column in columns)
             {
                 DataGridViewColumn gridColumn = m_grid.Columns.Contains(column.Key) ? m_grid.Columns[column.Key] : null;
-                if (gridColumn == null)
+                if (gridColumn == null && column.Unbound)
                 {
                     // a column of the band's own, whose cells keep their values in the grid
                     gridColumn = column.Style == ColumnStyle.Image || typeof(Image).IsAssignableFrom(column.DataType ?? typeof(object))
@@ -109,18 +109,18 @@ namespace Infragistics.Win.UltraWinGrid
                     gridColumn.Name = column.Key;
                     m_grid.Columns.Add(gridColumn);
                 }
+                DataColumn dataColumn = table != null && table.Columns.Contains(column.Key) ? table.Columns[column.Key] : null;
+                column.Bind(gridColumn, dataColumn != null ? dataColumn.Caption : column.Key);
                 if (gridColumn is DataGridViewImageColumn)
                 {
                     gridColumn.DefaultCellStyle.NullValue = null;
                 }
-                DataColumn dataColumn = table != null && table.Columns.Contains(column.Key) ? table.Columns[column.Key] : null;
-                column.Bind(gridColumn, dataColumn != null ? dataColumn.Caption : column.Key);
-                if (this.Override.HeaderClickAction == HeaderClickAction.Select)
+                if (gridColumn != null && this.Override.HeaderClickAction == HeaderClickAction.Select)
                 {
                     gridColumn.SortMode = DataGridViewColumnSortMode.NotSortable;
                 }
             }
-            columns = columns.OrderBy(column => column.Header.VisiblePosition).ToList();
+            columns = columns.Where(column => column.GridColumn != null).OrderBy(column => column.Header.VisiblePosition).ToList();
             for (int i = 0; i < columns.Count; i++)
             {
                 columns[i].GridColumn.DisplayIndex = i;
@@ -213,7 +213,7 @@ namespace Infragistics.Win.UltraWinGrid
         /// </summary>
         public UltraGridColumn Add(string _key)
         {
-            UltraGridColumn column = new UltraGridColumn(_key);
+            UltraGridColumn column = new UltraGridColumn(_key, this.Count);
             this.Add(column);
             if (m_band.Grid != null)
             {
@@ -251,13 +251,17 @@ namespace Infragistics.Win.UltraWinGrid
             this.AutoEdit = true;
         }
 
+        /// <summary>
+        /// An index of 0 or more makes a column of the band's own, not bound to the list.
+        /// </summary>
         public UltraGridColumn(string _key, int _index)
             : this(_key)
         {
+            this.Unbound = _index >= 0;
         }
 
         public UltraGridColumn(string _key, int _index, object _valueList, int _sortIndex, SortIndicator _sortIndicator, bool _hidden)
-            : this(_key)
+            : this(_key, _index)
         {
             m_hidden = _hidden;
         }
@@ -323,6 +327,7 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         internal DataGridViewColumn GridColumn { get; private set; }
+        internal bool Unbound { get; set; }
 
         internal void Bind(DataGridViewColumn _gridColumn, string _defaultCaption)
         {
