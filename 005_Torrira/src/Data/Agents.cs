@@ -4,6 +4,7 @@ using Torrira.Common.DataAccessLayer;
 using Torrira.Common.DateAndTime;
 using Torrira.Common.Logging;
 using Torrira.Common.Sql;
+using Tools = Torrira.Common.DateAndTime.Tools;
 using DirectoryServer;
 
 namespace Torrira.Data

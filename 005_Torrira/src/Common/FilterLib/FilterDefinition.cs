@@ -12,7 +12,7 @@ using Torrira.Common.SyntaxParser;
 using Torrira.Data;
 using Torrira.Parser;
 using Torrira.Service;
-using Torrira.Service.Framework;
+using Tools = Torrira.Common.DateAndTime.Tools;
 
 namespace Torrira.Common.FilterLib {
     [Serializable()]
@@ -455,6 +455,13 @@ namespace Torrira.Common.FilterLib {
     /// </summary>
     [Serializable()]
     public class RespondentSqlStatementGeneratorFromFilter : Torrira.Data.BaseBusinessClass {
+        /// <summary>
+        /// What a caller generates the query for, passed as the maximum of results: Quota (0)
+        /// keeps them all.
+        /// </summary>
+        public enum SqlGeneratorProcessType {
+            Quota = 0
+        }
         private FilterDefinition filterDefinition;
         private readonly Torrira.Parser.RespondentFilterGeneratorOptions _options;
         private Torrira.Common.SyntaxParser.EquationParser parser = null;
@@ -478,7 +485,7 @@ namespace Torrira.Common.FilterLib {
             // this instance uses that questionnaire to resolve questions and ranges.
             parser = new Torrira.Common.SyntaxParser.EquationParser(QuestionnaireManager.GetQuestionnaireForProject(projectId));
         }
-        public string GetFilteredRespondentQuery(bool _respondentIdsOnly) {
+        public string GetFilteredRespondentQuery(bool _respondentIdsOnly = false) {
 
             // A null filter gives an empty string here, while the count and highest queries fall
             // back to covering every respondent.
