@@ -13,5 +13,13 @@ namespace Torrira.Common.Collections
         {
             base.Add(_key, _value);
         }
+
+        /// <summary>
+        /// The value of _key as text, or _default when the key is missing.
+        /// </summary>
+        public string this[string _key, string _default]
+        {
+            get { return ContainsKey(_key) ? (string)base[_key] : _default; }
+        }
     }
 }

@@ -6,6 +6,7 @@ using System.Data;
 using System.Security;
 using Torrira.Common.DataAccessLayer;
 using Torrira.Business.Project.CamiProject;
+using Torrira.Data.Agent;
 using DirectoryServer.ProjectManagement;
 using DirectoryServer.CentralAdministration;
 using DirectoryServer;
