@@ -41,8 +41,8 @@ namespace Torrira.Common.Security
         void CreateReportFolder()
         {
             // The application path must end with a separator. E.g. "d:/WebApps/App/" and session
-            // "abc" give "d:/WebApps/App/Report\abc\".
-            string path = physicalApplicationPath + "Report" + "\\" + sessionid + "\\";
+            // "abc" give "d:/WebApps/App/Report/abc" (with the system's separator).
+            string path = Path.Combine(physicalApplicationPath + "Report", sessionid);
             // CreateDirectory also creates missing parent folders, such as Report itself.
             if (!Directory.Exists(path))
             {
