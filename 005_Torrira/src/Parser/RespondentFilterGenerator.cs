@@ -189,6 +189,93 @@ namespace Torrira.Parser
 
         #endregion
 
+        #region Strata
+
+        // Each stratum of a quota gets the respondents its equation selects, with the increment
+        // they add to the quota: the number answered to the increment question, or 1. These
+        // statements go into the quota procedures of QuotaCalculationTask.
+
+        /// <summary>
+        /// Inserts the stratum's respondents into Stratum.
+        /// </summary>
+        public string BuildStrataWithInsertFromTempQuery(string _condition, ParsingResult _result, int _stratumId, int _quotaId, string _incrementQuestion)
+        {
+            return InsertIntoStratum(_condition, _result, _stratumId, _quotaId, _incrementQuestion, null);
+        }
+
+        /// <summary>
+        /// The same for one respondent, written as a quoted literal ('@ResRespondent' for the
+        /// procedure's parameter once the caller unquotes it).
+        /// </summary>
+        public string buildStrataQuerySingleRespondentWithInsertFromTempQuery(string _condition, ParsingResult _result, int _stratumId, string _respondent, int _quotaId, string _incrementQuestion)
+        {
+            return InsertIntoStratum(_condition, _result, _stratumId, _quotaId, _incrementQuestion, RespondentIs(_respondent));
+        }
+
+        /// <summary>
+        /// The same for the respondents of #PrecompiledRespondent (PcResRespondent).
+        /// </summary>
+        public string BuildStrataQueryPrecompiledRespondentWithInsertFromTempQuery(string _condition, ParsingResult _result, int _stratumId, int _quotaId, string _incrementQuestion)
+        {
+            return InsertIntoStratum(_condition, _result, _stratumId, _quotaId, _incrementQuestion, "resps.ResRespondent IN (SELECT PcResRespondent FROM #PrecompiledRespondent)");
+        }
+
+        /// <summary>
+        /// The same for the respondents of one interviewer (the procedure's @userId) when
+        /// _interviewerOnly, else for all.
+        /// </summary>
+        public string buildStrataQuerySingleInterviewer(string _condition, ParsingResult _result, int _stratumId, int _quotaId, bool _interviewerOnly, string _incrementQuestion)
+        {
+            return InsertIntoStratum(_condition, _result, _stratumId, _quotaId, _incrementQuestion, _interviewerOnly ? "ISNUMERIC(resps.ResIntervCall) = 1 AND resps.ResIntervCall = @userId" : null);
+        }
+
+        /// <summary>
+        /// Fills the @TempStratum table variable (StrRespondent, IncrementValue) that the caller
+        /// merges into Stratum.
+        /// </summary>
+        public string buildStrataQuery_SQL2008(ParsingResult _result, int _stratumId, int _quotaId, string _incrementQuestion)
+        {
+            return "INSERT INTO @TempStratum (StrRespondent, IncrementValue) " + BuildStrataSelect("resps.ResRespondent, " + Increment(_incrementQuestion), "", _result, null);
+        }
+
+        /// <summary>
+        /// Fills #TempStratum (StrRespondent, StrStratum, StrQuotaId, IncrementValue) for one respondent.
+        /// </summary>
+        public string buildStrataQuerySingleRespondent_SQL2008(string _condition, ParsingResult _result, int _stratumId, string _respondent, int _quotaId, string _incrementQuestion)
+        {
+            return "INSERT INTO #TempStratum (StrRespondent, StrStratum, StrQuotaId, IncrementValue) "
+                + BuildStrataSelect("resps.ResRespondent, " + _stratumId + ", " + _quotaId + ", " + Increment(_incrementQuestion), _condition, _result, RespondentIs(_respondent));
+        }
+
+        protected string InsertIntoStratum(string _condition, ParsingResult _result, int _stratumId, int _quotaId, string _incrementQuestion, string _restriction)
+        {
+            return "INSERT INTO Stratum (StrQuotaId, StrStratum, StrRespondent, IncrementValue) "
+                + BuildStrataSelect(_quotaId + ", " + _stratumId + ", resps.ResRespondent, " + Increment(_incrementQuestion), _condition, _result, _restriction);
+        }
+
+        protected string BuildStrataSelect(string _columns, string _condition, ParsingResult _result, string _restriction)
+        {
+            string where = BuildWhere(_condition, _result, null);
+            if (!string.IsNullOrEmpty(_restriction))
+                where = where.Length > 0 ? _restriction + " AND " + where : _restriction;
+            return "SELECT " + _columns + " FROM Respondent resps WITH(NOLOCK)" + (where.Length > 0 ? " WHERE " + where : "");
+        }
+
+        private static string RespondentIs(string _respondent)
+        {
+            return "resps.ResRespondent = '" + _respondent.Replace("'", "''") + "'";
+        }
+
+        protected static string Increment(string _incrementQuestion)
+        {
+            if (string.IsNullOrWhiteSpace(_incrementQuestion))
+                return "1";
+            return "ISNULL((SELECT TOP 1 CASE WHEN ISNUMERIC(RpsContent) = 1 THEN CAST(RpsContent AS int) END FROM Response WITH(NOLOCK) WHERE RpsRespondent = resps.ResRespondent AND RpsQuestion = "
+                + Tools.ToSqlLiteral(_incrementQuestion.Trim().ToUpper()) + " AND RpsType = 0 ORDER BY RpsMatrix, RpsMention), 1)";
+        }
+
+        #endregion
+
         #region Equation
 
         /// <summary>
