@@ -13,12 +13,10 @@ namespace Torrira.Service.IntegrationService
     using Newtonsoft.Json;
     using Torrira.Common.Collections;
     using Torrira.Common.Logging;
-    using Torrira.Common.ProjectDatabase;
     using Torrira.Data.Security;
     using Torrira.Service.IntegrationService.Data;
     using Torrira.Service.IntegrationService.Proxies;
     using DirectoryServer;
-    using Torrira.Service.ProviderFactory;
     public class DirectoryServerFacade
     {
         public const string ServerName = "IntegrationService";

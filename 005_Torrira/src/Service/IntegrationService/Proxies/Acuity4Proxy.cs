@@ -14,7 +14,6 @@ namespace Torrira.Service.IntegrationService.Proxies
     using Torrira.Business.Enums;
     using Torrira.Common.Logging;
     using Torrira.Common.Sql;
-    using Torrira.Service.Internationalization;
     using Torrira.Service.IntegrationService.Data;
     using Torrira.Service.IntegrationService.Proxies.Acuity4DTO;
     using Torrira.Service.IntegrationService.Tasks;
