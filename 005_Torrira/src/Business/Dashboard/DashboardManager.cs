@@ -10,13 +10,11 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using DirectoryServer;
 using Torrira.Business.LogicalExpression.Sql;
-using Torrira.ClassLibrary.Helper;
 using Torrira.Common.Collections;
 using Torrira.Common.DataAccessLayer;
 using Torrira.Common.Logging;
 using Torrira.Data;
 using Torrira.Service;
-using Torrira.Service.FileManager;
 
 namespace Torrira.Business.Dashboard
 {
@@ -1789,7 +1787,7 @@ namespace Torrira.Business.Dashboard
                         {
                             try
                             {
-                                iRespondent = Respondents.GetRespondent(row["ObjectKey"].ToString(), (int)row["ProjectId"], true, 0);
+                                iRespondent = Torrira.Data.Respondents.GetRespondent(row["ObjectKey"].ToString(), (int)row["ProjectId"], true, 0);
                                 if (iRespondent.Tables[0].Rows.Count > 0)
                                 {
                                     ds.Tables[0].DefaultView.RowFilter = "ObjectKey = '" + row["ObjectKey"].ToString() + "' AND ProjectId = " + row["ProjectId"]?.ToString();
@@ -1895,7 +1893,7 @@ namespace Torrira.Business.Dashboard
                         {
                             try
                             {
-                                iRespondent = Respondents.GetRespondent(row["ObjectKey"].ToString(), (int)row["ProjectId"], true, 0);
+                                iRespondent = Torrira.Data.Respondents.GetRespondent(row["ObjectKey"].ToString(), (int)row["ProjectId"], true, 0);
                                 if (iRespondent.Tables[0].Rows.Count > 0)
                                 {
                                     ds.Tables[0].DefaultView.RowFilter = "ObjectKey = '" + row["ObjectKey"].ToString() + "' AND ProjectId = " + row["ProjectId"]?.ToString();
@@ -2034,7 +2032,7 @@ namespace Torrira.Business.Dashboard
                         {
                             try
                             {
-                                iRespondent = Respondents.GetRespondent(row["ObjectKey"].ToString(), (int)row["ProjectId"], true, 0);
+                                iRespondent = Torrira.Data.Respondents.GetRespondent(row["ObjectKey"].ToString(), (int)row["ProjectId"], true, 0);
                                 if (iRespondent != null && iRespondent.Tables[0].Rows.Count > 0)
                                 {
                                     ds.Tables[0].DefaultView.RowFilter = "ObjectKey = '" + row["ObjectKey"].ToString() + "' AND ProjectId = " + row["ProjectId"]?.ToString();

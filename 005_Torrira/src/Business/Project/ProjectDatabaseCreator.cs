@@ -29,7 +29,7 @@ namespace Torrira.Business.Project {
             newResultDbCs.InitialCatalog = "";
             
             int projectId = _interviewerProjectId;
-            string scriptsFolder = _applicationFolder + "\\TorriraProjectDatabaseScripts";
+            string scriptsFolder = System.IO.Path.Combine(_applicationFolder, "TorriraProjectDatabaseScripts");
             // Avoids a doubled backslash when the application folder already ends with one.
             if (_applicationFolder.EndsWith("\\"))
             {

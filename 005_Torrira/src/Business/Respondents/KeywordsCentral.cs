@@ -5,8 +5,6 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Text;
-using Vx.Data;
-using Torrira.Data.Loops;
 
 namespace Torrira.Business.Respondents {
     [Serializable()]

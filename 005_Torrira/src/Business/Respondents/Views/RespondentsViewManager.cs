@@ -5,11 +5,9 @@ using System.Data;
 using System.Text;
 using System.Web;
 using System.Xml.Serialization;
-using Torrira.Business.Exports;
 using Torrira.Business.IntegrationService.Data;
 using Torrira.Common.DataAccessLayer;
 using Torrira.Common.FilterLib;
-using Torrira.Common.Xml;
 using Torrira.Data;
 using Torrira.Parser;
 namespace Torrira.Business.Respondents.Views
