@@ -95,7 +95,7 @@ namespace Torrira.Data
             table.Columns["ID"].DataType = Type.GetType("System.String");
 
             // Copy data from original data table to current data table
-            Tools.DuplicateDataTable(orgTable, table);
+            Common.DateAndTime.Tools.DuplicateDataTable(orgTable, table);
 
             // Added without a Contains check, so this throws if the directory server table already
             // has an IDWithName column.
@@ -195,7 +195,7 @@ namespace Torrira.Data
             table.Columns["ID"].DataType = Type.GetType("System.String");
 
             // Copy data from original data table to current data table
-            Tools.DuplicateDataTable(orgTable, table);
+            Common.DateAndTime.Tools.DuplicateDataTable(orgTable, table);
 
             // Each derived column is added only if missing, so the method copes with source tables
             // that already carry them.

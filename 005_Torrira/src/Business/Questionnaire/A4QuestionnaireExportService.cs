@@ -1956,7 +1956,7 @@ namespace Torrira.Business.Questionnaire
                     ExportActionRow(actionType, string.Empty, string.Empty, QuestionActionType.BranchTo, string.Empty);
                     ExportActionRow(KEY_PROPERTY, string.Empty, string.Empty, BranchToProperties.AutoClean, !skip.StartsWith("/"));
                     ExportActionRow(KEY_PROPERTY, string.Empty, string.Empty, BranchToProperties.Question, skip.Replace("/", string.Empty));
-                    ExportActionRow(KEY_PROPERTY, string.Empty, string.Empty, BranchToProperties.Relative, skip.Contains("+") ? QuestionActionBranchingType.ForwardRelative : QuestionActionBranchingType.Absolute);
+                    ExportActionRow(KEY_PROPERTY, string.Empty, string.Empty, BranchToProperties.Relative, skip.Contains("+") ? QuestionActionBranchingType.ForwardRelative : QuestionActionBranchingType.ForwardAbsolute);
                 }
 
                 // A choice code makes the branch fire when this question's answer equals the code.

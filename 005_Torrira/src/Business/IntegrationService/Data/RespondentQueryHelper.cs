@@ -62,7 +62,7 @@ namespace Torrira.Business.IntegrationService.Data
     {
         private const String RespIdParamParameterName = "@RespIdParam";
 
-        public static VxDbParameter[] GetQueryRespondentsIdsParams(FilterDefinition filterParameters, string search)
+        public static VxDbParameter[] GetQueryRespondentsIdsParams(FilterDefinition filterParameters, string search = null)
         {
             var ids = filterParameters.InterviewerIds.Values;
             // The array gets one extra slot for @SearchText only when a search term is given. With
