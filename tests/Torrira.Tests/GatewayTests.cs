@@ -1,0 +1,115 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Xml.Linq;
+using Torrira.Business;
+using Torrira.Service.IntegrationService;
+using Torrira.Service.IntegrationService.Data;
+using Torrira.Service.IntegrationService.Proxies;
+using Torrira.Service.IntegrationService.Proxies.Acuity4DTO;
+using Xunit;
+
+namespace Torrira.Tests
+{
+    /// <summary>
+    /// The survey-platform gateway against the stand-in platform, started on a free port. The
+    /// calls run in an application domain of their own, whose settings point the proxy at it and
+    /// the directory at a copy of the example one with a survey-platform module in project 21.
+    /// </summary>
+    public class GatewayTests
+    {
+        private const string Key = "client-key-1";
+
+        private class Survey : ISurvey
+        {
+            public string Name { get; set; }
+            public string Description { get; set; }
+            public int FolderId { get; set; }
+            public bool PendingChanges { get; set; }
+        }
+
+        [Fact]
+        public void GatewaySyncsUsersAndGroupsAndRunsASurveyOfAProjectsModule()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            string directory = Path.GetTempFileName(), config = Path.GetTempFileName();
+
+            XDocument example = XDocument.Load(Path.Combine(folder, "directory.xml"));
+            example.Descendants("Item").Single(i => (string)i.Attribute("Id") == "21").Add(XElement.Parse(
+                "<Item Id='24' Type='6' Name='Web'><Page Kind='10005'><Field Name='SynchronizeQuotas'>true</Field></Page></Item>"));
+            example.Save(directory);
+            XDocument settings = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
+            Func<string, string, XElement> add = (k, v) => new XElement("add", new XAttribute("key", k), new XAttribute("value", v));
+            settings.Root.AddFirst(new XElement("appSettings", add("A4SProxy_ServiceUrl", "http://127.0.0.1:" + port), add("A4SProxy_APIKey", Key),
+                add("A4SProxy_OTHER_APIKey", "not-" + Key), add("DirectoryServerFile", directory)));
+            settings.Save(config);
+
+            Process platform = Process.Start(new ProcessStartInfo(Path.Combine(folder, "SurveyPlatform.exe"), port + " " + Key) { UseShellExecute = false, RedirectStandardOutput = true });
+            AppDomain domain = AppDomain.CreateDomain("gateway", null, new AppDomainSetup { ApplicationBase = folder, ConfigurationFile = config });
+            try
+            {
+                Assert.StartsWith("Survey platform listening", platform.StandardOutput.ReadLine());
+                domain.DoCallBack(RunGateway);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                platform.Kill();
+                File.Delete(directory);
+                File.Delete(config);
+            }
+        }
+
+        private static void RunGateway()
+        {
+            try
+            {
+                DirectoryServerFacade.Initialize();
+                IProxy proxy = ProxyFactory.Create(ProxyType.Acuity4, "Demo");
+                Assert.Same(proxy, ProxyFactory.Create(ProxyType.Acuity4, "Demo"));
+
+                User jdoe = new User { Id = 15, Username = "jdoe", Email = "jdoe@example.org", Active = true };
+                int linkedId = proxy.CreateUsers(new[] { jdoe }).Single();
+                Assert.True(linkedId > 0);
+                Assert.Equal(linkedId, jdoe.LinkedId);
+                Assert.Equal(15, ((User)proxy.GetUser("JDOE")).ExternalUserId);
+                Assert.Null(proxy.GetUser("nobody"));
+
+                IUserGroup group = proxy.CreateGroup("Interviewers");
+                proxy.LinkUsersToGroup(group.Id, new[] { linkedId });
+                Assert.Equal("jdoe", proxy.GetGroup("Interviewers").Users.Single().Username);
+                Assert.Equal(0, proxy.GetGroup("Supervisors").Id);
+                Assert.Equal(0, proxy.CreateGroup("Interviewers").Id);
+
+                Assert.True(proxy.DeleteUser(linkedId));
+                proxy.UpdateUsers(new[] { jdoe });
+                Assert.Equal(0, jdoe.LinkedId);
+
+                int moduleId = proxy.GetModuleId(21);
+                Assert.Equal(24, moduleId);
+                proxy.CreateSurvey(new UserInfoDTO { Context = "Demo" }, moduleId, new Survey { Name = "Customer survey", FolderId = proxy.GetUserFolders().Folders.Single().Id });
+                int surveyId = DirectoryServerFacade.Current.GetA4ModuleSettings(moduleId).SurveyId.Value;
+                Assert.Equal(SurveyStatus.NotOnline, proxy.GetSurvey(surveyId).Status);
+                proxy.DeploySurvey(surveyId);
+                proxy.StartSurvey(surveyId);
+                Assert.Equal(SurveyStatus.Active, proxy.GetSurvey(surveyId).Status);
+                Assert.Equal("Customer survey", proxy.GetUserSurveys().Surveys.Single(s => s.Id == surveyId).Name);
+
+                WebException refused = Assert.Throws<WebException>(() => ProxyFactory.Create(ProxyType.Acuity4, "other").GetUser("jdoe"));
+                Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)refused.Response).StatusCode);
+            }
+            catch (Exception ex)
+            {
+                // The assertion's own exception can't cross to the test's domain.
+                throw new Exception(ex.ToString());
+            }
+        }
+    }
+}
