@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -6,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Xml.Linq;
 using Torrira.Business;
+using Torrira.Business.Acuity.DTO;
 using Torrira.Service.IntegrationService;
 using Torrira.Service.IntegrationService.Data;
 using Torrira.Service.IntegrationService.Proxies;
@@ -101,6 +103,12 @@ namespace Torrira.Tests
                 proxy.StartSurvey(surveyId);
                 Assert.Equal(SurveyStatus.Active, proxy.GetSurvey(surveyId).Status);
                 Assert.Equal("Customer survey", proxy.GetUserSurveys().Surveys.Single(s => s.Id == surveyId).Name);
+
+                DataTable questionnaire = new DataTable();
+                questionnaire.Columns.AddRange(new[] { "Item", "Name", "Text" }.Select(c => new DataColumn(c)).ToArray());
+                questionnaire.Rows.Add("BLOCK", "B1", "");
+                questionnaire.Rows.Add("QUESTION", "AGE", "Your age, in \"years\"");
+                Assert.Equal(new[] { "AGE" }, proxy.SynchronizeSurvey(new UserInfoDTO(), moduleId, surveyId, questionnaire, "##Extracted##", ImportQuestionnaireOptions.Append));
 
                 WebException refused = Assert.Throws<WebException>(() => ProxyFactory.Create(ProxyType.Acuity4, "other").GetUser("jdoe"));
                 Assert.Equal(HttpStatusCode.Unauthorized, ((HttpWebResponse)refused.Response).StatusCode);
