@@ -4,6 +4,7 @@ using Torrira.Common.DataAccessLayer;
 using Torrira.Common.DateAndTime;
 using Torrira.Common.Logging;
 using Torrira.Common.Sql;
+using Tools = Torrira.Common.DateAndTime.Tools;
 using DirectoryServer;
 
 namespace Torrira.Data
@@ -95,7 +96,7 @@ namespace Torrira.Data
             table.Columns["ID"].DataType = Type.GetType("System.String");
 
             // Copy data from original data table to current data table
-            Common.DateAndTime.Tools.DuplicateDataTable(orgTable, table);
+            Tools.DuplicateDataTable(orgTable, table);
 
             // Added without a Contains check, so this throws if the directory server table already
             // has an IDWithName column.
@@ -195,7 +196,7 @@ namespace Torrira.Data
             table.Columns["ID"].DataType = Type.GetType("System.String");
 
             // Copy data from original data table to current data table
-            Common.DateAndTime.Tools.DuplicateDataTable(orgTable, table);
+            Tools.DuplicateDataTable(orgTable, table);
 
             // Each derived column is added only if missing, so the method copes with source tables
             // that already carry them.

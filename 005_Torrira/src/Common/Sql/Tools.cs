@@ -1,21 +1,31 @@
+using System;
+
 namespace Torrira.Common.Sql
 {
     /// <summary>
-    /// Helpers for building SQL text.
+    /// Helpers that build T-SQL text.
     /// </summary>
     public static class Tools
     {
         /// <summary>
-        /// Joins a condition to the ones already built, with OR (_or) or AND; an empty _condition
-        /// gives the new one alone. With _parenthesis the new condition is put in brackets.
+        /// Appends _newCondition to _condition with OR (_useOr) or AND; _addBrackets puts the new
+        /// condition in brackets. An empty _condition gives the new condition alone.
         /// </summary>
-        public static string ConcatSqlCondition(string _condition, string _newCondition, bool _or, bool _parenthesis)
+        public static string ConcatSqlCondition(string _condition, string _newCondition, bool _useOr, bool _addBrackets)
         {
-            if (_parenthesis)
+            if (_addBrackets)
                 _newCondition = "(" + _newCondition + ")";
             if (string.IsNullOrEmpty(_condition))
                 return _newCondition;
-            return _condition + (_or ? " OR " : " AND ") + _newCondition;
+            return _condition + (_useOr ? " OR " : " AND ") + _newCondition;
+        }
+
+        /// <summary>
+        /// A Unicode string literal, quotes doubled: O'Brien gives N'O''Brien'.
+        /// </summary>
+        public static string ToSqlLiteral(string _value)
+        {
+            return "N'" + (_value ?? string.Empty).Replace("'", "''") + "'";
         }
     }
 }
