@@ -1,7 +1,9 @@
 using System;
+using System.Net;
 using System.Threading;
 using Torrira.Common.DataAccessLayer;
 using Torrira.Common.Logging;
+using Torrira.Service;
 
 namespace Torrira.Data.BusinessProcess
 {
@@ -135,20 +137,44 @@ namespace Torrira.Data.BusinessProcess
 
         #region Web interviewing server
         /// <summary>
-        /// Step 1 of quota tracking: asks the web-interviewing server to close the sessions of
-        /// online interviewers idle too long and returns their ids. That server's protocol is
-        /// not known here, so no session is closed and the list is empty.
+        /// Step 1 of quota tracking: asks the web-interviewing server to close the sessions of the
+        /// project's online interviewers idle too long, and returns its answer: the closed session
+        /// ids, empty when none.
         /// </summary>
         protected string CallIntWebForQuotaTrackingStep1(VxDbClient _projectClient)
         {
-            return string.Empty;
+            return CallIntWeb("QuotaTrackingStep1", string.Empty);
         }
 
         /// <summary>
-        /// Step 2: closes the idle devices of the sessions step 1 closed (none here).
+        /// Step 2: asks the web-interviewing server to close the idle devices of the sessions that
+        /// step 1 closed.
         /// </summary>
         protected void CallIntWebForQuotaTrackingStep2(string _closedSessionIds)
         {
+            CallIntWeb("QuotaTrackingStep2", _closedSessionIds);
+        }
+
+        /// <summary>
+        /// Posts the text to the web-interviewing server, whose address is the setting
+        /// IntWebServerUrl. A server that can't be reached is logged and answers nothing, so the
+        /// quota work goes on without it.
+        /// </summary>
+        private string CallIntWeb(string _action, string _text)
+        {
+            string url = ConfigService.Instance.GetString("IntWebServerUrl", "http://127.0.0.1") + "/intweb.dll?iaction=" + _action + "&ProjectId=" + projectId;
+            try
+            {
+                using (WebClient client = new WebClient())
+                {
+                    return client.UploadString(url, _text);
+                }
+            }
+            catch (WebException ex)
+            {
+                VxLogger.Instance.LogError(_action + " of project " + projectId + " failed", ex);
+                return string.Empty;
+            }
         }
         #endregion
     }
