@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 
-using Vx.BusinessTasks.ActiveBT;
 
 namespace Torrira.Data.BusinessProcess
 {

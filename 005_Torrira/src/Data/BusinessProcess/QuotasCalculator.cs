@@ -137,7 +137,7 @@ namespace Torrira.Data.BusinessProcess
         /// Generates the calculation procedures and then recomputes only the given strata, in the
         /// background. This path has no live-task check and takes no application lock.
         /// </summary>
-        public static void GenerateQuotasCalculationStoreProcAndRecomputeThreaded(int _userID, int _projectID, Torrira.Data.BusinessProcess.DBQuestionnaire _questionnaire, List<int> _stratumsIdsForIntelligentRecompute)
+        public static void GenerateQuotasCalculationStoreProcAndRecomputeThreaded(int _userID, int _projectID, Torrira.Data.DBQuestionnaire _questionnaire, List<int> _stratumsIdsForIntelligentRecompute)
         {
             BusinessTask quotaThread = new QuotaCalculationTask(ActiveBusinessTasks.Instance, _userID, _projectID, _questionnaire, true, true, _stratumsIdsForIntelligentRecompute);
             quotaThread.ExecuteThreaded();

@@ -2,11 +2,7 @@ using System;
 using System.Linq;
 using Torrira.Common.DataAccessLayer;
 using System.Data;
-using Vx.DataAccessLayer;
 using System.Data.SqlClient;
-using Torrira.Simulator.QuestionELI;
-using Vx.Collection.Generic;
-using Torrira.Common.RandomNumber;
 using Torrira.Common;
 using Torrira.Common.FilterLib;
 

@@ -1,10 +1,7 @@
 using System;
 using Torrira.Common.DataAccessLayer;
 using System.Threading.Tasks;
-using Vx.DataAccessLayer;
 using System.Data.SqlClient;
-using Torrira.Simulator.QuestionELI;
-using Vx.Collection.Generic;
 using Torrira.Common.FilterLib;
 using Torrira.Business.IntegrationService.Data;
 

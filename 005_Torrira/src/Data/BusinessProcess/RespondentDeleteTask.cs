@@ -2,10 +2,7 @@ using System;
 using System.Text;
 using Torrira.Common.DataAccessLayer;
 using System.Data;
-using Vx.DataAccessLayer;
 using System.Data.SqlClient;
-using Torrira.Simulator.QuestionELI;
-using Vx.Collection.Generic;
 using Torrira.Common.FilterLib;
 
 namespace Torrira.Data.BusinessProcess

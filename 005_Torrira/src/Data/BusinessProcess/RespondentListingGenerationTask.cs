@@ -360,11 +360,11 @@ namespace Torrira.Data.BusinessProcess
                 ReportDocument report = new ReportDocument();
                 if (_options.advancedReport)
                 {
-                    report.Load(_reportFileLocation + "\\RespondentListingAdvanced.rpt");
+                    report.Load(System.IO.Path.Combine(_reportFileLocation, "RespondentListingAdvanced.rpt"));
                 }
                 else
                 {
-                    report.Load(_reportFileLocation + "\\RespondentListing.rpt");
+                    report.Load(System.IO.Path.Combine(_reportFileLocation, "RespondentListing.rpt"));
                 }
 
                 // construct the data objects

@@ -1,6 +1,5 @@
 using System;
 using Torrira.Service.Configuration;
-using Torrira.Data.Timezone;
 
 using Torrira.Common.DataAccessLayer;
 using Torrira.Common.FilterLib;

@@ -3,11 +3,7 @@ using System.Linq;
 using System.Text;
 using Torrira.Common.DataAccessLayer;
 using System.Data;
-using Vx.DataAccessLayer;
 using System.Data.SqlClient;
-using Torrira.Simulator.QuestionELI;
-using Vx.Collection.Generic;
-using Torrira.Common.RandomNumber;
 
 namespace Torrira.Data.BusinessProcess
 {
