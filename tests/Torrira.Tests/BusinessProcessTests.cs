@@ -1,8 +1,11 @@
 using System;
 using System.Data.SqlClient;
 using System.Diagnostics;
+using System.Data;
 using System.IO;
+using System.Net;
 using System.Threading;
+using System.Threading.Tasks;
 using Torrira.Data.BusinessProcess;
 using Torrira.Resources.ResourceManager;
 using Xunit;
@@ -42,6 +45,41 @@ namespace Torrira.Tests
             Assert.Equal(0, updated);
             Assert.False(CallBackUpdater.GetCallBackAssignmentIsAlive(ProjectId));
             Assert.Null(CallBackUpdater.GetCallBackAssignmentTask(ProjectId));
+        }
+
+        [Fact]
+        public void SynchronousManagersRethrowTheErrorOfTheirTaskAndEnd()
+        {
+            DataSet roles = new DataSet();
+            roles.Tables.Add("Role");
+            Exception error = Assert.Throws<Exception>(() => ProjectUpdater.UpdateRole(13, ProjectId, roles));
+            Assert.IsType<SqlException>(error.InnerException);
+            Assert.False(ProjectUpdater.GetProjectUpdaterIsAlive(ProjectId));
+            Assert.Null(ProjectUpdater.GetProjectUpdaterTask(ProjectId));
+
+            Assert.Throws<Exception>(() => RespondentUpdater.AddRespondentToDNC(13, 10, ProjectId, "0000000001"));
+        }
+
+        [Fact]
+        public void CounterRecomputeAsksTheWebInterviewingServerToCloseIdleSessionsFirst()
+        {
+            using (HttpListener listener = new HttpListener())
+            {
+                // The address of the test configuration's IntWebServerUrl.
+                listener.Prefixes.Add("http://127.0.0.1:18461/");
+                listener.Start();
+                Task<Uri> request = listener.GetContextAsync().ContinueWith(delegate(Task<HttpListenerContext> _context)
+                {
+                    _context.Result.Response.Close();
+                    return _context.Result.Request.Url;
+                });
+
+                QuotasCalculator.RecomputeCounters(13, ProjectId, false);
+
+                Assert.True(request.Wait(TimeSpan.FromSeconds(10)));
+                Assert.Equal("/intweb.dll?iaction=QuotaTrackingStep1&ProjectId=22", request.Result.PathAndQuery);
+                Assert.False(QuotasCalculator.GetQuotaCalculationTaskIsAlive(ProjectId));
+            }
         }
     }
 }
