@@ -49,8 +49,10 @@ namespace Torrira.Tests
             example.Save(directory);
             XDocument settings = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
             Func<string, string, XElement> add = (k, v) => new XElement("add", new XAttribute("key", k), new XAttribute("value", v));
-            settings.Root.AddFirst(new XElement("appSettings", add("A4SProxy_ServiceUrl", "http://127.0.0.1:" + port), add("A4SProxy_APIKey", Key),
-                add("A4SProxy_OTHER_APIKey", "not-" + Key), add("DirectoryServerFile", directory)));
+            if (settings.Root.Element("appSettings") == null)
+                settings.Root.AddFirst(new XElement("appSettings"));
+            settings.Root.Element("appSettings").Add(add("A4SProxy_ServiceUrl", "http://127.0.0.1:" + port), add("A4SProxy_APIKey", Key),
+                add("A4SProxy_OTHER_APIKey", "not-" + Key), add("DirectoryServerFile", directory));
             settings.Save(config);
 
             Process platform = Process.Start(new ProcessStartInfo(Path.Combine(folder, "SurveyPlatform.exe"), port + " " + Key) { UseShellExecute = false, RedirectStandardOutput = true });

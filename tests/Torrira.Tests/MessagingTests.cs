@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using System.IO;
@@ -25,6 +26,21 @@ namespace Torrira.Tests
 
         [Fact]
         public void InboxKeptInTheUsersSessionAddsListsMarksAndRemovesMessages()
+        {
+            // A request context switches Mono's configuration system to the web one for the whole
+            // domain, so it runs in a domain of its own.
+            AppDomain domain = AppDomain.CreateDomain("inbox", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(UseInboxInSession);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void UseInboxInSession()
         {
             HttpContext context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s2", new SessionStateItemCollection(),
