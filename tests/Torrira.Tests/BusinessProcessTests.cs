@@ -21,6 +21,7 @@ namespace Torrira.Tests
         [Fact]
         public void ThreadedListingIsFoundWhileItRunsThenKeepsItsConnectionError()
         {
+            SilentSqlServer.Start();
             string reports = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Reports");
             RespondentListingGenerator.ThreadedGenerateRespondentListing(13, ProjectId, reports, new ResourceManager(null), new RespondentListingOptions(), 27);
             BusinessTask task = RespondentListingGenerator.GetRespondentListingGenerationTask(ProjectId);

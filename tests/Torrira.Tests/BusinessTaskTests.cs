@@ -16,8 +16,10 @@ namespace Torrira.Tests
         [Fact]
         public void ThreadedTaskFailingOnItsConnectionKeepsTheErrorAndIsNoLongerActive()
         {
-            SampleSorterTask task = new SampleSorterTask(ActiveBusinessTasks.Instance, 13, ProjectId, null, true);
-            task.ExecuteThreaded();
+            SilentSqlServer.Start();
+            Assert.True(SampleSorter.ThreadedSortSample(13, ProjectId, null, true));
+            BusinessTask task = SampleSorter.GetSampleSorterTask(ProjectId);
+            Assert.NotNull(task);
             Assert.False(SampleSorter.ThreadedSortSample(13, ProjectId, null, true));
 
             Stopwatch watch = Stopwatch.StartNew();
