@@ -1,7 +1,7 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
-using System.Data;
 using System.IO;
 using System.Net;
 using System.Threading;
@@ -12,6 +12,16 @@ using Xunit;
 
 namespace Torrira.Tests
 {
+    /// <summary>
+    /// Tests whose tasks fail on the project database: they run after the others, one at a time,
+    /// so that their failed connections don't make those of other tests fail at once.
+    /// </summary>
+    [CollectionDefinition("Project database", DisableParallelization = true)]
+    public class ProjectDatabaseCollection
+    {
+    }
+
+    [Collection("Project database")]
     public class BusinessProcessTests
     {
         // Module 22 of the stand-in directory keeps its database on the SQL server at 127.0.0.1,
@@ -21,6 +31,9 @@ namespace Torrira.Tests
         [Fact]
         public void ThreadedListingIsFoundWhileItRunsThenKeepsItsConnectionError()
         {
+            // A failed connection is remembered by the pool, which then fails at once: cleared,
+            // the listing's connection takes its time to fail.
+            SqlConnection.ClearAllPools();
             string reports = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Reports");
             RespondentListingGenerator.ThreadedGenerateRespondentListing(13, ProjectId, reports, new ResourceManager(null), new RespondentListingOptions(), 27);
             BusinessTask task = RespondentListingGenerator.GetRespondentListingGenerationTask(ProjectId);

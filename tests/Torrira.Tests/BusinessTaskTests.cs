@@ -16,6 +16,9 @@ namespace Torrira.Tests
         [Fact]
         public void ThreadedTaskFailingOnItsConnectionKeepsTheErrorAndIsNoLongerActive()
         {
+            // The pool remembers a failed connection and then fails at once; cleared, this task's
+            // connection takes its time to fail, so the task is still running when looked up.
+            SqlConnection.ClearAllPools();
             SampleSorterTask task = new SampleSorterTask(ActiveBusinessTasks.Instance, 13, ProjectId, null, true);
             task.ExecuteThreaded();
             Assert.False(SampleSorter.ThreadedSortSample(13, ProjectId, null, true));
