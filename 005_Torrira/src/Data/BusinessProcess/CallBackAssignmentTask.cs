@@ -36,7 +36,7 @@ namespace Torrira.Data.BusinessProcess
         private int maxRecords;
         private int updatedRecordCount;
 
-        private const string SQL_CallBack = "DATEADD(day, DATEDIFF(day, 0, ISNULL(@NewDate, {0})), CAST(CAST(ISNULL(@NewTime, {0}) AS time) AS datetime))";
+        private const string SQL_CallBack = "DATEADD(day, DATEDIFF(day, 0, COALESCE(@NewDate, {0})), CAST(CAST(COALESCE(@NewTime, {0}) AS time) AS datetime))";
 
         private const string SQL_Update = "UPDATE Respondent SET ResCallbackDate = {0}, "
             + "ResPriority = CASE @PriorityType WHEN 1 THEN @PriorityValue WHEN 2 THEN ResPriority + @PriorityValue ELSE ResPriority END, "
