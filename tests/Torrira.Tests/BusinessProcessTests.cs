@@ -1,7 +1,7 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
-using System.Data;
 using System.IO;
 using System.Net;
 using System.Threading;
@@ -12,6 +12,16 @@ using Xunit;
 
 namespace Torrira.Tests
 {
+    /// <summary>
+    /// Tests whose tasks fail on the project database: they run after the others, one at a time,
+    /// so that their failed connections don't make those of other tests fail at once.
+    /// </summary>
+    [CollectionDefinition("Project database", DisableParallelization = true)]
+    public class ProjectDatabaseCollection
+    {
+    }
+
+    [Collection("Project database")]
     public class BusinessProcessTests
     {
         // Module 22 of the stand-in directory keeps its database on the SQL server at 127.0.0.1,
