@@ -32,6 +32,7 @@ namespace Torrira.Tests
         public void ThreadedListingIsFoundWhileItRunsThenKeepsItsConnectionError()
         {
             SilentSqlServer.Start();
+            SqlConnection.ClearAllPools();
             string reports = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Reports");
             RespondentListingGenerator.ThreadedGenerateRespondentListing(13, ProjectId, reports, new ResourceManager(null), new RespondentListingOptions(), 27);
             BusinessTask task = RespondentListingGenerator.GetRespondentListingGenerationTask(ProjectId);

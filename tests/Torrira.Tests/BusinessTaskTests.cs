@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Torrira.Tests
 {
+    [Collection("Project database")]
     public class BusinessTaskTests
     {
         // Module 22 of the stand-in directory keeps its database on the SQL server at 127.0.0.1,
@@ -17,6 +18,7 @@ namespace Torrira.Tests
         public void ThreadedTaskFailingOnItsConnectionKeepsTheErrorAndIsNoLongerActive()
         {
             SilentSqlServer.Start();
+            SqlConnection.ClearAllPools();
             Assert.True(SampleSorter.ThreadedSortSample(13, ProjectId, null, true));
             BusinessTask task = SampleSorter.GetSampleSorterTask(ProjectId);
             Assert.NotNull(task);

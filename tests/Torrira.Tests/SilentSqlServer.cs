@@ -6,7 +6,8 @@ namespace Torrira.Tests
     /// <summary>
     /// Takes the SQL Server port of the stand-in directory's server (127.0.0.1:1433) and never
     /// answers, so a connection there fails only after its 2 s timeout: a threaded task is still
-    /// found active right after its manager starts it.
+    /// found active right after its manager starts it (once the pool, which fails at once after a
+    /// failed connection, is cleared).
     /// </summary>
     internal static class SilentSqlServer
     {
