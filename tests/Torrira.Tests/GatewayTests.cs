@@ -19,7 +19,7 @@ namespace Torrira.Tests
     /// <summary>
     /// The survey-platform gateway against the stand-in platform, started on a free port. The
     /// calls run in an application domain of their own, whose settings point the proxy at it and
-    /// the directory at a copy of the example one with a survey-platform module in project 21.
+    /// the directory at a copy of the example one (a survey-platform module in project 21).
     /// </summary>
     public class GatewayTests
     {
@@ -43,10 +43,7 @@ namespace Torrira.Tests
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             string directory = Path.GetTempFileName(), config = Path.GetTempFileName();
 
-            XDocument example = XDocument.Load(Path.Combine(folder, "directory.xml"));
-            example.Descendants("Item").Single(i => (string)i.Attribute("Id") == "21").Add(XElement.Parse(
-                "<Item Id='24' Type='6' Name='Web'><Page Kind='10005'><Field Name='SynchronizeQuotas'>true</Field></Page></Item>"));
-            example.Save(directory);
+            File.Copy(Path.Combine(folder, "directory.xml"), directory, true);
             XDocument settings = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
             Func<string, string, XElement> add = (k, v) => new XElement("add", new XAttribute("key", k), new XAttribute("value", v));
             if (settings.Root.Element("appSettings") == null)
