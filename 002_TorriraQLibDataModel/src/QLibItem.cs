@@ -16,7 +16,8 @@ namespace Torrira.QLib.DataModel
         New = 0,
         Modified = 1,
         Unmodified = 2,
-        Deleted = 3
+        Deleted = 3,
+        Removed = Deleted
     }
 
     /// <summary>

@@ -21,6 +21,12 @@ namespace Torrira.QLib.DataModel
         IncludeFile = 4,
 
         // Unknown type
-        Unknown = 9
+        Unknown = 9,
+
+        // Search results node of the library tree
+        Search = 5,
+
+        // Other names of the same types, as the client spells them
+        Group = Folder, JavaScript = JavascriptFile, Javascript = JavascriptFile, JavaScriptFile = JavascriptFile, Include = IncludeFile, Undefined = Unknown
     }
 }

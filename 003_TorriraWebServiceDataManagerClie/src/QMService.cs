@@ -342,9 +342,7 @@ namespace Torrira.WebService.DataManager.Client
 
     public void Initialize()
     {
-      // This calls itself on the same instance and never returns; each call recurses until the
-      // stack overflows.
-      Instance.Initialize();
+      qmService.Initialize();
     }
 
 

@@ -314,11 +314,11 @@ namespace Torrira.WebService.DataManager.Client
 
 		private void button_BrowseWebTools_Click(object sender, System.EventArgs e)
 		{
-			int selectedToolId;
+			int selectedToolId = m_webToolId;
 			// The picker always opens with the fixed "en" language, whatever language is being
 			// edited, and this control's window handle is passed to it.
 			bool selectionHasBeenMade = m_webToolsClient.SelectTool(this.GetWebToolManager(), 
-				out selectedToolId, DEFAULT_LANGUAGE, this.Handle.ToInt32());
+				ref selectedToolId, DEFAULT_LANGUAGE, this.Handle.ToInt32());
 
 			// When no choice is made, the current tool is kept.
 			if(selectionHasBeenMade)
@@ -341,7 +341,7 @@ namespace Torrira.WebService.DataManager.Client
 			// A new manager is created on every call, so each name lookup and each browse reloads
 			// the catalogue.
 			return m_webToolsClient.CreateToolManagerInstance(
-				dataManagerLocation + @"Tools\Tools.xml", dataManagerLocation + @"Tools\imgs", dataManagerLocation + @"Tools\Javascripts");
+				System.IO.Path.Combine(dataManagerLocation, "Tools", "Tools.xml"), System.IO.Path.Combine(dataManagerLocation, "Tools", "imgs"), System.IO.Path.Combine(dataManagerLocation, "Tools", "Javascripts"));
 		}
 
 		private string GetWebToolName()

@@ -1705,7 +1705,7 @@ namespace Torrira.WebService.DataManager.Client
 
 			// just return the full path to a name we believe to be correct - we assume it exists in
 			// the working directory - this only supports .que files
-			return WorkingDirectory + "\\" + queFileName;
+			return Path.Combine(WorkingDirectory, queFileName);
 		}
 
 		//	publishes the selected questionnaire to the web service, called from menu-'Publish Selected'
@@ -2062,7 +2062,7 @@ namespace Torrira.WebService.DataManager.Client
 						foreach (string selectedFile in selectedItems)
 						{
 							// set the full path and determine if the file exists
-							string fileName = basePath + "\\" + selectedFile;
+							string fileName = Path.Combine(basePath, selectedFile);
 
 							// only write files that stay inside the chosen folder
 							if (!IsInsideFolder(basePath, fileName))
@@ -2078,7 +2078,7 @@ namespace Torrira.WebService.DataManager.Client
 							{
 
 								//	tell the user what folder the file is already in
-								string baseFolder = basePath.Replace(Path.GetDirectoryName(basePath) + "\\", "");
+								string baseFolder = basePath.Replace(Path.GetDirectoryName(basePath) + Path.DirectorySeparatorChar, "");
 								// Only the last folder name is shown. For example,
 								// "C:\Work\Includes" shows "Includes".
 								if (this.overwriteMsgBox.ShowBox(string.Format(ResourceProvider.GetString("QuestionnaireManager_OverWriteIncludeOnDownload"), selectedFile, baseFolder), selectedFile) == TorriraMsgBoxResult.Yes)

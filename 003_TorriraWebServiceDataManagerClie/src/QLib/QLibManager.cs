@@ -2,6 +2,7 @@ using System;
 using Torrira.WebService.DataManager.Client.Dialog;
 using System.Windows.Forms;
 using System.Data;
+using Torrira.QLib.DataModel;
 
 namespace Torrira.WebService.DataManager.Client.QLib
 {
