@@ -22,6 +22,7 @@ using Torrira.WebService.Tools.UI;
 
 namespace Torrira.WebService.DataManager.Client
 {
+	using Resources = Torrira.WebService.DataManager.Client.Properties.Resources;  // 005 has a namespace Torrira.Resources
 	[ComVisible(false)]
 	public class QuestionnaireManagementForm : Form
 	{

@@ -16,6 +16,7 @@ using UltraTree_Drag_and_Drop_CS;
 
 namespace Torrira.WebService.DataManager.Client.QLib
 {
+    using Resources = Torrira.WebService.DataManager.Client.Properties.Resources;  // 005 has a namespace Torrira.Resources
     /// <summary>
     /// QLib node tree view with events to develop around the treeview working with .QLib files being edited in memory
     /// </summary>

@@ -15,6 +15,7 @@ using Torrira.WebService.Tools;
 
 namespace Torrira.WebService.DataManager.Client.QLib
 {
+    using Resources = Torrira.WebService.DataManager.Client.Properties.Resources;  // 005 has a namespace Torrira.Resources
     public partial class QLibManagement : QLibBaseWindow
     {
         #region Instance Variables

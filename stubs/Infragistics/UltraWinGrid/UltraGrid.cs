@@ -12,8 +12,10 @@ using Infragistics.Win.UltraWinProgressBar;
 
 namespace Infragistics.Win.UltraWinGrid
 {
-    public class UltraGrid : DataGridView
+    public class UltraGrid : DataGridView, ISupportInitialize
     {
+        private bool m_initializing;
+        private object m_pendingDataSource;
         private readonly UltraGridLayout m_layout;
         private readonly RowsCollection m_rows;
         private readonly SelectedItems m_selected;
@@ -50,6 +52,53 @@ namespace Infragistics.Win.UltraWinGrid
         public IUIElementDrawFilter DrawFilter { get; set; }
         public DefaultableBoolean UseFlatMode { get; set; }
         public DefaultableBoolean UseOsThemes { get; set; }
+
+        /// <summary>
+        /// A data source set between BeginInit and EndInit is bound once the handle is made (the
+        /// designer sets it before its DataSet has its tables).
+        /// </summary>
+        public new object DataSource
+        {
+            get { return m_pendingDataSource ?? base.DataSource; }
+            set
+            {
+                m_pendingDataSource = m_initializing ? value : null;
+                if (!m_initializing)
+                {
+                    base.DataSource = value;
+                }
+            }
+        }
+
+        void ISupportInitialize.BeginInit()
+        {
+            m_initializing = true;
+        }
+
+        void ISupportInitialize.EndInit()
+        {
+            m_initializing = false;
+            if (this.IsHandleCreated)
+            {
+                this.BindPendingDataSource();
+            }
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            this.BindPendingDataSource();
+        }
+
+        private void BindPendingDataSource()
+        {
+            if (m_pendingDataSource != null && !m_initializing)
+            {
+                object dataSource = m_pendingDataSource;
+                m_pendingDataSource = null;
+                base.DataSource = dataSource;
+            }
+        }
 
         public UltraGridLayout DisplayLayout
         {

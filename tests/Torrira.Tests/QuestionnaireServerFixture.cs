@@ -1,0 +1,81 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Torrira.Tests
+{
+    /// <summary>
+    /// Runs the stand-in questionnaire server (stubs/QuestionnaireServer) on a free port of
+    /// 127.0.0.1 with an empty data folder of its own, for the tests of the client.
+    /// </summary>
+    public class QuestionnaireServerFixture : IDisposable
+    {
+        private readonly Process m_server;
+
+        public QuestionnaireServerFixture()
+        {
+            DataFolder = Path.Combine(Path.GetTempPath(), "qms-" + Guid.NewGuid().ToString("N"));
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = "http://127.0.0.1:" + port;
+
+            // tests/Torrira.Tests/bin/<configuration>/net48 -> stubs/QuestionnaireServer/bin/<configuration>/net48
+            DirectoryInfo output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            string root = output.Parent.Parent.Parent.Parent.Parent.FullName;
+            string server = Path.Combine(root, "stubs", "QuestionnaireServer", "bin", output.Parent.Name, output.Name, "QuestionnaireServer.exe");
+            m_server = Process.Start(new ProcessStartInfo("mono", "\"" + server + "\" " + port + " \"" + DataFolder + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            // the server tells when it listens
+            m_server.StandardOutput.ReadLine();
+        }
+
+        public string Url { get; private set; }
+
+        public string DataFolder { get; private set; }
+
+        /// <summary>
+        /// Runs the action as on the UI thread of a host (the asynchronous calls of the client end
+        /// on it), closing from within their modal loop the message boxes it shows, and after 30 s
+        /// any modal window still open.
+        /// </summary>
+        public static void RunAsHost(Action _action)
+        {
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            DateTime deadline = DateTime.Now.AddSeconds(30);
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                timer.Tick += (_sender, _e) =>
+                {
+                    foreach (Form form in Application.OpenForms)
+                    {
+                        if (form.GetType().Name == "MessageBoxForm" || (form.Modal && DateTime.Now > deadline))
+                        {
+                            form.Close();
+                            return;
+                        }
+                    }
+                };
+                timer.Start();
+                _action();
+            }
+            SynchronizationContext.SetSynchronizationContext(context);
+        }
+
+        public void Dispose()
+        {
+            m_server.Kill();
+            m_server.WaitForExit();
+            Directory.Delete(DataFolder, true);
+        }
+    }
+}
