@@ -435,8 +435,27 @@ namespace Torrira.WebService.DataManager.Client
 		/// </summary>
 		public override void Refresh()
 		{
-			this.RefreshData();
+			// Mono's Form calls Refresh itself when it is hidden, enabled or disabled (a dialog
+			// opens over it): only the form's own calls reload the list.
+			if (!this.frameworkRefresh)
+				this.RefreshData();
 			base.Refresh();
+		}
+
+		private bool frameworkRefresh;
+
+		protected override void SetVisibleCore(bool value)
+		{
+			this.frameworkRefresh = true;
+			try { base.SetVisibleCore(value); }
+			finally { this.frameworkRefresh = false; }
+		}
+
+		protected override void OnEnabledChanged(EventArgs e)
+		{
+			this.frameworkRefresh = true;
+			try { base.OnEnabledChanged(e); }
+			finally { this.frameworkRefresh = false; }
 		}
 
 		protected void RefreshData()
