@@ -22,6 +22,7 @@ using Torrira.WebService.Tools.UI;
 
 namespace Torrira.WebService.DataManager.Client
 {
+	using Resources = Torrira.WebService.DataManager.Client.Properties.Resources;  // 005 has a namespace Torrira.Resources
 	[ComVisible(false)]
 	public class QuestionnaireManagementForm : Form
 	{
@@ -434,8 +435,27 @@ namespace Torrira.WebService.DataManager.Client
 		/// </summary>
 		public override void Refresh()
 		{
-			this.RefreshData();
+			// Mono's Form calls Refresh itself when it is hidden, enabled or disabled (a dialog
+			// opens over it): only the form's own calls reload the list.
+			if (!this.frameworkRefresh)
+				this.RefreshData();
 			base.Refresh();
+		}
+
+		private bool frameworkRefresh;
+
+		protected override void SetVisibleCore(bool value)
+		{
+			this.frameworkRefresh = true;
+			try { base.SetVisibleCore(value); }
+			finally { this.frameworkRefresh = false; }
+		}
+
+		protected override void OnEnabledChanged(EventArgs e)
+		{
+			this.frameworkRefresh = true;
+			try { base.OnEnabledChanged(e); }
+			finally { this.frameworkRefresh = false; }
 		}
 
 		protected void RefreshData()
@@ -1705,7 +1725,7 @@ namespace Torrira.WebService.DataManager.Client
 
 			// just return the full path to a name we believe to be correct - we assume it exists in
 			// the working directory - this only supports .que files
-			return WorkingDirectory + "\\" + queFileName;
+			return Path.Combine(WorkingDirectory, queFileName);
 		}
 
 		//	publishes the selected questionnaire to the web service, called from menu-'Publish Selected'
@@ -2062,7 +2082,7 @@ namespace Torrira.WebService.DataManager.Client
 						foreach (string selectedFile in selectedItems)
 						{
 							// set the full path and determine if the file exists
-							string fileName = basePath + "\\" + selectedFile;
+							string fileName = Path.Combine(basePath, selectedFile);
 
 							// only write files that stay inside the chosen folder
 							if (!IsInsideFolder(basePath, fileName))
@@ -2078,7 +2098,7 @@ namespace Torrira.WebService.DataManager.Client
 							{
 
 								//	tell the user what folder the file is already in
-								string baseFolder = basePath.Replace(Path.GetDirectoryName(basePath) + "\\", "");
+								string baseFolder = basePath.Replace(Path.GetDirectoryName(basePath) + Path.DirectorySeparatorChar, "");
 								// Only the last folder name is shown. For example,
 								// "C:\Work\Includes" shows "Includes".
 								if (this.overwriteMsgBox.ShowBox(string.Format(ResourceProvider.GetString("QuestionnaireManager_OverWriteIncludeOnDownload"), selectedFile, baseFolder), selectedFile) == TorriraMsgBoxResult.Yes)
