@@ -86,12 +86,28 @@ namespace Torrira.Tests
                     return _context.Result.Request.Url;
                 });
 
-                QuotasCalculator.RecomputeCounters(13, ProjectId, false);
+                // A web-service proxy of the client tests switches Mono's configuration system of
+                // the domain to the web one, which has no IntWebServerUrl: a domain of its own
+                // reads the test configuration.
+                AppDomain domain = AppDomain.CreateDomain("recompute", null, AppDomain.CurrentDomain.SetupInformation);
+                try
+                {
+                    domain.DoCallBack(RecomputeCounters);
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
 
                 Assert.True(request.Wait(TimeSpan.FromSeconds(10)));
                 Assert.Equal("/intweb.dll?iaction=QuotaTrackingStep1&ProjectId=22", request.Result.PathAndQuery);
-                Assert.False(QuotasCalculator.GetQuotaCalculationTaskIsAlive(ProjectId));
             }
+        }
+
+        private static void RecomputeCounters()
+        {
+            QuotasCalculator.RecomputeCounters(13, ProjectId, false);
+            Assert.False(QuotasCalculator.GetQuotaCalculationTaskIsAlive(ProjectId));
         }
     }
 }
