@@ -1,0 +1,156 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Torrira.QLib.DataModel;
+using Torrira.WebService.DataManager.Client;
+using Torrira.WebTools.Tools;
+using Xunit;
+
+namespace Torrira.Tests
+{
+    [Collection("Client windows")]
+    public class ClientToolsTests : IClassFixture<QuestionnaireServerFixture>
+    {
+        private readonly QuestionnaireServerFixture m_server;
+
+        public ClientToolsTests(QuestionnaireServerFixture _server)
+        {
+            m_server = _server;
+        }
+
+        private static T Find<T>(Control _parent, string _name) where T : Control
+        {
+            return (T)_parent.Controls.Find(_name, true)[0];
+        }
+
+        /// <summary>
+        /// Runs the action as a host does, while a timer hands every open form to the step (which
+        /// clicks what opens a dialog through BeginInvoke); after 30 s any modal form is closed.
+        /// </summary>
+        private static void Drive(Action _action, Action<Form> _step)
+        {
+            DateTime deadline = DateTime.Now.AddSeconds(30);
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += (_sender, _e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (DateTime.Now > deadline && form.Modal)
+                            form.Close();
+                        else
+                            _step(form);
+                    }
+                };
+                timer.Start();
+                _action();
+            }
+        }
+
+        /// <summary>
+        /// Opens the schemes window on the sign-in that the login window keeps in the settings,
+        /// saves the scheme at _save (if any) and gives the names listed and the message box shown.
+        /// </summary>
+        private string[] ManageSchemes(string _password, string _folder, int _save, out string _message)
+        {
+            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(QMService).Assembly
+                .GetType("Torrira.WebService.DataManager.Client.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["ServerAddress"] = m_server.Url;
+            settings["UserName"] = "demo";
+            settings["Password"] = _password;
+            settings["Context"] = "Default";
+            string[] names = null;
+            string message = null;
+            Drive(() => new AppearanceSchemeServiceClient().ManageAppearanceSchemes("", "", "", "", _folder, "en", 0), _form =>
+            {
+                if (_form is AppearanceSchemeManagementForm)
+                {
+                    ListView list = Find<ListView>(_form, "listViewSchemeList");
+                    if (names == null && list.Enabled && list.Items.Count > 0 && (list.Items[0].Tag != null || message != null))
+                    {
+                        names = list.Items.Cast<ListViewItem>().Select(_item => _item.Text).ToArray();
+                        if (_save < 0)
+                            return;
+                        list.Items[_save].Selected = true;
+                        _form.BeginInvoke((Action)Find<Button>(_form, "buttonSaveAs").PerformClick);
+                    }
+                    else if (names != null && (_save < 0 || Directory.GetFiles(_folder).Length > 0))
+                        Find<Button>(_form, "buttonClose").PerformClick();
+                }
+                else if (_form.GetType().Name == "MessageBoxForm")
+                {
+                    message = (string)_form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_form);
+                    _form.Close();
+                }
+                else if (_form.Modal)
+                    _form.AcceptButton.PerformClick();
+            });
+            _message = message;
+            return names;
+        }
+
+        [Fact]
+        public void SchemesAreListedAndSaveAsWritesTheChosenOne()
+        {
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(m_server.DataFolder, "Default")).FullName, "AppearanceSchemes.xml"), "<AppearanceSchemes>"
+                + "<Scheme><Id>1</Id><Name>Classic</Name><Text>body { color: black; }</Text></Scheme>"
+                + "<Scheme><Id>2</Id><Name>Blue.v2</Name><Text>body { color: blue; }</Text></Scheme></AppearanceSchemes>");
+            string folder = Directory.CreateDirectory(Path.Combine(m_server.DataFolder, "schemes")).FullName;
+            string message;
+
+            Assert.Equal(new[] { "Classic", "Blue.v2" }, ManageSchemes("demo", folder, 1, out message));
+            Assert.Null(message);
+            // the dialog proposes the name up to its last dot and the extension que
+            Assert.Equal("body { color: blue; }", File.ReadAllText(Path.Combine(folder, "Blue.que")));
+        }
+
+        [Fact]
+        public void FailedSignInIsReportedAndListsNoScheme()
+        {
+            string message;
+            string[] names = ManageSchemes("bad", m_server.DataFolder, -1, out message);
+
+            Assert.Equal("User not authenticated", message);
+            Assert.Equal(new[] { "" }, names);
+        }
+
+        [Fact]
+        public void BrowseButtonPicksAToolFromTheCatalogue()
+        {
+            QLibQuestion question = new QLibQuestion(1, "Q1");
+            question.WebToolID = 1;
+            string[] listed = null;
+            using (Form editor = new Form())
+            using (QuestionCtrl control = new QuestionCtrl())
+            {
+                editor.Controls.Add(control);
+                editor.Show();
+                control.LoadQLibItem(question, "en");
+                control.EditMode = true;
+                TextBox toolName = Find<TextBox>(control, "textBox_WebToolName");
+                Assert.Equal("Horizontal slider", toolName.Text);
+
+                Drive(Find<Button>(control, "button_BrowseWebTools").PerformClick, _form =>
+                {
+                    TreeView tree = _form.Controls.OfType<TreeView>().FirstOrDefault();
+                    if (tree == null)
+                        return;
+                    listed = tree.Nodes.Cast<TreeNode>().SelectMany(_type => new[] { _type.Text }.Concat(_type.Nodes.Cast<TreeNode>().Select(_tool => _tool.Text))).ToArray();
+                    tree.SelectedNode = tree.Nodes[0].Nodes[1];
+                    _form.AcceptButton.PerformClick();
+                });
+
+                Assert.Equal(new[] { "Slider", "Horizontal slider", "Vertical slider" }, listed);
+                Assert.Equal("Vertical slider", toolName.Text);
+                control.SaveChanges("en");
+            }
+            // the chosen id goes into the question, and the tool's parameters and script follow from it
+            Assert.Equal(2, question.WebToolID);
+            Assert.Equal("<script type=\"text/javascript\" src=\"js/torrira.slider.js\" ></script>", WebToolsTests.CatalogueManager().GetToolScriptsHtml(question.WebToolID));
+            Assert.IsType<TorriraSliderParams>(WebToolsTests.CatalogueManager().CreateWebToolParamsInstance(question.WebToolID));
+        }
+    }
+}
