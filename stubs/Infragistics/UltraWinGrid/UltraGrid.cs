@@ -377,6 +377,19 @@ namespace Infragistics.Win.UltraWinGrid
             return base.SetCurrentCellAddressCore(columnIndex, rowIndex, setAnchorCellAddress, validateCurrentCell, throughMouseClick);
         }
 
+        private static readonly Image s_blankImage = new Bitmap(1, 1);
+
+        protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
+        {
+            base.OnCellFormatting(e);
+            // Mono's image cell draws its error image for an empty cell: a blank one instead
+            if (e.Value == null && e.ColumnIndex >= 0 && this.Columns[e.ColumnIndex] is DataGridViewImageColumn)
+            {
+                e.Value = s_blankImage;
+                e.FormattingApplied = true;
+            }
+        }
+
         protected override void OnCellPainting(DataGridViewCellPaintingEventArgs e)
         {
             base.OnCellPainting(e);
