@@ -1062,7 +1062,7 @@ namespace Torrira.WebService.DataManager.Client
 				MethodResult webResult;
 				DataSet newDataSet = this.dataManagerProxy.GetQuestionnaireList(out webResult);
 
-				if (!webResult.HandleWebServiceResult())
+				if (!webResult.HandleWebServiceResult() || newDataSet == null)
 				{
 					return;
 				}
