@@ -237,7 +237,7 @@ namespace QuestionnaireServer
             return questionnaireId;
         }
 
-        /// <summary>A refusal gives a key of the client's string resources.</summary>
+        /// <summary>A refusal gives a key of the client's string resources (which the client shows as it is when no string has that key).</summary>
         [WebMethod(EnableSession = true)]
         public MethodResult RenameQuestionnaire(int _questionnaireId, string _name)
         {
@@ -247,7 +247,7 @@ namespace QuestionnaireServer
                 DataRow questionnaire = Find(list.Tables["Questionnaires"], _questionnaireId, "QuestionnaireManager_RenameError");
                 if (LockedByAnotherUser(questionnaire, _store))
                     throw new Exception("QuestionnaireManager_QuestionnaireLockedError");
-                CheckName(list.Tables["Questionnaires"], "Id<>" + _questionnaireId, _name, "Global_SpecifyNamePrompt", "QuestionnaireManager_SameNameError");
+                CheckName(list.Tables["Questionnaires"], "Id<>" + _questionnaireId, _name, "Global_SpecifyNamePrompt", "A questionnaire of that name already exists");
                 questionnaire["Name"] = _name;
                 _store.Save(list, c_list);
             });
