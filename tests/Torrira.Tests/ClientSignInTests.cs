@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Torrira.Tests
 {
+    [Collection("Questionnaire client")]
     public class ClientSignInTests : IClassFixture<QuestionnaireServerFixture>
     {
         private readonly QuestionnaireServerFixture m_server;
@@ -51,8 +52,11 @@ namespace Torrira.Tests
             Assert.Equal("2024", folders.Nodes[0].Nodes[0].Text);
             Assert.Equal(1, questionnaires.Rows.Count);
             Assert.Equal("Customers", questionnaires.Rows[0].Cells["Name"].Value);
-            manager.Hide();
-            QMService.Disconnect(false);
+            QuestionnaireServerFixture.RunAsHost(() =>
+            {
+                manager.Hide();
+                QMService.Disconnect(false);
+            });
         }
 
         [Theory]

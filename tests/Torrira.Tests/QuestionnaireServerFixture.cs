@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -43,32 +44,78 @@ namespace Torrira.Tests
         public string DataFolder { get; private set; }
 
         /// <summary>
-        /// Runs the action as on the UI thread of a host (the asynchronous calls of the client end
-        /// on it), closing from within their modal loop the message boxes it shows, and after 30 s
-        /// any modal window still open.
+        /// Runs the action on the one UI thread of the client tests (a message loop of its own, so
+        /// that the forms made in one test still take the calls of the next), as on the UI thread of
+        /// a host: the asynchronous calls of the client end on it. The windows shown meanwhile go to
+        /// _answer (true: it has answered the window, setting its DialogResult), the other message
+        /// boxes are closed, and after 30 s any modal window still open.
         /// </summary>
-        public static void RunAsHost(Action _action)
+        public static void RunAsHost(Action _action, Func<Form, bool> _answer = null)
         {
-            SynchronizationContext context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            DateTime deadline = DateTime.Now.AddSeconds(30);
-            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
+            Exception error = null;
+            UiThread.Send(_state =>
             {
-                timer.Tick += (_sender, _e) =>
+                DateTime deadline = DateTime.Now.AddSeconds(30);
+                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
                 {
-                    foreach (Form form in Application.OpenForms)
+                    timer.Tick += (_sender, _e) =>
                     {
-                        if (form.GetType().Name == "MessageBoxForm" || (form.Modal && DateTime.Now > deadline))
+                        foreach (Form form in Application.OpenForms)
                         {
-                            form.Close();
-                            return;
+                            if (_answer != null && form.Visible && _answer(form))
+                            {
+                                return;
+                            }
+                            if (form.GetType().Name == "MessageBoxForm" || (form.Modal && DateTime.Now > deadline))
+                            {
+                                form.Close();
+                                return;
+                            }
                         }
+                    };
+                    timer.Start();
+                    try
+                    {
+                        _action();
                     }
-                };
-                timer.Start();
-                _action();
+                    catch (Exception e)
+                    {
+                        error = e;
+                    }
+                }
+            }, null);
+            if (error != null)
+            {
+                ExceptionDispatchInfo.Capture(error).Throw();
             }
-            SynchronizationContext.SetSynchronizationContext(context);
+        }
+
+        private static SynchronizationContext s_uiThread;
+
+        private static SynchronizationContext UiThread
+        {
+            get
+            {
+                lock (typeof(QuestionnaireServerFixture))
+                {
+                    if (s_uiThread == null)
+                    {
+                        ManualResetEvent started = new ManualResetEvent(false);
+                        Thread thread = new Thread(() =>
+                        {
+                            s_uiThread = new WindowsFormsSynchronizationContext();
+                            SynchronizationContext.SetSynchronizationContext(s_uiThread);
+                            started.Set();
+                            Application.Run();
+                        });
+                        thread.IsBackground = true;
+                        thread.SetApartmentState(ApartmentState.STA);
+                        thread.Start();
+                        started.WaitOne();
+                    }
+                    return s_uiThread;
+                }
+            }
         }
 
         public void Dispose()
