@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Torrira.Tests
 {
-    [Collection("Client windows")]
+    [Collection("Questionnaire client")]
     public class ClientToolsTests : IClassFixture<QuestionnaireServerFixture>
     {
         private readonly QuestionnaireServerFixture m_server;
