@@ -27,30 +27,6 @@ namespace Torrira.Tests
         }
 
         /// <summary>
-        /// Runs the action as a host does, while a timer hands every open form to the step (which
-        /// clicks what opens a dialog through BeginInvoke); after 30 s any modal form is closed.
-        /// </summary>
-        private static void Drive(Action _action, Action<Form> _step)
-        {
-            DateTime deadline = DateTime.Now.AddSeconds(30);
-            using (Timer timer = new Timer { Interval = 200 })
-            {
-                timer.Tick += (_sender, _e) =>
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                    {
-                        if (DateTime.Now > deadline && form.Modal)
-                            form.Close();
-                        else
-                            _step(form);
-                    }
-                };
-                timer.Start();
-                _action();
-            }
-        }
-
-        /// <summary>
         /// Opens the schemes window on the sign-in that the login window keeps in the settings,
         /// saves the scheme at _save (if any) and gives the names listed and the message box shown.
         /// </summary>
@@ -64,7 +40,7 @@ namespace Torrira.Tests
             settings["Context"] = "Default";
             string[] names = null;
             string message = null;
-            Drive(() => new AppearanceSchemeServiceClient().ManageAppearanceSchemes("", "", "", "", _folder, "en", 0), _form =>
+            QuestionnaireServerFixture.RunAsHost(() => new AppearanceSchemeServiceClient().ManageAppearanceSchemes("", "", "", "", _folder, "en", 0), _form =>
             {
                 if (_form is AppearanceSchemeManagementForm)
                 {
@@ -73,20 +49,28 @@ namespace Torrira.Tests
                     {
                         names = list.Items.Cast<ListViewItem>().Select(_item => _item.Text).ToArray();
                         if (_save < 0)
-                            return;
+                            return false;
                         list.Items[_save].Selected = true;
                         _form.BeginInvoke((Action)Find<Button>(_form, "buttonSaveAs").PerformClick);
+                        return true;
                     }
-                    else if (names != null && (_save < 0 || Directory.GetFiles(_folder).Length > 0))
-                        Find<Button>(_form, "buttonClose").PerformClick();
+                    if (names == null || (_save >= 0 && Directory.GetFiles(_folder).Length == 0))
+                        return false;
+                    Find<Button>(_form, "buttonClose").PerformClick();
+                    return true;
                 }
-                else if (_form.GetType().Name == "MessageBoxForm")
+                if (_form.GetType().Name == "MessageBoxForm")
                 {
                     message = (string)_form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_form);
                     _form.Close();
+                    return true;
                 }
-                else if (_form.Modal)
+                if (_form.Modal)
+                {
                     _form.AcceptButton.PerformClick();
+                    return true;
+                }
+                return false;
             });
             _message = message;
             return names;
@@ -123,30 +107,36 @@ namespace Torrira.Tests
             QLibQuestion question = new QLibQuestion(1, "Q1");
             question.WebToolID = 1;
             string[] listed = null;
-            using (Form editor = new Form())
-            using (QuestionCtrl control = new QuestionCtrl())
+            string before = null, after = null;
+            QuestionnaireServerFixture.RunAsHost(() =>
             {
-                editor.Controls.Add(control);
-                editor.Show();
-                control.LoadQLibItem(question, "en");
-                control.EditMode = true;
-                TextBox toolName = Find<TextBox>(control, "textBox_WebToolName");
-                Assert.Equal("Horizontal slider", toolName.Text);
-
-                Drive(Find<Button>(control, "button_BrowseWebTools").PerformClick, _form =>
+                using (Form editor = new Form())
+                using (QuestionCtrl control = new QuestionCtrl())
                 {
-                    TreeView tree = _form.Controls.OfType<TreeView>().FirstOrDefault();
-                    if (tree == null)
-                        return;
-                    listed = tree.Nodes.Cast<TreeNode>().SelectMany(_type => new[] { _type.Text }.Concat(_type.Nodes.Cast<TreeNode>().Select(_tool => _tool.Text))).ToArray();
-                    tree.SelectedNode = tree.Nodes[0].Nodes[1];
-                    _form.AcceptButton.PerformClick();
-                });
+                    editor.Controls.Add(control);
+                    editor.Show();
+                    control.LoadQLibItem(question, "en");
+                    control.EditMode = true;
+                    TextBox toolName = Find<TextBox>(control, "textBox_WebToolName");
+                    before = toolName.Text;
+                    Find<Button>(control, "button_BrowseWebTools").PerformClick();
+                    after = toolName.Text;
+                    control.SaveChanges("en");
+                }
+            }, _form =>
+            {
+                TreeView tree = _form.Controls.OfType<TreeView>().FirstOrDefault();
+                if (tree == null)
+                    return false;
+                listed = tree.Nodes.Cast<TreeNode>().SelectMany(_type => new[] { _type.Text }.Concat(_type.Nodes.Cast<TreeNode>().Select(_tool => _tool.Text))).ToArray();
+                tree.SelectedNode = tree.Nodes[0].Nodes[1];
+                _form.AcceptButton.PerformClick();
+                return true;
+            });
 
-                Assert.Equal(new[] { "Slider", "Horizontal slider", "Vertical slider" }, listed);
-                Assert.Equal("Vertical slider", toolName.Text);
-                control.SaveChanges("en");
-            }
+            Assert.Equal("Horizontal slider", before);
+            Assert.Equal(new[] { "Slider", "Horizontal slider", "Vertical slider" }, listed);
+            Assert.Equal("Vertical slider", after);
             // the chosen id goes into the question, and the tool's parameters and script follow from it
             Assert.Equal(2, question.WebToolID);
             Assert.Equal("<script type=\"text/javascript\" src=\"js/torrira.slider.js\" ></script>", WebToolsTests.CatalogueManager().GetToolScriptsHtml(question.WebToolID));
