@@ -24,6 +24,7 @@ namespace Infragistics.Win.UltraWinGrid
         private IBindingList m_list;
         private bool m_userInput;
         private int m_keyDownRow = -2;
+        private static readonly Bitmap s_noImage = new Bitmap(1, 1);
 
         public UltraGrid()
         {
@@ -122,7 +123,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         public UltraGridRow ActiveRow
         {
-            get { return this.CurrentCellAddress.Y >= 0 ? m_rows[this.CurrentCellAddress.Y] : null; }
+            // the current cell can still name a row of the list just removed
+            get { return this.CurrentCellAddress.Y >= 0 && this.CurrentCellAddress.Y < base.Rows.Count ? m_rows[this.CurrentCellAddress.Y] : null; }
             set
             {
                 if (value == null)
@@ -377,6 +379,25 @@ namespace Infragistics.Win.UltraWinGrid
             return base.SetCurrentCellAddressCore(columnIndex, rowIndex, setAnchorCellAddress, validateCurrentCell, throughMouseClick);
         }
 
+        /// <summary>
+        /// A bound cell shows its item's property of the column's name: Mono reads it by position in
+        /// the list's property list, which a derived item's overridden property puts out of step.
+        /// </summary>
+        protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
+        {
+            UltraGridCell cell = e.RowIndex >= 0 && e.ColumnIndex >= 0 && e.RowIndex < base.Rows.Count ? m_rows[e.RowIndex].CellOf(this.Columns[e.ColumnIndex]) : null;
+            if (cell != null)
+            {
+                e.Value = cell.Value;
+            }
+            // no image shows nothing (Mono draws a red cross)
+            if ((e.Value == null || e.Value is DBNull) && e.ColumnIndex >= 0 && this.Columns[e.ColumnIndex] is DataGridViewImageColumn)
+            {
+                e.Value = s_noImage;
+            }
+            base.OnCellFormatting(e);
+        }
+
         protected override void OnCellPainting(DataGridViewCellPaintingEventArgs e)
         {
             base.OnCellPainting(e);
@@ -390,7 +411,7 @@ namespace Infragistics.Win.UltraWinGrid
             {
                 e.PaintBackground(e.ClipBounds, (e.State & DataGridViewElementStates.Selected) != 0);
                 bar.Font = this.Font;
-                int value = e.Value == null || e.Value is DBNull ? 0 : Convert.ToInt32(e.Value);
+                int value = cell.Value == null || cell.Value is DBNull ? 0 : Convert.ToInt32(cell.Value);
                 bar.Value = Math.Max(bar.Minimum, Math.Min(bar.Maximum, value));
                 bar.Draw(e.Graphics, e.CellBounds);
                 e.Handled = true;
