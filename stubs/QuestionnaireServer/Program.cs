@@ -24,10 +24,12 @@ namespace QuestionnaireServer
             // ASP.NET loads the services and this host from the bin folder of the web folder.
             string webFolder = Path.Combine(baseFolder, "www");
             Directory.CreateDirectory(Path.Combine(webFolder, "bin"));
+            // Only changed files are copied: a copy restarts the services of a server already running from here.
             foreach (string file in Directory.GetFiles(baseFolder))
             {
-                if (file.EndsWith(".dll") || file.EndsWith(".exe"))
-                    File.Copy(file, Path.Combine(webFolder, "bin", Path.GetFileName(file)), true);
+                string copy = Path.Combine(webFolder, "bin", Path.GetFileName(file));
+                if ((file.EndsWith(".dll") || file.EndsWith(".exe")) && File.GetLastWriteTimeUtc(file) != File.GetLastWriteTimeUtc(copy))
+                    File.Copy(file, copy, true);
             }
 
             Host host = (Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", webFolder);
