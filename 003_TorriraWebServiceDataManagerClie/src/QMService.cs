@@ -390,7 +390,7 @@ namespace Torrira.WebService.DataManager.Client
         bool connectionSucceeds = qmService.LoginEx(_userName, VxNetString.Util.Method_3(_password), context);
 
         if (connectionSucceeds)
-          connectionStatus = ConnectionState.Connected;
+          ConnectionStatus = ConnectionState.Connected;
         else
         {
           loginFailedReason = LoginFailedReason.UnknownUserInContextOrBadPassword;
