@@ -328,14 +328,14 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue
                 }
                 else if (root.Equals(parent))
                 {
-                    return folder + "\\";
+                    return folder + Path.DirectorySeparatorChar;
                 }
 
                 // For a deeper folder this keeps only the last two folder names. Example:
                 // C:\a\b\c\f.txt gives folder C:\a\b\c and parent C:\a\b. "C:\a\" is replaced,
                 // which gives "..\b\c".
                 return folder.Replace(Path.GetDirectoryName(parent) + Path.DirectorySeparatorChar,
-                                             "..\\");
+                                             ".." + Path.DirectorySeparatorChar);
             }
         }
 
