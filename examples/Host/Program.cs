@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using Torrira.WebService.DataManager.Client;
 using Torrira.WebService.DataManager.Client.TransferQueue;
+using Torrira.WebService.DataManager.Client.TransferQueue.Presentation;
 using Torrira.WebTools;
 using Vx_Common;
 
@@ -76,6 +77,12 @@ namespace Host
                 {
                     return;
                 }
+            }
+            // as the host closes: the client asks while transfers are pending; kept open, the queue shows again
+            if (!new FileTransfersFormCreator().CanCloseDesignEvenIfTransferring())
+            {
+                FilesTransfersForm.Instance.Show();
+                return;
             }
             Application.ExitThread();
         }
