@@ -96,8 +96,19 @@ namespace Infragistics.Win.UltraWinGrid
             {
                 object dataSource = m_pendingDataSource;
                 m_pendingDataSource = null;
-                base.DataSource = dataSource;
+                this.BindTo(dataSource);
             }
+        }
+
+        /// <summary>
+        /// Binds to the data source with the DataMember set before, which the view forgets when its
+        /// DataSource changes.
+        /// </summary>
+        private void BindTo(object _dataSource)
+        {
+            string dataMember = this.DataMember;
+            base.DataSource = _dataSource;
+            this.DataMember = dataMember;
         }
 
         public UltraGridLayout DisplayLayout
@@ -164,7 +175,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             object dataSource = this.DataSource;
             this.DataSource = null;
-            this.DataSource = dataSource;
+            this.BindTo(dataSource);
         }
 
         public void BeginUpdate()
