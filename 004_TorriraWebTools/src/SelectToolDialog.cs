@@ -13,6 +13,7 @@ namespace Torrira.WebTools
         private TreeView m_tree;
         private Button m_okButton;
         private Button m_cancelButton;
+        private int m_selectedToolId;
 
         public SelectToolDialog(WebToolManager _manager, int _selectedToolId)
         {
@@ -57,6 +58,7 @@ namespace Torrira.WebTools
                     if (tool.Id == _selectedToolId)
                     {
                         m_tree.SelectedNode = toolNode;
+                        m_selectedToolId = tool.Id;
                     }
                 }
                 typeNode.Expand();
@@ -64,22 +66,17 @@ namespace Torrira.WebTools
         }
 
         /// <summary>
-        /// Id of the tool node selected, 0 when a type or nothing is selected.
+        /// Id of the tool node selected, 0 when a type or nothing is selected; kept at each
+        /// selection, as the tree (under Mono) forgets its selected node once the dialog is closed.
         /// </summary>
         public int SelectedToolId
         {
-            get
-            {
-                if (m_tree.SelectedNode != null && m_tree.SelectedNode.Tag is int)
-                {
-                    return (int)m_tree.SelectedNode.Tag;
-                }
-                return 0;
-            }
+            get { return m_selectedToolId; }
         }
 
         private void m_tree_AfterSelect(object sender, TreeViewEventArgs e)
         {
+            m_selectedToolId = e.Node != null && e.Node.Tag is int ? (int)e.Node.Tag : 0;
             m_okButton.Enabled = SelectedToolId != 0;
         }
 
