@@ -643,7 +643,7 @@ namespace Torrira.WebService.DataManager.Client.QLib
                 SearchForMatchRecursive(child, _textToFind, ref _count);
             }
             _node.RightImages.Clear();
-            if (_node.Text.ToLower().Contains(_textToFind) || _node.Tag.ToString().ToLower().Contains(_textToFind))
+            if (_node.Text.ToLower().Contains(_textToFind) || Convert.ToString(_node.Tag).ToLower().Contains(_textToFind))
             {
                 // Top-level nodes can match but are neither counted nor marked.
                 if (_node.Parent != null)
