@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Torrira.Tests
 {
+    [Collection("Client windows")]
     public class ClientSignInTests : IClassFixture<QuestionnaireServerFixture>
     {
         private readonly QuestionnaireServerFixture m_server;
