@@ -131,7 +131,6 @@ namespace Torrira.Tests
             }
             Assert.True(answers.Count == 0, string.Join("\n", m_messages));
         }
-        #endregion
 
         private static void Raise(Control _control, string _on, EventArgs _e)
         {
@@ -141,12 +140,23 @@ namespace Torrira.Tests
         private static QLibItem Stored(QuestionnaireLibraryService _library, QLibItemType _type, string _name)
         {
             DataRow row = _library.GetItems().Tables[0].Select("ItemType=" + (int)_type + " AND Name='" + _name + "'").Single();
-            DataSet item = _type == QLibItemType.Question ? _library.GetQuestion((int)row["ItemId"]) : _library.GetFile((int)row["ItemId"], (int)_type - 2);
+            DataSet item = _type == QLibItemType.Question ? _library.GetQuestion((int)row["ItemId"])
+                : _type == QLibItemType.ChoiceList ? _library.GetChoiceList((int)row["ItemId"]) : _library.GetFile((int)row["ItemId"], (int)_type - 2);
             return QLibItemFactory.Instance.QLibItemsFromDataSet(item).Single();
         }
 
+        private static void Seed(QuestionnaireLibraryService _library, QLibItemType _type, string _name, string _content = "")
+        {
+            QLibItem item = QLibItemFactory.Instance.CreateQLibItem(_type);
+            item.Name = _name;
+            if (item is QLibFile)
+                ((QLibFile)item).FileContent = _content;
+            _library.UpdateItem(item.ToDataSet());
+        }
+        #endregion
+
         [Fact]
-        public void EditorCreatesEditsMovesRenamesAndDeletesItems()
+        public void EditorCreatesEditsRenamesMovesAndDeletesItems()
         {
             string text = Path.GetTempFileName();
             File.WriteAllText(text, "<p>Welcome</p>");
@@ -159,7 +169,17 @@ namespace Torrira.Tests
                     UltraTreeNode questions = tree.GetRootNodeByType(QLibItemType.Question);
                     questions.Selected = true;
                     Click(_editor, "ToolStripMenuItem_NewFolder");
-                    UltraTreeNode folder = questions.Nodes[0];
+                    UltraTreeNode folder = questions.Nodes.Single(_n => _n.Text == "Demographics");
+
+                    // a choice list
+                    tree.GetRootNodeByType(QLibItemType.ChoiceList).Selected = true;
+                    Click(_editor, "ToolStripMenuItem_NewChoiceList");
+                    Get<TextBox>(_editor, "textBox_ItemName").Text = "Yes-No";
+                    object list = Get<object>(_editor, "choicesCtrl");
+                    Click(list, "toolStripButton_AddChoice");
+                    Get<UltraGrid>(list, "ultraGrid_Choices").Rows[0].Cells["Column_Label"].Value = "Yes";
+                    Click(_editor, "button_Save");
+                    Assert.Equal("Yes", ((QLibChoiceList)Stored(library, QLibItemType.ChoiceList, "Yes-No")).Choices.Single().GetText("en"));
 
                     // a question with its texts, choices, condition mask and web tool, then its French texts
                     Click(_editor, "ToolStripMenuItem_NewQuestion");
@@ -220,7 +240,7 @@ namespace Torrira.Tests
                     Assert.Equal(folder.Key, items.Select("Name='Gender'")[0]["ParentId"].ToString());
                     folder.Selected = true;
                     Click(_editor, "toolStripMenuItem_Delete");
-                    Assert.Equal(0, questions.Nodes.Count);
+                    Assert.Null(folder.TreeView);
                     _editor.Close();
                 }),
                 On<FolderPopup>(_popup =>
@@ -240,18 +260,10 @@ namespace Torrira.Tests
                     Click(open, "openSaveButton");
                 }));
 
-            Assert.Equal(new[] { "Question" }, library.GetItems().Tables[0].Select("ItemType IN (0, 1)").Select(_r => (string)_r["Name"]));
+            Assert.Empty(library.GetItems().Tables[0].Select("Name IN ('Demographics', 'Gender')"));
             Assert.StartsWith("The item 'Demographics' and all its sub-items will be deleted", m_messages.Single());
             library.Logout();
-        }
-
-        private static QLibItem Seed(QuestionnaireLibraryService _library, QLibItemType _type, string _name, string _content = "")
-        {
-            QLibItem item = QLibItemFactory.Instance.CreateQLibItem(_type);
-            item.Name = _name;
-            if (item is QLibFile)
-                ((QLibFile)item).FileContent = _content;
-            return QLibItemFactory.Instance.QLibItemsFromDataSet(_library.UpdateItem(item.ToDataSet())).Single();
+            File.Delete(text);
         }
 
         [Theory]
