@@ -260,8 +260,9 @@ namespace Torrira.Tests
                     Click(open, "openSaveButton");
                 }));
 
-            Assert.Empty(library.GetItems().Tables[0].Select("Name IN ('Demographics', 'Gender')"));
+            Assert.True(m_messages.Count == 1, string.Join("\n", m_messages));
             Assert.StartsWith("The item 'Demographics' and all its sub-items will be deleted", m_messages.Single());
+            Assert.Empty(library.GetItems().Tables[0].Select("Name IN ('Demographics', 'Gender')"));
             library.Logout();
             File.Delete(text);
         }
