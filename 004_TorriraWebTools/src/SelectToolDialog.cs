@@ -78,7 +78,7 @@ namespace Torrira.WebTools
 
         private void m_tree_AfterSelect(object sender, TreeViewEventArgs e)
         {
-            m_selectedToolId = e.Node.Tag is int ? (int)e.Node.Tag : 0;
+            m_selectedToolId = e.Node != null && e.Node.Tag is int ? (int)e.Node.Tag : 0;
             m_okButton.Enabled = SelectedToolId != 0;
         }
 
