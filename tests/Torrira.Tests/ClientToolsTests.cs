@@ -1,8 +1,6 @@
 using System;
-using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Torrira.QLib.DataModel;
 using Torrira.WebService.DataManager.Client;
@@ -32,12 +30,7 @@ namespace Torrira.Tests
         /// </summary>
         private string[] ManageSchemes(string _password, string _folder, int _save, out string _message)
         {
-            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(QMService).Assembly
-                .GetType("Torrira.WebService.DataManager.Client.Properties.Settings").GetProperty("Default").GetValue(null);
-            settings["ServerAddress"] = m_server.Url;
-            settings["UserName"] = "demo";
-            settings["Password"] = _password;
-            settings["Context"] = "Default";
+            m_server.KeepSignIn("demo", _password);
             string[] names = null;
             string message = null;
             QuestionnaireServerFixture.RunAsHost(() => new AppearanceSchemeServiceClient().ManageAppearanceSchemes("", "", "", "", _folder, "en", 0), _form =>
@@ -59,9 +52,9 @@ namespace Torrira.Tests
                     Find<Button>(_form, "buttonClose").PerformClick();
                     return true;
                 }
-                if (_form.GetType().Name == "MessageBoxForm")
+                if (QuestionnaireServerFixture.MessageBoxText(_form) != null)
                 {
-                    message = (string)_form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_form);
+                    message = QuestionnaireServerFixture.MessageBoxText(_form);
                     _form.Close();
                     return true;
                 }

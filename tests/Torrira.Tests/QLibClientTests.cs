@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.Drawing;
 using System.IO;
@@ -54,11 +53,7 @@ namespace Torrira.Tests
         /// <summary>The library calls read the server and the user from the client's saved settings.</summary>
         private QLibServiceClient SignedIn(string _user)
         {
-            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(QLibServiceClient).Assembly
-                .GetType("Torrira.WebService.DataManager.Client.Properties.Settings").GetProperty("Default").GetValue(null);
-            settings["ServerAddress"] = m_server.Url;
-            settings["UserName"] = settings["Password"] = _user;
-            settings["Context"] = "Default";
+            m_server.KeepSignIn(_user, _user);
             return new QLibServiceClient();
         }
 
@@ -92,9 +87,9 @@ namespace Torrira.Tests
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(_f => !_f.InvokeRequired && _f.Visible).Reverse())
                 {
-                    if (form.GetType().Name == "MessageBoxForm")
+                    if (QuestionnaireServerFixture.MessageBoxText(form) != null)
                     {
-                        m_messages.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form));
+                        m_messages.Add(QuestionnaireServerFixture.MessageBoxText(form));
                         form.DialogResult = DialogResult.OK;
                         return true;
                     }

@@ -129,9 +129,9 @@ namespace Torrira.Tests
                 {
                     return false;
                 }
-                if (_form.GetType().Name == "MessageBoxForm")
+                if (QuestionnaireServerFixture.MessageBoxText(_form) != null)
                 {
-                    m_messages.Add((string)_form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_form));
+                    m_messages.Add(QuestionnaireServerFixture.MessageBoxText(_form));
                 }
                 else if (_form is EditNameDialog || _form is NewQuestionnaireDialog)
                 {

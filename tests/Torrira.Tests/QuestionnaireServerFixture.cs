@@ -1,8 +1,10 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -44,6 +46,28 @@ namespace Torrira.Tests
         public string DataFolder { get; private set; }
 
         /// <summary>
+        /// Keeps a sign-in to this server in the client's settings, as its login window does: the
+        /// library and appearance-scheme calls read it there.
+        /// </summary>
+        public void KeepSignIn(string _user, string _password)
+        {
+            ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(Torrira.WebService.DataManager.Client.QMService).Assembly
+                .GetType("Torrira.WebService.DataManager.Client.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["ServerAddress"] = Url;
+            settings["UserName"] = _user;
+            settings["Password"] = _password;
+            settings["Context"] = "Default";
+        }
+
+        /// <summary>The text of a message box shown by Mono's WinForms, null for another window.</summary>
+        public static string MessageBoxText(Form _form)
+        {
+            return _form.GetType().Name == "MessageBoxForm"
+                ? (string)_form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_form)
+                : null;
+        }
+
+        /// <summary>
         /// Runs the action on the one UI thread of the client tests (a message loop of its own, so
         /// that the forms made in one test still take the calls of the next), as on the UI thread of
         /// a host: the asynchronous calls of the client end on it. The windows shown meanwhile go to
@@ -66,7 +90,7 @@ namespace Torrira.Tests
                             {
                                 return;
                             }
-                            if (form.GetType().Name == "MessageBoxForm" || (form.Modal && DateTime.Now > deadline))
+                            if (MessageBoxText(form) != null || (form.Modal && DateTime.Now > deadline))
                             {
                                 form.Close();
                                 return;

@@ -124,7 +124,7 @@ namespace Torrira.Tests
         {
             QuestionnaireServerFixture.RunAsHost(_action, _form =>
             {
-                if (_form.GetType().Name != "MessageBoxForm")
+                if (QuestionnaireServerFixture.MessageBoxText(_form) == null)
                     return false;
                 _form.AcceptButton.PerformClick();
                 return true;
