@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinTree;
@@ -17,11 +16,6 @@ namespace Torrira.Tests
         public ClientSignInTests(QuestionnaireServerFixture _server)
         {
             m_server = _server;
-        }
-
-        private static object Field(object _owner, string _name)
-        {
-            return _owner.GetType().GetField(_name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_owner);
         }
 
         [Fact]
@@ -43,8 +37,8 @@ namespace Torrira.Tests
                     m_server.Url, "demo", "demo", "Default", Path.GetTempPath(), "en", host.Handle.ToInt32()));
             }
             QuestionnaireManagementForm manager = QuestionnaireManagementForm.Instance;
-            UltraTree folders = (UltraTree)Field(manager, "ultraTreeGroups");
-            UltraGrid questionnaires = (UltraGrid)Field(manager, "grdQuestionnaires");
+            UltraTree folders = QuestionnaireServerFixture.Field<UltraTree>(manager, "ultraTreeGroups");
+            UltraGrid questionnaires = QuestionnaireServerFixture.Field<UltraGrid>(manager, "grdQuestionnaires");
 
             Assert.True(manager.Visible);
             Assert.Equal("Connected to 127.0.0.1 as demo", QMService.ConnectionStatusText);

@@ -15,6 +15,7 @@ using Torrira.WebService.DataManager.Client.QLib;
 using Torrira.WebService.DataManager.Client.QuestionnaireLibraryManager;
 using Vx_Common;
 using Xunit;
+using static Torrira.Tests.QuestionnaireServerFixture;
 
 namespace Torrira.Tests
 {
@@ -34,19 +35,9 @@ namespace Torrira.Tests
         }
 
         #region Helpers
-        private static T Get<T>(object _owner, string _name)
-        {
-            for (Type type = _owner.GetType(); ; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(_name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                    return (T)field.GetValue(_owner);
-            }
-        }
-
         private static void Click(object _owner, string _name)
         {
-            object item = Get<object>(_owner, _name);
+            object item = Field<object>(_owner, _name);
             item.GetType().GetMethod("PerformClick").Invoke(item, null);
         }
 
@@ -95,7 +86,7 @@ namespace Torrira.Tests
                     }
                     QLibBaseWindow window = form as QLibBaseWindow;
                     if (answers.Count > 0 && answers.Peek().Item1.IsInstanceOfType(form)
-                        && (window == null || (!Get<Panel>(window, "panel_State").Visible && !Get<System.Threading.Thread>(window, "connectThread").IsAlive)))
+                        && (window == null || (!Field<Panel>(window, "panel_State").Visible && !Field<System.Threading.Thread>(window, "connectThread").IsAlive)))
                     {
                         Action<Form> answer = answers.Dequeue().Item2;
                         form.BeginInvoke((MethodInvoker)(() =>
@@ -156,7 +147,7 @@ namespace Torrira.Tests
             Host(() => SignedIn("demo").ManageQuestionnaireLibrairy("", "", "", "", Path.GetTempPath(), "en", 0),
                 On<QLibManagement>(_editor =>
                 {
-                    ItemTreeView tree = Get<ItemTreeView>(_editor, "itemTreeView1");
+                    ItemTreeView tree = Field<ItemTreeView>(_editor, "itemTreeView1");
                     UltraTreeNode questions = tree.GetRootNodeByType(QLibItemType.Question);
                     questions.Selected = true;
                     Click(_editor, "ToolStripMenuItem_NewFolder");
@@ -165,36 +156,36 @@ namespace Torrira.Tests
                     // a choice list
                     tree.GetRootNodeByType(QLibItemType.ChoiceList).Selected = true;
                     Click(_editor, "ToolStripMenuItem_NewChoiceList");
-                    Get<TextBox>(_editor, "textBox_ItemName").Text = "Yes-No";
-                    object list = Get<object>(_editor, "choicesCtrl");
+                    Field<TextBox>(_editor, "textBox_ItemName").Text = "Yes-No";
+                    object list = Field<object>(_editor, "choicesCtrl");
                     Click(list, "toolStripButton_AddChoice");
-                    Get<UltraGrid>(list, "ultraGrid_Choices").Rows[0].Cells["Column_Label"].Value = "Yes";
+                    Field<UltraGrid>(list, "ultraGrid_Choices").Rows[0].Cells["Column_Label"].Value = "Yes";
                     Click(_editor, "button_Save");
                     Assert.Equal("Yes", ((QLibChoiceList)Stored(library, QLibItemType.ChoiceList, "Yes-No")).Choices.Single().GetText("en"));
 
                     // a question with its texts, choices, condition mask and web tool, then its French texts
                     Click(_editor, "ToolStripMenuItem_NewQuestion");
-                    Get<TextBox>(_editor, "textBox_ItemName").Text = "Gender";
-                    QuestionCtrl question = Get<QuestionCtrl>(_editor, "questionCtrl");
-                    Get<TextBox>(question, "textBox_QuestionShortLabel").Text = "Gender";
-                    object choices = Get<object>(question, "choicesEditorControl");
-                    UltraGrid grid = Get<UltraGrid>(choices, "ultraGrid_Choices");
+                    Field<TextBox>(_editor, "textBox_ItemName").Text = "Gender";
+                    QuestionCtrl question = Field<QuestionCtrl>(_editor, "questionCtrl");
+                    Field<TextBox>(question, "textBox_QuestionShortLabel").Text = "Gender";
+                    object choices = Field<object>(question, "choicesEditorControl");
+                    UltraGrid grid = Field<UltraGrid>(choices, "ultraGrid_Choices");
                     foreach (string label in new[] { "Male", "Female", "Other" })
                     {
                         Click(choices, "toolStripButton_AddChoice");
                         grid.Rows[grid.Rows.Count - 1].Cells["Column_Code"].Value = grid.Rows.Count.ToString();
                         grid.Rows[grid.Rows.Count - 1].Cells["Column_Label"].Value = label;
                     }
-                    Click(Get<object>(question, "questionConditionMaskControl1"), "integerEToolStripMenuItem");
+                    Click(Field<object>(question, "questionConditionMaskControl1"), "integerEToolStripMenuItem");
                     Click(question, "button_BrowseWebTools");
-                    Assert.Equal("Horizontal slider", Get<TextBox>(question, "textBox_WebToolName").Text);
+                    Assert.Equal("Horizontal slider", Field<TextBox>(question, "textBox_WebToolName").Text);
                     Click(_editor, "button_Save");
                     UltraTreeNode gender = tree.LastSelectedNode;
                     Assert.Same(questions, gender.Parent);
                     gender.Selected = true;
                     Click(_editor, "button_Edit");
-                    Get<ComboBox>(_editor, "comboBox_Language").SelectedValue = "fr";
-                    Get<TextBox>(question, "textBox_QuestionShortLabel").Text = "Sexe";
+                    Field<ComboBox>(_editor, "comboBox_Language").SelectedValue = "fr";
+                    Field<TextBox>(question, "textBox_QuestionShortLabel").Text = "Sexe";
                     grid.Rows[0].Cells["Column_Label"].Value = "Homme";
                     grid.Rows[2].Activate();
                     Click(choices, "toolStripButton_RemoveChoice");
@@ -208,15 +199,15 @@ namespace Torrira.Tests
                     // an include file imported from a text file, renamed in the tree
                     tree.GetRootNodeByType(QLibItemType.IncludeFile).Selected = true;
                     Click(_editor, "ToolStripMenuItem_NewIncludeFile");
-                    Get<TextBox>(_editor, "textBox_ItemName").Text = "header";
-                    open = Get<OpenFileDialog>(Get<object>(_editor, "fileControl"), "openFileDialog1");
+                    Field<TextBox>(_editor, "textBox_ItemName").Text = "header";
+                    open = Field<OpenFileDialog>(Field<object>(_editor, "fileControl"), "openFileDialog1");
                     // Mono's dialog would open on the desktop folder, which a server lacks
                     open.InitialDirectory = Path.GetDirectoryName(text);
-                    Click(Get<object>(_editor, "fileControl"), "toolStripButton_ImportFromFile");
+                    Click(Field<object>(_editor, "fileControl"), "toolStripButton_ImportFromFile");
                     Click(_editor, "button_Save");
                     tree.LastSelectedNode.Selected = true;
                     Click(_editor, "ToolStripMenuItem_Rename");
-                    UltraTree nodes = Get<UltraTree>(tree, "ultraTree1");
+                    UltraTree nodes = Field<UltraTree>(tree, "ultraTree1");
                     nodes.Controls.OfType<TextBox>().Single().Text = "page header";
                     tree.LastSelectedNode.EndEdit(false);
                     Assert.Equal("<p>Welcome</p>", ((QLibFile)Stored(library, QLibItemType.IncludeFile, "page header")).FileContent);
@@ -249,7 +240,7 @@ namespace Torrira.Tests
                 }),
                 On(typeof(CommonDialog).Assembly.GetType("System.Windows.Forms.CommonDialog+DialogForm"), _dialog =>
                 {
-                    Get<ComboBox>(open, "fileNameComboBox").Text = text;
+                    Field<ComboBox>(open, "fileNameComboBox").Text = text;
                     Click(open, "openSaveButton");
                 }));
 
@@ -274,7 +265,7 @@ namespace Torrira.Tests
             Host(() => chosen = client.SelectItemFromLibrary((int)_type, "", "", "", "", Path.GetTempPath(), "en", 0),
                 On<QLibItemSelector>(_selector =>
                 {
-                    ItemTreeView tree = Get<ItemTreeView>(_selector, "itemTreeView1");
+                    ItemTreeView tree = Field<ItemTreeView>(_selector, "itemTreeView1");
                     tree.GetRootNodeByType(_type).Nodes.Single(_n => _n.Text == "chosen " + _type).Selected = true;
                     Click(_selector, "button_Import");
                 }));
@@ -303,7 +294,7 @@ namespace Torrira.Tests
             Host(() => client.AddItem(new VoxDataSet(item), "", "", "", "", Path.GetTempPath(), "en", 0),
                 On<QLibItemSelector>(_selector =>
                 {
-                    ItemTreeView tree = Get<ItemTreeView>(_selector, "itemTreeView1");
+                    ItemTreeView tree = Field<ItemTreeView>(_selector, "itemTreeView1");
                     tree.GetRootNodeByType(QLibItemType.JavascriptFile).Nodes.Single(_n => _n.Text == "Analytics").Selected = true;
                     Click(_selector, "button_Select");
                 }));
@@ -338,14 +329,14 @@ namespace Torrira.Tests
             Host(() => SignedIn("guest").ManageQuestionnaireLibrairy("", "", "", "", Path.GetTempPath(), "en", 0),
                 On<QLibManagement>(_editor =>
                 {
-                    ItemTreeView tree = Get<ItemTreeView>(_editor, "itemTreeView1");
-                    Func<string, bool> enabled = _name => Get<ToolStripItem>(_editor, _name).Enabled;
+                    ItemTreeView tree = Field<ItemTreeView>(_editor, "itemTreeView1");
+                    Func<string, bool> enabled = _name => Field<ToolStripItem>(_editor, _name).Enabled;
                     Assert.Equal(new[] { false, false, false, false }, new[] { "ToolStripMenuItem_NewQuestion", "ToolStripMenuItem_NewChoiceList",
                         "ToolStripMenuItem_NewJavascriptFile", "ToolStripMenuItem_NewIncludeFile" }.Select(enabled));
                     tree.GetRootNodeByType(QLibItemType.Question).Nodes.Single(_n => _n.Text == "guest question").Selected = true;
-                    Assert.Equal(new[] { true, true, false }, new[] { Get<Button>(_editor, "button_Edit").Enabled, enabled("ToolStripMenuItem_Rename"), enabled("toolStripMenuItem_Delete") });
+                    Assert.Equal(new[] { true, true, false }, new[] { Field<Button>(_editor, "button_Edit").Enabled, enabled("ToolStripMenuItem_Rename"), enabled("toolStripMenuItem_Delete") });
                     tree.GetRootNodeByType(QLibItemType.ChoiceList).Nodes.Single(_n => _n.Text == "guest list").Selected = true;
-                    Assert.Equal(new[] { false, false, false }, new[] { Get<Button>(_editor, "button_Edit").Enabled, enabled("ToolStripMenuItem_Rename"), enabled("toolStripMenuItem_Delete") });
+                    Assert.Equal(new[] { false, false, false }, new[] { Field<Button>(_editor, "button_Edit").Enabled, enabled("ToolStripMenuItem_Rename"), enabled("toolStripMenuItem_Delete") });
                     _editor.Close();
                 }));
             Assert.Empty(m_messages);
@@ -363,7 +354,7 @@ namespace Torrira.Tests
                 {
                     // a folder made in this session has no description
                     editor = _editor;
-                    ItemTreeView tree = Get<ItemTreeView>(_editor, "itemTreeView1");
+                    ItemTreeView tree = Field<ItemTreeView>(_editor, "itemTreeView1");
                     tree.GetRootNodeByType(QLibItemType.IncludeFile).Selected = true;
                     Click(_editor, "ToolStripMenuItem_NewFolder");
                     Click(_editor, "ToolStripMenuItem_Find");
@@ -371,7 +362,7 @@ namespace Torrira.Tests
                     Assert.Equal(1, greeting.RightImages.Count);
                     greeting.Selected = true;
                     Click(_editor, "button_Edit");
-                    Click(Get<object>(_editor, "fileControl"), "ToolStripMenuItem_FindAndReplace");
+                    Click(Field<object>(_editor, "fileControl"), "ToolStripMenuItem_FindAndReplace");
                 }),
                 On<FolderPopup>(_popup =>
                 {
@@ -380,13 +371,13 @@ namespace Torrira.Tests
                 }),
                 On<FindAndReplacePopup>(_find =>
                 {
-                    Get<TextBox>(_find, "textBox_FindWhat").Text = "GREET";
+                    Field<TextBox>(_find, "textBox_FindWhat").Text = "GREET";
                     Click(_find, "button_FindNext");
                 }),
                 On<FindAndReplacePopup>(_replace =>
                 {
-                    Get<TextBox>(_replace, "textBox_FindWhat").Text = "world";
-                    Get<TextBox>(_replace, "textBox_ReplaceWith").Text = "there";
+                    Field<TextBox>(_replace, "textBox_FindWhat").Text = "world";
+                    Field<TextBox>(_replace, "textBox_ReplaceWith").Text = "there";
                     Click(_replace, "button_ReplaceAll");
                     _replace.Close();
                     Click(editor, "button_Save");
@@ -409,13 +400,13 @@ namespace Torrira.Tests
             Host(() => SignedIn("demo").ManageQuestionnaireLibrairy("", "", "", "", Path.GetTempPath(), "en", 0),
                 On<QLibManagement>(_editor =>
                 {
-                    Get<ItemTreeView>(_editor, "itemTreeView1").GetRootNodeByType(QLibItemType.IncludeFile).Nodes.Single(_n => _n.Text == "footer").Selected = true;
+                    Field<ItemTreeView>(_editor, "itemTreeView1").GetRootNodeByType(QLibItemType.IncludeFile).Nodes.Single(_n => _n.Text == "footer").Selected = true;
                     Click(_editor, "ToolStripMenuItem_PublishIntoQuestionnaire");
                     _editor.Close();
                 }),
                 On<QuestionnaireTree>(_tree =>
                 {
-                    UltraTree questionnaires = Get<UltraTree>(_tree, "ultraTreeGroups");
+                    UltraTree questionnaires = Field<UltraTree>(_tree, "ultraTreeGroups");
                     questionnaires.Nodes.Single(_n => _n.Text == "Library").Nodes.Single(_n => _n.Text == "Survey").Selected = true;
                     Click(_tree, "button_Select");
                 }));

@@ -68,19 +68,14 @@ namespace Torrira.Tests
             return m_demo.GetQuestionnaireList(out result).Tables[_table];
         }
 
-        private object Field(string _name)
-        {
-            return typeof(QuestionnaireManagementForm).GetField(_name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_manager);
-        }
-
         private string Status
         {
-            get { return ((ToolStripStatusLabel)Field("toolStripStatusLabelConnectionStatus")).Text; }
+            get { return QuestionnaireServerFixture.Field<ToolStripStatusLabel>(m_manager, "toolStripStatusLabelConnectionStatus").Text; }
         }
 
         private UltraGrid Grid
         {
-            get { return (UltraGrid)Field("grdQuestionnaires"); }
+            get { return QuestionnaireServerFixture.Field<UltraGrid>(m_manager, "grdQuestionnaires"); }
         }
 
         /// <summary>Signs in as a host does: the login window signs in by itself and opens the manager.</summary>
@@ -102,7 +97,7 @@ namespace Torrira.Tests
         {
             QuestionnaireServerFixture.RunAsHost(() =>
             {
-                UltraTree tree = (UltraTree)Field("ultraTreeGroups");
+                UltraTree tree = QuestionnaireServerFixture.Field<UltraTree>(m_manager, "ultraTreeGroups");
                 UltraTreeNode node = null;
                 foreach (string name in _folder.Split('/'))
                 {
@@ -363,7 +358,7 @@ namespace Torrira.Tests
             Run("loginToolStripMenuItem_Click", null, EventArgs.Empty);
             Assert.True(m_manager.Visible);
             Assert.Equal("Connected to 127.0.0.1 as demo", this.Status);
-            Assert.Contains("Again", ((UltraTree)Field("ultraTreeGroups")).Nodes.Cast<UltraTreeNode>().Select(_node => _node.Text));
+            Assert.Contains("Again", QuestionnaireServerFixture.Field<UltraTree>(m_manager, "ultraTreeGroups").Nodes.Cast<UltraTreeNode>().Select(_node => _node.Text));
         }
 
         [Fact]

@@ -59,11 +59,22 @@ namespace Torrira.Tests
             settings["Context"] = "Default";
         }
 
+        /// <summary>A field of the object or of a class it derives from, private ones included.</summary>
+        public static T Field<T>(object _owner, string _name)
+        {
+            for (Type type = _owner.GetType(); ; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(_name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                    return (T)field.GetValue(_owner);
+            }
+        }
+
         /// <summary>The text of a message box shown by Mono's WinForms, null for another window.</summary>
         public static string MessageBoxText(Form _form)
         {
             return _form.GetType().Name == "MessageBoxForm"
-                ? (string)_form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_form)
+                ? Field<string>(_form, "msgbox_text")
                 : null;
         }
 

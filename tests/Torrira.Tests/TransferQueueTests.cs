@@ -251,8 +251,8 @@ namespace Torrira.Tests
             AnsweringYes(() =>
             {
                 FilesTransfersForm window = FilesTransfersForm.Instance;
-                object control = typeof(FilesTransfersForm).GetField("fileTransferManagerUserControl1", c_private).GetValue(window);
-                Func<string, ToolStripItem> item = _name => (ToolStripItem)control.GetType().GetField(_name, c_private).GetValue(control);
+                object control = QuestionnaireServerFixture.Field<object>(window, "fileTransferManagerUserControl1");
+                Func<string, ToolStripItem> item = _name => QuestionnaireServerFixture.Field<ToolStripItem>(control, _name);
                 Action<int> select = _row => control.GetType().GetMethod("SelectTransfer", c_private).Invoke(control, new object[] { _row });
                 // the window is on this thread: the changes are told at once
                 NotifyPropertyChanged.Ctx = null;
