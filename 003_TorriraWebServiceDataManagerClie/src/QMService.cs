@@ -467,14 +467,15 @@ namespace Torrira.WebService.DataManager.Client
     {
       try
       {
-        // If preparation fails, the state stays Connecting and no completion event will arrive to
-        // change it.
+        // If preparation fails, no completion event will arrive, so the failure is reported here.
         if (TryInitializeConnection(_userName, _password))
         {
           logger.Debug("TryInitializeConnectionSucess");
           qmService.Initialize();
           qmService.LoginExAsync(_userName, VxNetString.Util.Method_3(_password), context);
         }
+        else
+          ConnectionStatus = ConnectionState.LoginFailed;
       }
       catch (Exception e)
       {

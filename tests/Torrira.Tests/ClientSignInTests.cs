@@ -66,5 +66,33 @@ namespace Torrira.Tests
             Assert.False(QMService.IsConnected);
             Assert.Equal(_status, QMService.ConnectionStatusText);
         }
+
+        [Fact]
+        public void LoginWindowReportsAnEmptyContextAndTakesTheLoginAgain()
+        {
+            string message = null;
+            bool loginEnabled = false;
+            QuestionnaireServerFixture.RunAsHost(() =>
+            {
+                using (LoginForm login = new LoginForm())
+                {
+                    login.Show();
+                    login.txtServerAddress.Text = m_server.Url;
+                    login.txtContext.Text = "";
+                    login.txtUSerName.Text = "demo";
+                    login.txtPassword.Text = "demo";
+                    login.Login();
+                    loginEnabled = QuestionnaireServerFixture.Field<Button>(login, "m_loginButton").Enabled;
+                }
+            }, _form =>
+            {
+                message = message ?? QuestionnaireServerFixture.MessageBoxText(_form);
+                return false;
+            });
+
+            Assert.Equal("Login failed. Login Failed - Invalid Url", message);
+            Assert.Equal(ConnectionState.LoginFailed, QMService.Instance.ConnectionStatus);
+            Assert.True(loginEnabled);
+        }
     }
 }

@@ -371,6 +371,7 @@ namespace Torrira.Tests
                 }),
                 On<FindAndReplacePopup>(_find =>
                 {
+                    Assert.True(_find.ClientRectangle.Contains(Field<Button>(_find, "button_FindNext").Bounds));
                     Field<TextBox>(_find, "textBox_FindWhat").Text = "GREET";
                     Click(_find, "button_FindNext");
                 }),
