@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Xml.Linq;
 using Torrira.Business;
+using Torrira.Business.Acuity;
 using Torrira.Business.Acuity.DTO;
 using Torrira.Service.IntegrationService;
 using Torrira.Service.IntegrationService.Data;
@@ -102,6 +103,9 @@ namespace Torrira.Tests
                 proxy.StartSurvey(surveyId);
                 Assert.Equal(SurveyStatus.Active, proxy.GetSurvey(surveyId).Status);
                 Assert.Equal("Customer survey", proxy.GetUserSurveys().Surveys.Single(s => s.Id == surveyId).Name);
+                for (int reward = 0; reward < 3; reward++)
+                    proxy.GivePanelistReward(7, PointsSource.SurveyCompletion, surveyId, PointsOperation.Credit, 10, "Thank you");
+                Assert.Equal(SurveyStatus.Active, proxy.GetSurvey(surveyId).Status);
 
                 DataTable questionnaire = new DataTable();
                 questionnaire.Columns.AddRange(new[] { "Item", "Name", "Text" }.Select(c => new DataColumn(c)).ToArray());

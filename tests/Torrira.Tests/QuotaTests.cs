@@ -2,6 +2,9 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Reflection;
+using NLog;
+using NLog.Targets;
+using Torrira.Business.Quotas;
 using Torrira.Business.SyntaxParser;
 using Torrira.Common.SyntaxParser;
 using Torrira.Data;
@@ -99,6 +102,23 @@ namespace Torrira.Tests
 
             Assert.False(parser.ParseEquation("AGE(1,\n[2, 4])"));
             Assert.Equal("##Global_Line## 2:5 ##Global_Code## '4' ##StrataDefinitionBySyntax_OfQuestion## 'AGE' ##StrataDefinitionBySyntax_NotRecognized##", parser.ErrorMessage);
+        }
+
+        [Fact]
+        public void AcceptingChangesGoesOnPastAChangeThatFails()
+        {
+            // module 22 of the stand-in directory: its SQL Server at 127.0.0.1 is not reached here
+            MemoryTarget log = new MemoryTarget { Layout = "${message}" };
+            LogManager.Setup().LoadConfiguration(_config => _config.ForLogger("Torrira").FilterMinLevel(LogLevel.Error).WriteTo(log));
+            ChangeManager changes = new ChangeManager(22);
+            changes.Add(new InterviewerQuotasChange(22, 1, 1, 7001, 10), false);
+            changes.Add(new InterviewerQuotasChange(22, 1, 2, 7001, 20), false);
+
+            changes.AcceptAllChanges();
+
+            Assert.False(changes.HasPendingChanges());
+            Assert.Equal(new[] { "Error saving change: Stratum 1, interviewer 7001: 10", "Error saving change: Stratum 2, interviewer 7001: 20" },
+                log.Logs.Where(_line => _line.Contains("interviewer 7001")));
         }
     }
 }

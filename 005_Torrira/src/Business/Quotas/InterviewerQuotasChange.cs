@@ -1,6 +1,7 @@
 using System;
 using Torrira.Business.Quota;
 using Torrira.Common.DataAccessLayer;
+using Torrira.Common.Logging;
 using Torrira.Data;
 
 namespace Torrira.Business.Quotas
@@ -37,15 +38,23 @@ namespace Torrira.Business.Quotas
 
 		public bool Execute()
 		{
-			VxDbClient client = BaseBusinessClass.CreateProjectDbClient(projectId);
+			VxDbClient client = null;
 			try
 			{
+				client = BaseBusinessClass.CreateProjectDbClient(projectId);
 				return client.ExecuteNonQuery("UPDATE QuotasAgent SET Quota = @Quota WHERE Stratum = @Stratum AND AgentId = @AgentId",
 					new VxDbParameter(VxDbType.Int, "@Quota", quota), new VxDbParameter(VxDbType.Int, "@Stratum", stratum), new VxDbParameter(VxDbType.Int, "@AgentId", agentId)) > 0;
 			}
+			catch (Exception ex)
+			{
+				// A failure is reported by the result, as IChange says.
+				VxLogger.Instance.LogError(ex);
+				return false;
+			}
 			finally
 			{
-				client.CloseConnection();
+				if (client != null)
+					client.CloseConnection();
 			}
 		}
 

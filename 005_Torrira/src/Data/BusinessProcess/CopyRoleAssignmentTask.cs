@@ -24,6 +24,8 @@ namespace Torrira.Data.BusinessProcess
             // the user.
             foreach (DataRow row in updatedDataSet.Tables["RoleAssignment"].Rows)
             {
+                if (row.RowState == DataRowState.Modified)
+                    row.AcceptChanges();
                 if (row.RowState == DataRowState.Unchanged)
                     row.SetAdded();
                 VxDataTools.StampRow(toProjectId, userId, row, true, true);

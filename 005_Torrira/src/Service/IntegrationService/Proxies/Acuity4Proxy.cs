@@ -812,8 +812,7 @@ namespace Torrira.Service.IntegrationService.Proxies
                 message = message
 
             });
-            // The response is never closed, which can hold the connection until it is collected.
-            var response = (HttpWebResponse)request.GetResponse();
+            GetResponses(request).Close();
         }
 
         /// <summary>
