@@ -318,9 +318,8 @@ namespace Torrira.QLib.DataModel
         {
             foreach (QLibQuestionText text in this.QuestionTexts)
             {
-                // Case-sensitive, but the LangId getter always lower-cases, so callers must pass
-                // lower case.
-                if (text.State != QLibItemState.Deleted && text.LangId == _langId)
+                // Case-insensitive, since the LangId getter always lower-cases.
+                if (text.State != QLibItemState.Deleted && string.Equals(text.LangId, _langId, StringComparison.OrdinalIgnoreCase))
                     return text;
             }
             return null;
