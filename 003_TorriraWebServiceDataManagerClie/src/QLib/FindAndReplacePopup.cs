@@ -38,6 +38,7 @@ namespace Torrira.WebService.DataManager.Client.QLib
         }
 
         private WindowMode m_windowMode;
+        private bool m_findOnlyLayoutApplied = false;
         private System.Windows.Forms.Label label_FindWhat;
         private System.Windows.Forms.Label label_ReplaceWith;
         private System.Windows.Forms.TextBox textBox_ReplaceWith;
@@ -91,7 +92,7 @@ namespace Torrira.WebService.DataManager.Client.QLib
         private void SwitchMode()
         {
             // A mode change drops the current match position.
-            _lastIndexFound = 0;
+            _lastIndexFound = -1;
 
             if (this.m_windowMode == WindowMode.FindOnly)
             {
@@ -100,12 +101,15 @@ namespace Torrira.WebService.DataManager.Client.QLib
                 this.button_ReplaceAll.Visible = false;
                 this.toolStrip1.Visible = false;
                 this.label_ReplaceWith.Visible = false;
-                // These offsets are relative to the current layout, so each find-only pass moves
-                // the button and shrinks the form again.
-                this.button_FindNext.Left = this.button_FindNext.Left + 50;
-                this.button_FindNext.Top = this.button_FindNext.Top - 15;
+                // These offsets are relative to the current layout, so they are applied only once.
+                if (!m_findOnlyLayoutApplied)
+                {
+                    this.button_FindNext.Left = this.button_FindNext.Left + 50;
+                    this.button_FindNext.Top = this.button_FindNext.Top - 15;
+                    this.Height = this.Height - 20;
+                    m_findOnlyLayoutApplied = true;
+                }
                 this.button_FindNext.Text = ResourceProvider.GetString("QLib_Find");
-                this.Height = this.Height - 20;
                 this.Text = ResourceProvider.GetString("QLib_FindItem");
             } else
             {
@@ -135,7 +139,7 @@ namespace Torrira.WebService.DataManager.Client.QLib
             // Focus first because a rich text box hides its selection while unfocused by default.
             m_textBoxRef.Focus();
             // An empty box does nothing and shows no message.
-            if (!String.IsNullOrEmpty(m_textBoxRef.Text))
+            if (!String.IsNullOrEmpty(m_textBoxRef.Text) && !String.IsNullOrEmpty(textBox_FindWhat.Text))
             {
                 // Both texts are lowered so the match ignores case.
                 _lastIndexFound = m_textBoxRef.Text.ToLower().IndexOf(textBox_FindWhat.Text.ToLower(), _lastIndexFound + 1); 
@@ -192,9 +196,10 @@ namespace Torrira.WebService.DataManager.Client.QLib
             // An empty replacement makes this click do nothing.
             if (!String.IsNullOrEmpty(textBox_FindWhat.Text) && !String.IsNullOrEmpty(textBox_ReplaceWith.Text))
             {                
-                // String.Replace is ordinal and case-sensitive, unlike Find Next, and it leaves
-                // the match position untouched.
+                // String.Replace is ordinal and case-sensitive, unlike Find Next, and the match
+                // position is dropped afterwards.
                 m_textBoxRef.Text = m_textBoxRef.Text.Replace(textBox_FindWhat.Text, textBox_ReplaceWith.Text);               
+                _lastIndexFound = -1;
             }
         }
 
