@@ -266,6 +266,7 @@ namespace Torrira.WebService.DataManager.Client.QLib
             // Rows.Find is used throughout this control and only works once this primary key is
             // set.
             this.loadedItems.PrimaryKey = new DataColumn[] { loadedItems.Columns["UniqueItemId"] };
+            this.ultraTree1.Nodes.Clear();
             BuildTreeView(null, 0, _type);
         }
         
@@ -696,10 +697,10 @@ namespace Torrira.WebService.DataManager.Client.QLib
                 {
                     droppedNode = nodes[i];
                     droppedNode.Reposition(dropNode.Nodes);
+                    // Reads the parent after Reposition, so the key sent is that of the drop target.
+                    Proxy.UpdateItemParent(int.Parse(droppedNode.Key), int.Parse(droppedNode.Parent.Key));
                 }
             }
-            // Reads the parent after Reposition, so the key sent is that of the drop target.
-            Proxy.UpdateItemParent(int.Parse(droppedNode.Key), int.Parse(droppedNode.Parent.Key));
             UltraTree_DropHightLight_DrawFilter.ClearDropHighlight();
         }
 
