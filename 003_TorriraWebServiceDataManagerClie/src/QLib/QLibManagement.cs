@@ -357,9 +357,9 @@ namespace Torrira.WebService.DataManager.Client.QLib
 
                 UltraTreeNode utn = this.itemTreeView1.SelectedNode;
 
-                // Root nodes are not items. Any other node is reloaded from the server so unsaved
-                // edits are discarded.
-                if (utn != null && !this.itemTreeView1.IsRootNode(utn))
+                // Root and folder nodes are not items. Any other node is reloaded from the server
+                // so unsaved edits are discarded.
+                if (utn != null && !this.itemTreeView1.IsRootNode(utn) && this.itemTreeView1.SelectedNodeType != QLibItemType.Folder)
                 {
                     DataRow row = this.itemTreeView1.LoadedItems.Find(utn.Key);
                     // The ItemType column holds a boxed short, so it is unboxed as short before
