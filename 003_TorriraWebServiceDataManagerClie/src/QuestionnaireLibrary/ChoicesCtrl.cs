@@ -271,9 +271,10 @@ namespace Torrira.WebService.DataManager.Client.QuestionnaireLibrary
                     {
                         // Keeps the same column active in the new row, then commits the pending
                         // cell edit.
-                        UltraGridColumn column = ultraGrid_Choices.ActiveCell.Column;
+                        UltraGridColumn column = ultraGrid_Choices.ActiveCell == null ? null : ultraGrid_Choices.ActiveCell.Column;
                         newRow.Activate();
-                        newRow.Cells[column].Activate();
+                        if (column != null)
+                            newRow.Cells[column].Activate();
                         ultraGrid_Choices.PerformAction(UltraGridAction.Update);
                     }
                 }
