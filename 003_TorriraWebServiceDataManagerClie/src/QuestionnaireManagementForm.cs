@@ -1611,6 +1611,7 @@ namespace Torrira.WebService.DataManager.Client
 							}
 							catch (Exception)
 							{
+								throw;
 
 							}
 						}
