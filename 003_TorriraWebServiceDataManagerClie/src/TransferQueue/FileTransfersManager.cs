@@ -313,7 +313,8 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue
                 lock (lockingKey)
                 {
                     FileTransfer pendingTransfer = NextPendingTransfers();
-                    if (pendingTransfer != null)
+                    // A current transfer still running or publishing keeps the slot; one never started stays pickable.
+                    if (pendingTransfer != null && (CurrentTransfer == null || CurrentTransfer.Status == TransferState.Pending))
                     {
                         CurrentTransfer = pendingTransfer;
                         // When the flag is set, the picked transfer becomes current without being
@@ -408,6 +409,8 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue
             lock (lockingKey)
             {
                 //Cancels any tranfer that is currently running
+                CurrentTransfer = null;
+                IsTransfering = false;
                 foreach (FileTransfer item in Items)
                 {
                     if (item.Status ==  TransferState.Transferring || item.Status == TransferState.Publishing)
