@@ -97,8 +97,9 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue
             {
                 Status = TransferState.Transferring;
                 TransferredSize = 0;
-                // The handler is attached before initialization, so every early exit after this
-                // point has to detach it through FinalizeTransfer or the completion path.
+                // The handler is attached before initialization. It is detached first, since an
+                // exit through FinalizeTransferOnException leaves it attached.
+                QMService.Proxy.UploadFileContentCompleted -= OnChunkUploaded;
                 QMService.Proxy.UploadFileContentCompleted += (OnChunkUploaded);
                 // TryInitializeUpload records its own LastException and finalizes on failure, so
                 // nothing more is done here.
@@ -387,6 +388,11 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue
                     // calls' LastChunkTransferID.
                     QMService.Proxy.FinalizeUploadWithHashAsync(TransferID, cancelPending, localFileHash,
                                                                 LastChunkTransferID + 10);
+                }
+                else if (LastException == null)
+                {
+                    LastException = new ConnectionFailedException(this);
+                    FinalizeTransferOnException(true);
                 }
                 NLog.LogManager.GetLogger("DataManagetClient").Trace("End FileUpload.FinalizeTransferWhenCompleted");
             }
