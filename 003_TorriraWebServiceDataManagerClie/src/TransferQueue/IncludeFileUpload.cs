@@ -46,6 +46,10 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue
         {
             try
             {
+                if (!object.Equals(_e.UserState, transferIDHashCode + LastChunkTransferID + 2))
+                {
+                    return;
+                }
                 MethodResult _wsResult = AsyncErrorHandler.IsAsyncCallOk(_e) ? _e.Result : RebuildWSErrorMsg(_e);
 
                 // Detached before handling the result, so each publish gets exactly one callback.
@@ -88,6 +92,10 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue
                     // keys.
                     QMService.Proxy.PublishIncludeFileEx2Async(TransferID, QuestionnaireID, FileName, localFileName,
                                                                transferIDHashCode + LastChunkTransferID + 2);
+                }
+                else
+                {
+                    throw new InvalidOperationException("Service is not connected.");
                 }
             }
             catch (Exception ex)
