@@ -4,8 +4,8 @@ using System.Windows.Forms;
 namespace Torrira.WebService.DataManager.Client.TransferQueue.Presentation
 {
     /// <summary>
-    /// A single reusable window showing FileTransfersManager; closing it hides it instead of
-    /// disposing it.
+    /// A single reusable window showing FileTransfersManager; a close by the user hides it instead
+    /// of disposing it.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
     public class FilesTransfersForm : 
@@ -31,11 +31,18 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue.Presentation
             }
 
             /// <summary>
-            /// The close is cancelled because a disposed form cannot be shown again. The control is
+            /// A close by the user is cancelled because a disposed form cannot be shown again. The control is
             /// finalized after hiding, so its teardown happens on a hidden window.
             /// </summary>
             private static void FormClosingHandler(object _sender, System.Windows.Forms.FormClosingEventArgs _e)
             {
+                if (_e.CloseReason != CloseReason.UserClosing)
+                {
+                    if (Instance.Visible)
+                        Instance.fileTransferManagerUserControl1.FinalizeUserComponentOnFormClose();
+                    isShown = false;
+                    return;
+                }
                 _e.Cancel = true;
                 isShown = false;
 
