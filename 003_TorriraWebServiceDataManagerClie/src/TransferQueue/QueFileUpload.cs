@@ -108,7 +108,7 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue
         /// </summary>
         protected override void PublishInServer()
         {
-            // When not connected, no publish call is made and nothing is set here.
+            // When not connected, no publish call is made and the transfer is finalized with an error.
             try
             {
                 if(QMService.IsConnected)
@@ -117,6 +117,11 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue
                     // without a handler.
                     QMService.Proxy.PublishQUEFileCompleted += Proxy_PublishQUEFileEx3Completed;
                     QMService.Proxy.PublishQUEFileAsync(this.TransferID, this.QuestionnaireID, this.FileName, this.transferIDHashCode);
+                }
+                else
+                {
+                    LastException = new Model.Exceptions.PublishingFailedException(this, new System.InvalidOperationException("The service is not connected."));
+                    this.FinalizeTransferOnException(true);
                 }
             }
             catch (System.Exception ex)
