@@ -139,11 +139,14 @@ namespace Torrira.WebTools
         }
 
         /// <summary>
-        /// Does not load first, so a value set before Load is overwritten or collides when Load
-        /// later adds the same name.
+        /// Loads first, so a value set here updates the stored setting of the same name.
         /// </summary>
         public void SetSetting(string name, string value)
         {
+            if (!m_isLoaded)
+            {
+                Load();
+            }
             if (m_settings.ContainsKey(name))
             {
                 m_settings[name].Value = value;
