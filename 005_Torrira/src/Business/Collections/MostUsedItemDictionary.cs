@@ -324,9 +324,18 @@ namespace Torrira.Business.Collections
                 this.usedTime[key] = DateTime.Now;
                 return cache[key];
             }
-            // Setting does not adjust usedCapacity or usedTime, and a new key set here gets no use
-            // time.
-            set { cache[key] = value; }
+            // Setting replaces the counted capacity of any old value and records a use time.
+            set
+            {
+                TValue oldValue;
+                if (cache.TryGetValue(key, out oldValue))
+                {
+                    this.usedCapacity -= oldValue.CapacityUsage;
+                }
+                this.usedCapacity += value.CapacityUsage;
+                cache[key] = value;
+                this.usedTime[key] = DateTime.Now;
+            }
         }
 
         /// <summary>
@@ -335,8 +344,10 @@ namespace Torrira.Business.Collections
         /// <param name="item">key value pairs</param>
         public void Add(KeyValuePair<TKey, TValue> item)
         {
-            // Bypasses capacity tracking, cleaning and use time, and throws on a duplicate key.
+            // Bypasses cleaning, and throws on a duplicate key.
             cache.Add(item.Key, item.Value);
+            this.usedCapacity += item.Value.CapacityUsage;
+            this.usedTime[item.Key] = DateTime.Now;
         }
 
         /// <summary>
@@ -344,9 +355,10 @@ namespace Torrira.Business.Collections
         /// </summary>
         public void Clear()
         {
-            // usedCapacity is not reset here.
+            // usedCapacity is reset here too.
             cache.Clear();
             usedTime.Clear();
+            this.usedCapacity = 0;
         }
 
         /// <summary>
