@@ -61,7 +61,7 @@ namespace Torrira.Business.Compression
                         }
                         else
                         {
-                            fullFileName = Path.Combine(Path.GetDirectoryName(entry.Name), entry.Name);
+                            fullFileName = entry.Name;
                         }
 
                         fullFileName = Path.GetFullPath(fullFileName);
@@ -75,14 +75,22 @@ namespace Torrira.Business.Compression
                             throw new LocalizableException("ZIPSlipError", outputDirectory);
                         }
 
+                        if (entry.IsDirectory)
+                        {
+                            Directory.CreateDirectory(fullFileName);
+                            continue;
+                        }
+
+                        Directory.CreateDirectory(Path.GetDirectoryName(fullFileName));
+
                         // The delete runs before the extension filter, so an existing file at this
                         // path is removed even when the entry itself is then skipped.
                         File.Delete(fullFileName);
-                        // The whitelist is a case-insensitive substring test on one string. ".c"
-                        // passes inside ".cs,.txt", and an entry with no extension passes because
-                        // IndexOf of an empty string returns 0. A null or blank whitelist lets
+                        // The whitelist is a list of extensions separated by commas, semicolons,
+                        // bars or spaces, each compared whole and case-insensitively. An entry
+                        // with no extension does not pass. A null or blank whitelist lets
                         // every entry through.
-                        if (string.IsNullOrWhiteSpace(whiteListExtensions) || whiteListExtensions.IndexOf(ext, StringComparison.OrdinalIgnoreCase) > -1)
+                        if (string.IsNullOrWhiteSpace(whiteListExtensions) || IsExtensionAllowed(ext, whiteListExtensions))
                         {
                             using (var outputStream = File.Create(fullFileName))
                             {
@@ -135,6 +143,22 @@ namespace Torrira.Business.Compression
                 }
             }
             return files;
+        }
+
+        private static bool IsExtensionAllowed(string ext, string whiteListExtensions)
+        {
+            if (string.IsNullOrEmpty(ext))
+            {
+                return false;
+            }
+            foreach (var allowed in whiteListExtensions.Split(new[] { ',', ';', '|', ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (string.Equals(allowed.Trim().TrimStart('.'), ext.TrimStart('.'), StringComparison.OrdinalIgnoreCase))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
     }
 }
