@@ -214,7 +214,7 @@ namespace Torrira.Business.Dashboard
             defaultOrder = VxDataSetAccessor.GetFieldUIntValue(_dataRow, "defaultOrder", 0u);
             defaultValue = VxDataSetAccessor.GetFieldStringValue(_dataRow, "defaultValue", "");
             thresholdOperator = VxDataSetAccessor.GetFieldStringValue(_dataRow, "thresholdOperator", "");
-            thresholdValue = VxDataSetAccessor.GetFieldFloatValue(_dataRow, "thresholdOperator", 0f);
+            thresholdValue = VxDataSetAccessor.GetFieldFloatValue(_dataRow, "thresholdValue", 0f);
             // Load writes the fields directly, so no setter marks the column as changed; this call
             // then clears the flag, so a freshly loaded column always reports HasChanged as false.
             DashboardColumnChangedEvent(false);
