@@ -295,6 +295,7 @@ namespace Torrira.Business.Dashboard
                     {
                         throw new Exception(ex1.Message, ex1);
                     }
+                    throw;
                 }
             }
         }
@@ -686,7 +687,7 @@ namespace Torrira.Business.Dashboard
                     DashboardQueryBuilder dqb = new DashboardQueryBuilder();
                     string tables = _type == 1 ? "dbo.[AgentSession]" : _type == 0 ? "dbo.[DashboardByProject]" : "dbo.[DashboardByQuotas]";
                     string selectKey = _type == 1 ? "[sessionId]" : _type == 0 ? "[ProjectID]" : "[ProjectID]";
-                    string userId = _type == 1 ? "dbo.[AgentSession].[logoutDateTime] IS NULL" : _type == 0 ? "" : "dbo.[DashboardByQuotas].[userId]='" + _userId.ToString();
+                    string userId = _type == 1 ? "dbo.[AgentSession].[logoutDateTime] IS NULL" : _type == 0 ? "" : "dbo.[DashboardByQuotas].[userId]='" + _userId.ToString() + "'";
 
                     DirectoryServerClient dirSrvClient = DirectoryServerService.Instance.GetSystemDirectoryServer(uint.MaxValue);
                     Torrira.Common.Collections.VoxDataList tenantDataList = dirSrvClient.GetDataListFromItemID((uint)_contextIdValue, (uint)ObjectType.TOP_GROUP, 11001, false);
@@ -715,13 +716,17 @@ namespace Torrira.Business.Dashboard
                             {
                                 fieldToLookForProjectId = GetElementsInCondition(projectIdField, projectData.Tables[0]);
                             }
-                            userId = userId + " AND " + fieldToLookForProjectId;
+                            if (string.IsNullOrEmpty(fieldToLookForProjectId))
+                            {
+                                fieldToLookForProjectId = "0=1";
+                            }
+                            userId = string.IsNullOrEmpty(userId) ? fieldToLookForProjectId : userId + " AND " + fieldToLookForProjectId;
                         }
                     }
                     var query = dqb.GetSqlStatement(userColumn, tables, selectKey, userId);
                     if (!string.IsNullOrEmpty(query))
                     {
-                        dbClient = CreateSystemDbClient();
+                        dbClient = dbClient ?? CreateSystemDbClient();
                         dsResult = dbClient.ExecuteQuery(query);
                         if (dsResult == null || dsResult.Tables.Count == 0)
                         {
@@ -928,8 +933,14 @@ namespace Torrira.Business.Dashboard
             {
                 //default init
                 InitUserDashboardFramework(contextId, userId);
+                dashboards = GetDashboardList(contextId);
             }
-            var dsBaseColumns = GetDashboardColumns(workingCompanyId, dashboards.FirstOrDefault(x => x.Type == DashboardType.ByQuotas).Id, userId);
+            var quotasDashboard = dashboards?.FirstOrDefault(x => x.Type == DashboardType.ByQuotas);
+            if (quotasDashboard == null)
+            {
+                return columnId;
+            }
+            var dsBaseColumns = GetDashboardColumns(workingCompanyId, quotasDashboard.Id, userId);
             if (dsBaseColumns != null && dsBaseColumns.Tables.Count > 0 && dsBaseColumns.Tables[0].Rows.Count > 0 && dsBaseColumns.Tables[0].Rows[0].ItemArray.Count() > 0)
             {
                 int tempColumnIndex = 0;
@@ -2380,7 +2391,7 @@ namespace Torrira.Business.Dashboard
             VxDbClient client = null;
             bool bResult = false;
             string querystring = string.Empty;
-            new SqlLogicalEval();
+            SqlLogicalEval oLogEval = new SqlLogicalEval();
             _errMsg = null;
 
             try
@@ -2400,11 +2411,19 @@ namespace Torrira.Business.Dashboard
                             if (!string.IsNullOrEmpty(p)) sExpressionBuild += p;
                         }
 
+                        string sAdditional = string.Empty;
+                        if (sExpressionBuild.ToUpper().IndexOf(" AS ") > -1)
+                        {
+                            sAdditional = " AS " + (string)dr["value"];
+                        }
+                        if (!oLogEval.ParseExpression(sExpressionBuild + sAdditional))
+                            throw new Exception("Invalid expression or parameter.");
+
                         sExpressionBuild = DashboardQueryBuilder.GetSqlParametersFromVariables(sExpressionBuild);
 
                         if (sExpressionBuild.ToUpper().IndexOf(" AS ") == -1)
                         {
-                            sExpressionBuild += string.Format(" AS {0} ", (string)dr["name"]);
+                            sExpressionBuild += string.Format(" AS {0} ", Regex.Replace((string)dr["name"], @"[^\w-]+", ""));
                         }
                         var oQueryBuilder = new DashboardQueryBuilder();
 
