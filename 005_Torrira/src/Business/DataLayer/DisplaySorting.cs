@@ -49,11 +49,10 @@ namespace Torrira.Business.DataLayer
             // Clone copies the schema only. The sorted rows are copied into it, and then the
             // original is cleared and refilled from it.
             DataTable dtSorted = _dt.Clone();
-            int recordCount = _dt.Rows.Count;
             // The DataRows returned by Select still belong to _dt, so their values are copied out
             // before Rows.Clear removes them.
             DataRow[] dtRows = _dt.Select(null, _sort);
-            for (int Row = 0; Row < recordCount; Row++)
+            for (int Row = 0; Row < dtRows.Length; Row++)
             {
                 object[] temp = new Object[_dt.Columns.Count];
                 for (int col = 0; col < _dt.Columns.Count; col++)
