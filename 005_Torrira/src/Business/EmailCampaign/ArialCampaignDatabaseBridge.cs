@@ -236,9 +236,13 @@ namespace Torrira.Business.EmailCampaign
 				"[TorriraClickThru_10], "+
 				"[BounceBackSoft], " +
 				"[BounceBackHard], " +
-				"[Unsubscribe], ";
+				"[Unsubscribe]";
+			if( _aliases.Length > 0 )
+			{
+				result += ", ";
+			}
 
-			// With no aliases, the column list ends with "[Unsubscribe], " and is followed
+			// With no aliases, the column list ends with "[Unsubscribe]" and is followed
 			// directly by FROM.
 			for( int index = 0; index < _aliases.Length;index++ )
 			{
