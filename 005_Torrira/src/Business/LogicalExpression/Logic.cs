@@ -234,7 +234,7 @@ namespace Torrira.Business.LogicalExpression
             {
                 alElements = new ArrayList();
 
-                while (_expression.Trim().Length > _nPos)
+                while (_expression.Length > _nPos)
                 {
 
                     char ch = _expression[_nPos];
@@ -318,7 +318,7 @@ namespace Torrira.Business.LogicalExpression
                     return false;
                 }
                 
-                // This pass combines operators whose two operands are both already grouped nodes.
+                // This pass combines OR operators whose two operands are both already grouped nodes.
                 if(!ReduceBooleanOp(ref alElements))
                 {
                     return false;
@@ -464,13 +464,13 @@ namespace Torrira.Business.LogicalExpression
                             bIsRightOperand = true;
                         }
 
-                        //Check if at least one of operands is a condition
+                        //Check if at least one of operands is a condition, or both are grouped nodes
 
-                        if ((bIsRightOperand || bIsLeftOperand))
+                        if ((bIsRightOperand || bIsLeftOperand) || (leftNode.Children != null && rightNode.Children != null))
                         {
                             // The right element is removed before the left so that index i-1 still
                             // points at the left operand. An operator whose two operands are both
-                            // grouped nodes is left for ReduceBooleanOp.
+                            // grouped nodes is merged here as well, before any OR.
                             _elements.RemoveAt(i + 1);
                             _elements.RemoveAt(i - 1);
                             i--;
@@ -582,8 +582,8 @@ namespace Torrira.Business.LogicalExpression
 
                 i = 1;
 
-                // Every remaining middle element is treated as an operator, whatever its type, and
-                // merged from left to right. Each merge shrinks the list by two, so i again points
+                // Every remaining middle element must be an operator, and a condition there fails the
+                // parse. Operators are merged from left to right. Each merge shrinks the list by two, so i again points
                 // at the next operator.
                 while (i < _elements.Count - 1)
                 {
@@ -591,6 +591,11 @@ namespace Torrira.Business.LogicalExpression
                     EvalLogicalNode rightNode = null;
 
                     thisNode = (EvalLogicalNode)_elements[i];
+
+                    if (thisNode.Nodetype == EvalLogicalNode.NodeType.Condition)
+                    {
+                        return false;
+                    }
 
                     leftNode = (EvalLogicalNode)_elements[i - 1];
                     rightNode = (EvalLogicalNode)_elements[i + 1];
