@@ -37,7 +37,7 @@ namespace Torrira.Business.LogicalExpression.Sql
                 elList = new ArrayList();
 
                 // Build "single" nodes...
-                while (_expression.Trim().Length > _nPos)
+                while (_expression.TrimEnd().Length > _nPos)
                 {
                     if (!this.BuildTreeNode(_expression, ref _nPos, _parentNode, ref elList))
                         return false;
