@@ -14,6 +14,7 @@ namespace Torrira.Business.Pronto
         private Exception lastException = null;
         private ProntoAudioFileStatus threadVal = ProntoAudioFileStatus.PROCESSING;
         private const int timeOutLimiteSec = 45;
+        private readonly object statusLock = new object();
         #endregion
 
 
@@ -49,14 +50,26 @@ namespace Torrira.Business.Pronto
             return 1;
         }
 
+        private void SetStatus(ProntoAudioFileStatus val, Exception ex) {
+            lock (statusLock) {
+                if (System.Threading.Thread.CurrentThread != threadExecuter)
+                    return;
+                if (ex != null)
+                    lastException = ex;
+                threadVal = val;
+            }
+        }
+
         private string copyLocalPath = "";
         /// <summary>
         /// Copies the file on a background thread and waits up to 45 seconds, polling every 100 ms.
         /// </summary>
         public ProntoAudioFileStatus CopyLocal(string _copyLocalTargetPath) {
-            threadVal = ProntoAudioFileStatus.PROCESSING;
-            copyLocalPath = _copyLocalTargetPath;
-            threadExecuter = new System.Threading.Thread(CopyFile);
+            lock (statusLock) {
+                threadVal = ProntoAudioFileStatus.PROCESSING;
+                copyLocalPath = _copyLocalTargetPath;
+                threadExecuter = new System.Threading.Thread(CopyFile);
+            }
             threadExecuter.IsBackground = true;
             threadExecuter.Name = "threadExecuter:: ProntoAudioFileGetter";
             threadExecuter.Start();
@@ -65,8 +78,8 @@ namespace Torrira.Business.Pronto
             while (threadVal == ProntoAudioFileStatus.PROCESSING) {
                 System.Threading.Thread.Sleep(100);
                 if (DateTime.Now > startTime) {
-                    // On timeout the thread keeps running, and a later call overwrites the shared
-                    // status fields.
+                    // On timeout the thread keeps running, but only the thread of the latest call
+                    // may update the shared status fields.
                     return ProntoAudioFileStatus.TIMEOUT;
                 }
             }
@@ -74,11 +87,12 @@ namespace Torrira.Business.Pronto
         }
 
         private void CopyFile() {
-            threadVal = ProntoAudioFileStatus.PROCESSING;
+            SetStatus(ProntoAudioFileStatus.PROCESSING, null);
+            string targetPath = copyLocalPath;
 
             try {
 
-                System.IO.DirectoryInfo localPath = new System.IO.DirectoryInfo(copyLocalPath);
+                System.IO.DirectoryInfo localPath = new System.IO.DirectoryInfo(targetPath);
                 if (!localPath.Exists) {
                     localPath.Create();
                 }
@@ -102,7 +116,7 @@ namespace Torrira.Business.Pronto
                 //Check existance of prontoserver
                 var dirsrv = BaseBusinessClass.GetWorkingDirectoryServer();
                 if (!dirsrv.IsProntoExist()) {
-                    threadVal = ProntoAudioFileStatus.NO_PRONTOSERVER;
+                    SetStatus(ProntoAudioFileStatus.NO_PRONTOSERVER, null);
                     return;
                 }
 
@@ -126,21 +140,20 @@ namespace Torrira.Business.Pronto
                         if (localFiles.Length > 0)
                             break;
 
-                        fi.CopyTo(copyLocalPath + @"\" + fi.Name, true);
+                        fi.CopyTo(targetPath + @"\" + fi.Name, true);
                         break;
                     }
                 }
                 if (!FileFound) {
-                    threadVal = ProntoAudioFileStatus.FILENOTFOUND;
+                    SetStatus(ProntoAudioFileStatus.FILENOTFOUND, null);
                     return;
                 }
             } catch (Exception ex) {
-                lastException = ex;
-                threadVal = ProntoAudioFileStatus.ERROR;
+                SetStatus(ProntoAudioFileStatus.ERROR, ex);
                 return;
             }
 
-            threadVal = ProntoAudioFileStatus.OK;
+            SetStatus(ProntoAudioFileStatus.OK, null);
 
         }
     }
