@@ -831,9 +831,9 @@ namespace Torrira.Business.Questionnaire
                     ExportSetting("Width", dimension);
                 if (!string.IsNullOrEmpty(ssp.CardHeight) && int.TryParse(ssp.CardHeight, out dimension))
                     ExportSetting("Height", dimension);
-                // Both the minimum and the maximum are end position minus start position. For
-                // example, cards at positions 10 to 14 give 4.
-                int count = endQuestion.Position - startQuestion.Position;
+                // Both the minimum and the maximum are the number of cards. For example, cards at
+                // positions 10 to 14 give 5.
+                int count = endQuestion.Position - startQuestion.Position + 1;
                 ExportSetting("MinRequiredAnswers", count);
                 ExportSetting("MaxAllowedAnswers", count);
                 ExportRandomizationFromRotation(startQuestion, endQuestion, "VariableRandomizationPattern", "VariableRandomizationGroupCount", "VariableRandomizationSyncQuestionId");
@@ -950,7 +950,7 @@ namespace Torrira.Business.Questionnaire
             if (ssp.ShowHeaderAsFooter)
             {
                 ExportDataRow(KEY_ROW, string.Empty, string.Empty, RowType.Text, string.Empty);
-                ExportSetting(KEY_SETTING, true);
+                ExportSetting("Fixed", true);
                 ExportSetting("UseChoiceTexts", true);
             }
         }
@@ -1854,13 +1854,14 @@ namespace Torrira.Business.Questionnaire
             int selection = 0;
             // Without a numeric NS= value, one mention is selected.
             var indexOfNs = question.Mask.IndexOf("NS=") + 3;
-            if (indexOfNs < 3 || !int.TryParse(question.Mask.Substring(indexOfNs, question.Mask.IndexOf(' ', indexOfNs) - indexOfNs), out selection))
+            var endOfNs = (question.Mask + " ").IndexOf(' ', indexOfNs);
+            if (indexOfNs < 3 || !int.TryParse(question.Mask.Substring(indexOfNs, endOfNs - indexOfNs), out selection))
                 selection = 1;
 
             ExportActionRow(KEY_PRELOADACTION, string.Empty, string.Empty, QuestionActionType.Selection, string.Empty);
             ExportActionRow(KEY_PROPERTY, string.Empty, string.Empty, SelectionProperties.AffectedRow, "[$ROW]");
 
-            var splittedStatement = question.Mask.Substring(question.Mask.IndexOf(' ', indexOfNs)).Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            var splittedStatement = question.Mask.Substring(endOfNs).Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries).ToList();
             // Splits on spaces that are outside double quotes, so quoted values keep their spaces.
             var split = new Regex(" (?=(?:[^\"]*\"[^\"]*\")*(?![^\"]*\"))", RegexOptions.Compiled);
             foreach (string statement in splittedStatement)
@@ -2605,7 +2606,7 @@ namespace Torrira.Business.Questionnaire
                         ApplyQuestionChoiceTexts(loopQuestion, string.Format("COLUMN_{0}_{1}", i + 1, KEY_CHOICE));
 
                         // Skips the choice columns, as ExportGridColumns does.
-                        if (!ssp.DisplayChoicesAsListBox)
+                        if (currentQuestionType == "ChoiceGrid" && !ssp.DisplayChoicesAsListBox)
                             i += question.ChoiceCount;
                     }
                 }
