@@ -53,8 +53,8 @@ namespace Torrira.Business.Respondents.BrowseView
         }
 
         /// <summary>
-        /// Returns an open reader over a new connection that this method does not close; the caller
-        /// must dispose the reader, and closing the connection falls to the caller too.
+        /// Returns an open reader over a new connection; the caller must dispose the reader, which
+        /// also closes the connection.
         /// </summary>
         public SqlDataReader GetResponsePage(int _currentRowCount, int _dataPortionSize, string _sortedField)
         {
@@ -65,7 +65,7 @@ namespace Torrira.Business.Respondents.BrowseView
             command.CommandTimeout = dbClient.CommandTimeout;
 
             conn.Open();
-            return command.ExecuteReader();
+            return command.ExecuteReader(CommandBehavior.CloseConnection);
         }
 
         public DataSet GetResponses()
