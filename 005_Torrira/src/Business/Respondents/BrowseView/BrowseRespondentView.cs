@@ -143,8 +143,8 @@ namespace Torrira.Business.Respondents.BrowseView
 			respondentCmd.CommandText = GetExtractionQuery(_currentRowCount, _dataPortionSize, _sortedField);
 			respondentCmd.CommandTimeout = dbClient.CommandTimeout;
 			conn.Open();
-			// Execute the reader and return it, caller will be responsible for closing the connection and disposing the reader
-			return respondentCmd.ExecuteReader();
+			// Execute the reader and return it; the caller must dispose the reader, which also closes the connection
+			return respondentCmd.ExecuteReader(CommandBehavior.CloseConnection);
 		}
 
 		public DataSet GetRespondents(String sortedField)
@@ -164,7 +164,7 @@ namespace Torrira.Business.Respondents.BrowseView
 			{
 				string mask = selectedQuestion.Mask.ToUpper();
 				bool isRecordableQuestion = mask.StartsWith("$PRONTO") && mask.Contains("RECORD");
-				selectedQuestionHasRecording.Add(selectedQuestion.Alias, isRecordableQuestion);
+				selectedQuestionHasRecording[selectedQuestion.Alias] = isRecordableQuestion;
 			}
 
 			var param = RespondentQueryHelper.GetQueryRespondentsIdsParams(this.filterDefinition, search);
@@ -729,12 +729,14 @@ namespace Torrira.Business.Respondents.BrowseView
 		public bool IsRespondentCaseCompleted(string _resRespondent)
 		{
 			VxDbClient dbClient = BaseBusinessClass.CreateProjectDbClient(projectId);
-			SqlConnection conn = new SqlConnection(dbClient.ConnectionString);
-			SqlCommand respondentCmd = new SqlCommand("select rescompleted from respondent where resrespondent=@resRespondent", conn);
-			respondentCmd.Parameters.AddWithValue("@resRespondent", (object)_resRespondent ?? string.Empty);
-			respondentCmd.CommandTimeout = dbClient.CommandTimeout;
-			conn.Open();
-			return (bool)respondentCmd.ExecuteScalar();
+			using (SqlConnection conn = new SqlConnection(dbClient.ConnectionString))
+			using (SqlCommand respondentCmd = new SqlCommand("select rescompleted from respondent where resrespondent=@resRespondent", conn))
+			{
+				respondentCmd.Parameters.AddWithValue("@resRespondent", (object)_resRespondent ?? string.Empty);
+				respondentCmd.CommandTimeout = dbClient.CommandTimeout;
+				conn.Open();
+				return (bool)respondentCmd.ExecuteScalar();
+			}
 		}
 
 		/// <summary>
