@@ -22,8 +22,7 @@ namespace Torrira.Business.Respondents {
                 if(kwExtractor == null) {
                     kwExtractor = new KeyWordsExtractor();
 
-                    VxDataReader dr = GetKeyWordsDataReader();
-
+                    using(VxDataReader dr = GetKeyWordsDataReader()) {
                     kwExtractor.ResetKeywords();
 
                     string tmp;
@@ -34,12 +33,12 @@ namespace Torrira.Business.Respondents {
                             kwExtractor.ExtractKeyWords(tmp);
                         }
                     }
-
-                    dr.Close();
+                    }
                 }
                 return kwExtractor.Keywords;
             }
             catch(Exception) {
+                kwExtractor = null;
                 return null;
             }
         }
