@@ -64,7 +64,7 @@ namespace Torrira.Business.Respondents.Views {
                     retVal.Append(_textFieldName + " like N'%" + keyWord.Trim().Replace("'", "''") + "%' OR ");
                 }
 
-                if(retVal.Length > 4) // " OR "
+                if(orEntries.Count > 0 && retVal.Length > 4) // " OR "
                     retVal.Remove(retVal.Length - 4, 4);
 
                 if(orEntries.Count > 0)
