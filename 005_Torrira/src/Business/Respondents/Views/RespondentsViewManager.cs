@@ -859,6 +859,7 @@ END
                     }
                     ids.Append((string)r[0]);
                 }
+                projectDbClient.CloseConnection();
                 return "##AddCode_AllMentionsFilled##" + ids?.ToString();
             }
             {
@@ -866,6 +867,7 @@ END
                 {
                     if (FindMentionForRespondent(projectDbClient, _question.Alias, _matrixId, respondentId, _newcode) > 0)
                     {
+                        projectDbClient.CloseConnection();
                         return ("##OpenEnd_DuplicateMention##" + respondentId);
                     }
                 }
@@ -892,6 +894,7 @@ END
             catch (Exception x)
             {
                 projectDbClient.RollBackTransaction();
+                projectDbClient.CloseConnection();
                 throw x;
             }
             projectDbClient.CloseConnection();
@@ -1033,6 +1036,7 @@ END
             {
                 if (FindMentionForRespondent(projectDbClient, _question.Alias, _matrixId, respondentId, _newcode) > 0)
                 {
+                    projectDbClient.CloseConnection();
                     return ("##OpenEnd_DuplicateMention##" + respondentId);
                 }
             }
