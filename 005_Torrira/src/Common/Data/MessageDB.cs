@@ -117,15 +117,20 @@ namespace Torrira.Common.Data
 
         public static void UpdateDSMessages(IDbConnection connection, DataSet DsContainer, uint agentid)
         {
-            string sqlquery = "UPDATE MessagesInfo SET @AgentId, @MessageStr, @IncomingDate, @Destination, @State WHERE (Id = @Id)";
+            string sqlquery = "UPDATE MessagesInfo SET AgentId = @AgentId, MessageStr = @MessageStr, IncomingDate = @IncomingDate, Destination = @Destination, State = @State WHERE (Id = @Id)";
             IProviderFactory providerFactory = ProviderFactory.Instance;
             IDbCommand command = providerFactory.GetSqlCommand(connection, sqlquery);
-            command.Parameters.Add(providerFactory.GetParameterValue("Id", DbType.Int32, DsContainer.Tables[0].Columns["Id"]));
+            command.Parameters.Add(providerFactory.GetParameterValue("Id", DbType.Int32, DBNull.Value));
             command.Parameters.Add(providerFactory.GetParameterValue("AgentId", DbType.Int32, agentid));
-            command.Parameters.Add(providerFactory.GetParameterValue("MessageStr", DbType.String, DsContainer.Tables[0].Columns["MessageStr"]));
-            command.Parameters.Add(providerFactory.GetParameterValue("IncomingDate", DbType.DateTime, DsContainer.Tables[0].Columns["IncomingDate"]));
-            command.Parameters.Add(providerFactory.GetParameterValue("Destination", DbType.Boolean, DsContainer.Tables[0].Columns["Destination"]));
-            command.Parameters.Add(providerFactory.GetParameterValue("State", DbType.Int32, DsContainer.Tables[0].Columns["State"]));
+            command.Parameters.Add(providerFactory.GetParameterValue("MessageStr", DbType.String, DBNull.Value));
+            command.Parameters.Add(providerFactory.GetParameterValue("IncomingDate", DbType.DateTime, DBNull.Value));
+            command.Parameters.Add(providerFactory.GetParameterValue("Destination", DbType.Boolean, DBNull.Value));
+            command.Parameters.Add(providerFactory.GetParameterValue("State", DbType.Int32, DBNull.Value));
+            ((IDataParameter)command.Parameters[0]).SourceColumn = "Id";
+            ((IDataParameter)command.Parameters[2]).SourceColumn = "MessageStr";
+            ((IDataParameter)command.Parameters[3]).SourceColumn = "IncomingDate";
+            ((IDataParameter)command.Parameters[4]).SourceColumn = "Destination";
+            ((IDataParameter)command.Parameters[5]).SourceColumn = "State";
 
             connection.Open();
             command.ExecuteNonQuery();
