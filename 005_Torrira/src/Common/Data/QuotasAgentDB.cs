@@ -43,6 +43,7 @@ namespace Torrira.Common.Data
                     // The primary key holds only Stratum, so two rows with the same Stratum for
                     // different agents carry equal keys.
                     key.Fields.Add("Stratum", reader.GetInt32(order_Stratum));
+                    itemDevice.qaStratum = reader.GetInt32(order_Stratum);
                     itemDevice.PrimaryKey = key;
                     itemDevice.qaAgentId = reader.GetInt32(order_AgentId);
                     itemDevice.qaQuota = reader.GetInt32(order_qaQuota);
@@ -99,7 +100,7 @@ namespace Torrira.Common.Data
         {
             IProviderFactory factory = ProviderFactory.Instance;
 
-            string sqlstatement = "UPDATE Sent, Done, Quota FROM QuotasAgent AS QA WHERE QA.AgentId = @AgentId";
+            string sqlstatement = "SELECT  Stratum, AgentId, Sent, Done, Quota FROM QuotasAgent AS QA WHERE QA.AgentId = @AgentId";
             IDbCommand command = factory.GetSqlCommand(connection, sqlstatement);
             command.Parameters.Add(factory.GetParameterValue("AgentId", DbType.Int32, agentid));
             System.Data.SqlClient.SqlDataAdapter da = new System.Data.SqlClient.SqlDataAdapter((System.Data.SqlClient.SqlCommand)command);
@@ -109,31 +110,31 @@ namespace Torrira.Common.Data
         }
         public void UpdateDSQuotas(IDbConnection connection, DataSet DsContainer, UInt32 agentid)
         {
-            string sqlstatement = "UPDATE QuotasAgent SET @Sent, @Done, @Quota WHERE (Stratum = @Stratum AND AgentId = @AgentId)";
+            string sqlstatement = "UPDATE QuotasAgent SET Sent = @Sent, Done = @Done, Quota = @Quota WHERE (Stratum = @Stratum AND AgentId = @AgentId)";
             IProviderFactory factory = ProviderFactory.Instance;
             IDbCommand command = factory.GetSqlCommand(connection, sqlstatement);
             command.Parameters.Add(factory.GetParameterValue("AgentId", DbType.Int32, agentid));
-            command.Parameters.Add(factory.GetParameterValue("Stratum", DbType.Int32, DsContainer.Tables[0].Columns["qaStratum"]));
-            command.Parameters.Add(factory.GetParameterValue("Sent", DbType.Int32, DsContainer.Tables[0].Columns["qaSent"]));
-            command.Parameters.Add(factory.GetParameterValue("Done", DbType.Int32, DsContainer.Tables[0].Columns["qaDone"]));
-            command.Parameters.Add(factory.GetParameterValue("Quota", DbType.Int32, DsContainer.Tables[0].Columns["qaQuota"]));
+            command.Parameters.Add(factory.GetParameterSource("Stratum", DbType.Int32));
+            command.Parameters.Add(factory.GetParameterSource("Sent", DbType.Int32));
+            command.Parameters.Add(factory.GetParameterSource("Done", DbType.Int32));
+            command.Parameters.Add(factory.GetParameterSource("Quota", DbType.Int32));
             System.Data.SqlClient.SqlDataAdapter da = new System.Data.SqlClient.SqlDataAdapter();
             da.UpdateCommand = (System.Data.SqlClient.SqlCommand)command;
             da.Update(DsContainer);
         }
         public void InsertDSQuotas(IDbConnection connection, DataSet DsContainer, UInt32 agentid)
         {
-            string sqlstatement = "INSERT INTO QuotasAgent (AgentId, Sent, Done, Quota) VALUES (@AgentId, @Sent, @Done, @Quota)";
+            string sqlstatement = "INSERT INTO QuotasAgent (Stratum, AgentId, Sent, Done, Quota) VALUES (@Stratum, @AgentId, @Sent, @Done, @Quota)";
             IProviderFactory factory = ProviderFactory.Instance;
             IDbCommand command = factory.GetSqlCommand(connection, sqlstatement);
 
             command.Parameters.Add(factory.GetParameterValue("AgentId", DbType.Int32, agentid));
-            command.Parameters.Add(factory.GetParameterValue("Stratum", DbType.Int32, DsContainer.Tables[0].Columns["qaStratum"]));
-            command.Parameters.Add(factory.GetParameterValue("Sent", DbType.Int32, DsContainer.Tables[0].Columns["qaSent"]));
-            command.Parameters.Add(factory.GetParameterValue("Done", DbType.Int32, DsContainer.Tables[0].Columns["qaDone"]));
-            command.Parameters.Add(factory.GetParameterValue("Quota", DbType.Int32, DsContainer.Tables[0].Columns["qaQuota"]));
+            command.Parameters.Add(factory.GetParameterSource("Stratum", DbType.Int32));
+            command.Parameters.Add(factory.GetParameterSource("Sent", DbType.Int32));
+            command.Parameters.Add(factory.GetParameterSource("Done", DbType.Int32));
+            command.Parameters.Add(factory.GetParameterSource("Quota", DbType.Int32));
             System.Data.SqlClient.SqlDataAdapter da = new System.Data.SqlClient.SqlDataAdapter();
-            da.UpdateCommand = (System.Data.SqlClient.SqlCommand)command;
+            da.InsertCommand = (System.Data.SqlClient.SqlCommand)command;
             da.Update(DsContainer);
         }
         public void DeleteDSQuotas(IDbConnection connection, DataSet DsContainer, uint agentid)
@@ -144,9 +145,9 @@ namespace Torrira.Common.Data
 
 
             command.Parameters.Add(factory.GetParameterValue("AgentId", DbType.Int32, agentid));
-            command.Parameters.Add(factory.GetParameterValue("Stratum", DbType.Int32, DsContainer.Tables[0].Columns["qaStratum"]));
+            command.Parameters.Add(factory.GetParameterSource("Stratum", DbType.Int32));
             System.Data.SqlClient.SqlDataAdapter da = new System.Data.SqlClient.SqlDataAdapter();
-            da.UpdateCommand = (System.Data.SqlClient.SqlCommand)command;
+            da.DeleteCommand = (System.Data.SqlClient.SqlCommand)command;
             da.Update(DsContainer);
         }
 
@@ -183,15 +184,15 @@ namespace Torrira.Common.Data
         }
 
         /// <summary>
-        /// Stratum is neither a column nor a parameter here, so the database supplies or defaults
-        /// it.
+        /// Inserts one agent's quota row for its stratum.
         /// </summary>
         public static void Insert(IDbTransaction transaction, QuotasAgentObject qao)
         {
-            string sqlstatement = "INSERT INTO QuotasAgent (AgentId, Sent, Done, Quota) VALUES (@AgentId, @Sent, @Done, @Quota)";
+            string sqlstatement = "INSERT INTO QuotasAgent (Stratum, AgentId, Sent, Done, Quota) VALUES (@Stratum, @AgentId, @Sent, @Done, @Quota)";
             IProviderFactory factory = ProviderFactory.Instance;
             IDbCommand command = factory.GetSqlCommand(transaction.Connection, sqlstatement);
             command.Transaction = transaction;
+            command.Parameters.Add(factory.GetParameterValue("Stratum", DbType.Int32, qao.qaStratum));
             command.Parameters.Add(factory.GetParameterValue("AgentId", DbType.Int32, qao.qaAgentId));
             command.Parameters.Add(factory.GetParameterValue("Quota", DbType.Int32, qao.qaQuota));
             command.Parameters.Add(factory.GetParameterValue("Done", DbType.Int32, qao.qaDone));
