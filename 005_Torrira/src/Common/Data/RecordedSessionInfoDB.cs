@@ -306,17 +306,17 @@ namespace Torrira.Common.Data
         sw += " WHERE ProjectID = @ProjectID";
 
       }
-      // Style 112 formats both sides as yyyymmdd, so only the calendar date is compared and the
-      // time of day is ignored. The comparison uses the column value as stored, not the converted
+      // The range covers the 24 hours that start at @ForDate, so every session of that day is
+      // matched whatever its time of day. The comparison uses the column value as stored, not the converted
       // value from the select list.
-      sw += "   AND convert(varchar(10), MonitoringStartDateTime, 112) = convert(varchar(10), convert(datetime, @ForDate, 112), 112)";
+      sw += "   AND MonitoringStartDateTime >= @ForDate AND MonitoringStartDateTime < DATEADD(day, 1, @ForDate)";
       // Only get completed sessions.
       sw += "   AND SessionStatus = 1";
 
       IDbCommand command = providerFactory.GetSqlCommand(providerFactory.GetSystemDBConnection(), sw);
       command.Parameters.Add(providerFactory.GetParameterValue("ProjectID", DbType.Int32, projectID));
       // Converting to universal time, to adjust for time zones.
-      command.Parameters.Add(providerFactory.GetParameterValue("ForDate", DbType.Date, forDate.ToUniversalTime()));
+      command.Parameters.Add(providerFactory.GetParameterValue("ForDate", DbType.DateTime, forDate.Date.ToUniversalTime()));
       GetListInfos(list, command);
     }
 	}
