@@ -20,7 +20,8 @@ namespace Torrira.Common.Data
 
 			// The key column is cast to int because it is stored as a zero-padded string. An empty
 			// table yields NULL, which maps to 0, so the first id is 1.
-			string sqlquery = "Select Max(cast(ResRespondent as int)) From respondent";
+			// The range lock is held until the transaction ends, so concurrent inserts read the max in turn.
+			string sqlquery = "Select Max(cast(ResRespondent as int)) From respondent WITH (UPDLOCK, HOLDLOCK)";
 			IDbCommand command = provider.GetSqlCommand(connection, sqlquery);
 			command.Transaction = transaction;
 
