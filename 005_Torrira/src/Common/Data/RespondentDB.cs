@@ -78,7 +78,8 @@ namespace Torrira.Common.Data
 			"SELECT Qt.QtStratum, Qt.QtCriterion, Qt.QtLabel, Qt.QtQuota, Qt.QtSchedule, Qt.QtGroup, Qt.QtWeight, Qt.QtUnused, "
 			+ " Qt.QtOnLine, Qt.QtFrequence, Qt.QtPriority, Qt.QtRelative, Qt.QtPeriodic, Qt.QtStatus, Qt.QtStatusTemp, Qt.QtLastUpDate "
 			+ "FROM Quota AS Qt "
-			+ "INNER JOIN Stratum AS St ON St.StrStratum = Qt.QtStratum; ";
+			+ "WHERE Qt.QtStratum IN (SELECT St.StrStratum FROM Stratum AS St "
+			+ "INNER JOIN #TmpRespondent AS TmpRes ON TmpRes.ResRespondent = St.StrRespondent); ";
 
 		private static string SelectTimeSlotHit =
 			"SELECT Tsh.TshRespondent, Tsh.TshTimeSlot "
