@@ -42,13 +42,13 @@ namespace Torrira.Common.Data
 					// The key is the stratum, interviewer initials and project together.
 					dp.Fields.Add("Stratum", dr.GetInt32(stratumindex));
 					dp.Fields.Add("Initials", dr.GetString(initialsindex));
-					dp.Fields.Add("Project", dr.GetInt32(projectindex));
+					dp.Fields.Add("Project", Convert.ToInt32(dr.GetValue(projectindex)));
 
 					so.PrimaryKey = dp;
 
-					// GetString on a column that GetInt32 also reads must match the column's type
-					// at run time, or one of the two calls throws.
-					so.saProject = dr.GetString(projectindex);
+					// The project column is read by value and converted, so the key and the
+					// text form both come from it whatever its type at run time.
+					so.saProject = Convert.ToString(dr.GetValue(projectindex));
 					so.saInterviewer = dr.GetString(initialsindex);
 					// A NULL in any of these columns makes the typed getter throw.
 					so.saLastAccessDate = dr.GetDateTime(lastaccessdateindex);
