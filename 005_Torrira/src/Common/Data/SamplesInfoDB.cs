@@ -111,7 +111,7 @@ namespace Torrira.Common.Data
 			IProviderFactory factory = ProviderFactory.Instance;
 			IDbCommand command = factory.GetSqlCommand(connection,
 			 "SELECT "
-			 + " Stratum, AgentId, Sent, Done, Quota, Status, ModeCreate, ToSend, LastAccess"
+			 + " Stratum, QA.AgentId, Sent, Done, Quota, Status, ModeCreate, ToSend, LastAccess"
 			 + " FROM QuotasAgent AS QA, CapiAgent AS CA"
 			 + " WHERE (QA.Stratum = @Stratum AND QA.AgentId = @AgentId AND QA.AgentId = CA.AgentId)");
 
@@ -126,7 +126,7 @@ namespace Torrira.Common.Data
 			IProviderFactory factory = ProviderFactory.Instance;
 			IDbCommand command = factory.GetSqlCommand(connection,
 			"SELECT "
-			+ " Stratum, AgentId, Sent, Done, Quota, Status, ModeCreate, ToSend, LastAccess"
+			+ " Stratum, QA.AgentId, Sent, Done, Quota, Status, ModeCreate, ToSend, LastAccess"
 			+ " FROM QuotasAgent AS QA, CapiAgent AS CA"
 			+ " WHERE (QA.AgentId = @AgentId AND QA.AgentId = CA.AgentId)");
 
@@ -382,7 +382,7 @@ namespace Torrira.Common.Data
 		{
 			IDbCommand command = ProviderFactory.Instance.GetSqlCommand(connection,
 			 "SELECT "
-			 + " Stratum, AgentId, Sent, Done, Quota, Status, ModeCreate, ToSend, LastAccess"
+			 + " Stratum, QA.AgentId, Sent, Done, Quota, Status, ModeCreate, ToSend, LastAccess"
 			 + " FROM QuotasAgent AS QA, CapiAgent AS CA"
 			 + " WHERE QA.AgentId = CA.AgentId");
 
