@@ -154,6 +154,7 @@ namespace Torrira.Common.Data
 				{
 					TransfertObject to = new TransfertObject();
 
+					to.Id = reader.GetInt32(ordinal_Id);
 					to.Filename = reader.GetString(ordinal_Filename);
 					to.Filesize = reader.GetInt32(ordinal_Filesize);
 					to.Status = reader.GetInt32(ordinal_Status);
