@@ -43,11 +43,14 @@ namespace Torrira.Common.DataLayer
 
 		public DataCollection(DataCollection iteValue)
 		{
+			_objectType = iteValue.ObjectType;
 			this.AddRange(iteValue);
 		}
 
 		public DataCollection(DataObject[] iteValue)
 		{
+			if (iteValue.Length > 0)
+				_objectType = iteValue[0].GetType();
 			this.AddRange(iteValue);
 		}
 
