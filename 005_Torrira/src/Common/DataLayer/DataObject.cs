@@ -80,7 +80,7 @@ namespace Torrira.Common.DataLayer
 
         public void MarkDeleted()
         {
-            _state = _state != DataState.Inserted ? DataState.Deleted : _state;
+            _state = _state != DataState.Inserted ? DataState.Deleted : DataState.Unchanged;
         }
 
         public void MarkInserted()
