@@ -25,7 +25,10 @@ namespace Torrira.Common.DataSecurity
 			ICryptoTransform decrypt = Algorithm.CreateDecryptor();
 			CryptoStream cryptStream = new CryptoStream(input, decrypt, CryptoStreamMode.Read);
 			byte[] result = new byte[input.Length];
-			cryptStream.Read(result, 0, result.Length);
+			int offset = 0;
+			int read;
+			while (offset < result.Length && (read = cryptStream.Read(result, offset, result.Length - offset)) > 0)
+				offset += read;
 			cryptStream.Close();
 			return result;
 		}
