@@ -495,6 +495,7 @@ namespace Torrira.Common.DirSrvSecurity
 			}
 			catch
 			{
+				throw;
 			}
 		}
 
@@ -774,7 +775,7 @@ namespace Torrira.Common.DirSrvSecurity
 						new VxDbParameter( VxDbType.MsSql, "@contextName",_contextName),
 						new VxDbParameter( VxDbType.MsSql, "@userName",_userName)
 					});	
-				if ( DBNull.Value == result)
+				if (result == null || DBNull.Value == result)
 				{
 					return false;
 				}
