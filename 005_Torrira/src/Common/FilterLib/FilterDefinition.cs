@@ -479,7 +479,7 @@ namespace Torrira.Common.FilterLib {
             this.projectId = projectId;
             this.userTimeZone = userTimeZone;
             this.maxResults = maxResults;
-            this.is4ASEnabled = true;
+            this.is4ASEnabled = isA4SEnabled;
 
             // The parser is built once against the project's questionnaire, so every query from
             // this instance uses that questionnaire to resolve questions and ranges.
@@ -596,9 +596,8 @@ namespace Torrira.Common.FilterLib {
                 filterDefinition.UserGMTHourBias = InternationalService.Instance.GetTimeZoneGMTBias(this.userTimeZone);
                 filterDefinition.UserTimeZone = this.userTimeZone;
 
-                // Only the equation is parsed here, not GetFinalEquation, so the case restriction
-                // is not part of this query.
-                ParsingResult result = parser.ParseEquation(filterDefinition.Equation);
+                // The final equation is parsed here, so the case restriction is part of this query.
+                ParsingResult result = parser.ParseEquation(filterDefinition.GetFinalEquation());
                 if (parser.HasError)
                     throw new RespondentFilterException(parser.ParsingErrorMessage);
                 RespondentFilterGenerator generator = new RespondentFilterGenerator();
