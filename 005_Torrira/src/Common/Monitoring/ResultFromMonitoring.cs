@@ -86,6 +86,7 @@ namespace Torrira.Common.Monitoring
 				recordedSessionInfo.MonitoringStartDateTime = Convert.ToDateTime(node.Attributes["StartTime"].Value);
 				recordedSessionInfo.MonitoringEndDateTime = Convert.ToDateTime(node.Attributes["EndTime"].Value);
 				recordedSessionInfo.SessionStatus = 0; //Not qualified
+				validQuestionsMonitoredCount = 0;
 
 				// If monitoring goal is not null, has been defined
 
