@@ -62,10 +62,10 @@ namespace Torrira.Common.Monitoring
         private DataSet GetActiveSessionDataSetFromCache(DirectoryServerClient dirSrv, bool _forMonitoring, string _userName, string _context, List<int> _projectFilter)
         {
             VxLogger.Instance.LogDebug(string.Format("SessionsDefinition.GetActiveSessionDataSetFromCache Starting for user {0}/{1}; for monitoring: {2}", _context, _userName, _forMonitoring));
-            // The key combines user, context and every project id in filter order, each followed
-            // by a comma, so [3,12] gives "...3,12," and a different order produces a separate
-            // cache entry. An empty filter yields only user and context.
-            string key = ACTIVESESSIONS_CACHE + _userName + _context;
+            // The key combines user, context, the monitoring flag and every project id in filter
+            // order, each followed by a comma, so [3,12] gives "...3,12," and a different order
+            // produces a separate cache entry. An empty filter yields only user, context and flag.
+            string key = ACTIVESESSIONS_CACHE + _userName + _context + (_forMonitoring ? "|M|" : "|A|");
             foreach (int _project in _projectFilter) key += _project.ToString() + ",";
             VxLogger.Instance.LogDebug(string.Format("SessionsDefinition.GetActiveSessionDataSetFromCache Generated cache key: {0}", key));
 
