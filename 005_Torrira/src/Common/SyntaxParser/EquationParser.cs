@@ -320,10 +320,10 @@ namespace Torrira.Common.SyntaxParser
 						int nSmallValue = Convert.ToInt32(sSmallValue);
 						int nBigValue = Convert.ToInt32(sBigValue);
 
-						// Bounds are 1-based choice numbers taken in the given order, so a
-						// reversed range such as "#5-#2" adds nothing. Numbers past ChoiceCount
+						// Bounds are 1-based choice numbers in either order, so "#5-#2" covers
+						// the same choices as "#2-#5". Numbers past ChoiceCount
 						// stop the loop, and choices with an empty code are skipped.
-						for (int i = nSmallValue; i <= nBigValue; i++)
+						for (int i = Math.Min(nSmallValue, nBigValue); i <= Math.Max(nSmallValue, nBigValue); i++)
 						{
 							if (i > question.ChoiceCount)
 								break;
