@@ -226,7 +226,7 @@ namespace Torrira.Data
         }
 
         /// <summary>
-        /// The ID is passed as a string; the client is never disposed here.
+        /// The ID is passed as a string; the client is disposed once the query has run.
         /// </summary>
         public static bool CheckIfAgentExistsInScheduleResources(int agentID)
         {
@@ -236,7 +236,15 @@ namespace Torrira.Data
             VxDbParameter[] parms = new VxDbParameter[] {
                                              new VxDbParameter(VxDbType.SqlServer, "@ResourceID", agentID.ToString())
                                              };
-            dsAgentsInSchedule = db.ExecuteQuery(sql, parms);
+            try
+            {
+                dsAgentsInSchedule = db.ExecuteQuery(sql, parms);
+            }
+            finally
+            {
+                if (db != null)
+                    db.Dispose();
+            }
 
             // Assumes the query always returns at least one table; any matching row counts as
             // existing.
@@ -250,15 +258,26 @@ namespace Torrira.Data
         public static void CreateAgentAsResource(int agentID, string agentName)
         {
             VxDbClient db = null;
-            db = BaseBusinessClass.CreateSystemDbClient();
-            VxDbParameter[] parms = new VxDbParameter[] {
+            try
+            {
+                db = BaseBusinessClass.CreateSystemDbClient();
+                VxDbParameter[] parms = new VxDbParameter[] {
                                              new VxDbParameter(VxDbType.SqlServer, "@ResourceID", agentID) ,
                                              new VxDbParameter(VxDbType.SqlServer, "@ResourceName", agentID) ,
                                              new VxDbParameter(VxDbType.SqlServer, "@ResourceDesc", "AGENT CAPI : " + agentName.ToUpper()) ,
                                              new VxDbParameter(VxDbType.SqlServer, "@ResourceEmail", ""),
                                              new VxDbParameter(VxDbType.SqlServer, "@EnableEmailReminders", 0)
                                              }; 
-            db.ExecuteStoredProc("Resource_Add", parms);
+                db.ExecuteStoredProc("Resource_Add", parms);
+            }
+            finally
+            {
+                if (db != null)
+                {
+                    db.Dispose();
+                    db = null;
+                }
+            }
             
         }
 
