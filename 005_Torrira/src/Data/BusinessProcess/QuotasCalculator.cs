@@ -101,6 +101,7 @@ namespace Torrira.Data.BusinessProcess
             if (GetQuotaCalculationTaskIsAlive(_projectID))
             {
                 // no need to stat a second one
+                masterSqlAppLock.ReleaseLock(true);
                 return false;
 
 
