@@ -71,9 +71,10 @@ namespace Torrira.Data.BusinessProcess
         /// </summary>
         protected override void TaskProcess()
         {
+            VxDbClient projectClient = null;
             try
             {
-                VxDbClient projectClient = CreateProjectDbClient(projectId);
+                projectClient = CreateProjectDbClient(projectId);
                 progress = 0;
                 if (resetOnly)
                 {
@@ -106,6 +107,11 @@ namespace Torrira.Data.BusinessProcess
             finally
             {
                 progress = 100;
+                if (projectClient != null)
+                {
+                    projectClient.Dispose();
+                    projectClient = null;
+                }
             }
         }
 
