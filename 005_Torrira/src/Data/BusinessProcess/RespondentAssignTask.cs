@@ -133,7 +133,8 @@ namespace Torrira.Data.BusinessProcess
 							$" [ResIntervCall]={sqlAgent}, " +
 							$" [Location] = '{location}', " +
 							$" [modifiedBy] = {userId}, "+
-                            $" [modified] = GETUTCDATE() ";
+                            $" [modified] = GETUTCDATE() " +
+                            (sqlTake.Length > 0 ? $" WHERE [ResRespondent] IN (SELECT {sqlTake} [ResRespondent] FROM [Respondent] {(updateParams.Selection == SelectionEnum.Random ? "ORDER BY NEWID()" : "ORDER BY [ResRespondent]")} )" : "");
                 parameters = null;
 
             }
