@@ -76,12 +76,11 @@ namespace Torrira.Data.BusinessProcess
             filter = "DELETE TOP (" + MaxRecCnt + ") FROM Respondent WHERE ResRespondent IN (" + filter + ") AND Location <> 'CAPIClient'";
             
 			VxDbClient client = BaseBusinessClass.CreateProjectDbClient(projectId);
-			client.ExecuteNonQuery(filter);
-
-            if (client.ExecuteQuery(qry).Tables[0].Rows[0][0].ToString() != "0")
-            {
-                DeleteAllRespondents();
-            }
+			do
+			{
+				client.ExecuteNonQuery(filter);
+			}
+			while (client.ExecuteQuery(qry).Tables[0].Rows[0][0].ToString() != "0");
 
             RespondentsManager.WriteRespondentModifLog("", RespondentsManager.RespondentModifLogAction.DeleteAll,
                     "", "", "", changeSource.ToString(), this.UserId,
