@@ -230,12 +230,15 @@ namespace Torrira.Data.BusinessProcess
             {
                 VxDbClient systemClient = CreateSystemDbClient();
 
+                // With no questions selected, IN (NULL) matches nothing but still returns the columns.
+                string questionsIn = (options.questionsToInclude != null && options.questionsToInclude.Count > 0) ? GetQuestionInValuesSQL() : " (NULL) ";
+
                 string query = "SELECT Alias AS QuestionAlias, mText.Text AS MessageToInterviewer, lText.Text AS QuestionLongLabel, sText.Text AS QuestionShortLabel "
                     + "FROM Question q "
                     + "LEFT OUTER JOIN LabelContent mText on q.Message = mText.Id AND mText.Questionnaire = @QID AND mText.Language = @Lang "
                     + "LEFT OUTER JOIN LabelContent lText on q.LongLabel = lText.Id AND lText.Questionnaire = @QID AND lText.Language = @Lang "
                     + "LEFT OUTER JOIN LabelContent sText on q.ShortLabel = sText.Id AND sText.Questionnaire = @QID AND sText.Language = @Lang "
-                    + "WHERE (q.Questionnaire = @QID) AND (q.Alias IN " + GetQuestionInValuesSQL() + ") ";
+                    + "WHERE (q.Questionnaire = @QID) AND (q.Alias IN " + questionsIn + ") ";
 
                 VxDbParameter questionnaireParam = new VxDbParameter(VxDbType.Int, "@QID", (int)GetQuestionnaireID());
                 VxDbParameter langParam = new VxDbParameter(VxDbType.Int, "@Lang", options.listingLanguage);
