@@ -131,6 +131,10 @@ namespace Torrira.Data.BusinessProcess
                             $" [ResNextIntervCall]={sqlAgent}, " +
                             $" [modifiedBy] = {userId}, "+
                             $" [modified] = GETUTCDATE() ";
+                if (sqlTake != "")
+                {
+                    SQL_TmpAssignQuery += $" WHERE [ResRespondent] IN (SELECT {sqlTake} [ResRespondent] FROM (SELECT [ResRespondent], ROW_NUMBER() OVER (ORDER BY [ResRespondent]) AS RowNum FROM [Respondent]) stateSelectedRespondent {sqlSort} )";
+                }
                 parameters = null;
 
             }
