@@ -186,13 +186,14 @@ namespace Torrira.Data.BusinessProcess
                     {
                         // Cache keys are ResponseKey strings; this prefix test collects every
                         // cached question of this respondent. A respondent id that is a prefix of
-                        // another id also matches, so the other respondent's cached rows are sent
-                        // along.
+                        // another id also matches the key, so each row's respondent is compared
+                        // too.
                         if (((string)dic.Key).StartsWith(respondentId))
                         {
                             foreach (DataRow dr in ((DataSet)dic.Value).Tables[0].Rows)
                             {
-                                responsesChanged.ImportRow(dr);
+                                if (string.Equals(dr["RpsRespondent"].ToString(), respondentId, StringComparison.OrdinalIgnoreCase))
+                                    responsesChanged.ImportRow(dr);
                             }
                         }
                     }
@@ -220,12 +221,12 @@ namespace Torrira.Data.BusinessProcess
 
         public DataSet InitRespondents(string _resFilter)
         {
-            // The mode and filter are set here, after the overload below would set them. The
-            // overload calls InitMode again and switches the mode back to WithQuestionList, and it
-            // only stores the filter when respondents is null.
+            // The overload runs first: its InitMode switches the mode to WithQuestionList and
+            // clears the remembered filter, so the mode and filter are set after it returns.
+            DataSet ds = InitRespondents(_resFilter, null);
             InitMode(InitalizingMode.WithoutQuestionList);
             latestResFilter = _resFilter;
-            return InitRespondents(_resFilter, null);
+            return ds;
         }
 
         public DataSet InitRespondents(string _resFilter, ArrayList _questions)
@@ -236,6 +237,7 @@ namespace Torrira.Data.BusinessProcess
             if (respondents == null)
             {
                 latestResFilter = _resFilter;
+                latestQuestionsList = _questions;
                 respondents = Respondents.FindRespondent(projectId, _questions, userTimeZone, _resFilter);
             }
 
@@ -248,6 +250,7 @@ namespace Torrira.Data.BusinessProcess
             if (respondents == null)
             {
                 latestFilter = _filter;
+                latestQuestionsList = _questions;
                 respondents = Respondents.GetRespondents(projectId, _filter, _questions, userTimeZone);
             }
 
@@ -261,6 +264,7 @@ namespace Torrira.Data.BusinessProcess
             {
                 latestFilter = _filter;
                 latestKeywordFilter = _keyWordFilter;
+                latestQuestionsList = _questions;
                 respondents = Respondents.GetRespondents(projectId, _filter, _questions, userTimeZone, _keyWordFilter);
             }
 
@@ -684,10 +688,10 @@ namespace Torrira.Data.BusinessProcess
             if (_filterDefinition != null)
                 strQuery = Respondents.GetFilteredRespondentQuery(projectId, _filterDefinition, false, userTimeZone);
             else
-                strQuery = "SELECT RpsRespondent, projectId, Location FROM Respondent";
+                strQuery = "SELECT ResRespondent, projectId, Location FROM Respondent";
             
             // The inner query is aliased resp and joined on resp.resRespondent, so a filter query
-            // must return a ResRespondent column. The default query returns RpsRespondent,
+            // must return a ResRespondent column. The default query returns ResRespondent,
             // projectId and Location from Respondent.
             strQuery = " SELECT RpsRespondent, RpsQuestion, RpsMatrix, RpsMention, RpsContent, resp.projectId, Location " +
                         " FROM Response INNER JOIN " +
@@ -861,9 +865,12 @@ namespace Torrira.Data.BusinessProcess
             }
             else if (latestKeywordFilter != null)
             {
-                // latestQuestionsList is never assigned, so the reload always passes a null
-                // question list.
+                // The reload passes the question list stored by the earlier call.
                 InitRespondents(latestFilter, latestQuestionsList, latestKeywordFilter);
+            }
+            else if (latestResFilter != null)
+            {
+                InitRespondents(latestResFilter, latestQuestionsList);
             }
             else
             {
