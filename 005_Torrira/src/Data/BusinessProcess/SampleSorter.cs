@@ -56,7 +56,7 @@ namespace Torrira.Data.BusinessProcess
                     switch (strColumnName)
                     {
                     case "$A":
-                        strOrderby+="cast([ResCallCount] AS varchar)";
+                        strOrderby+="RIGHT('0000000000'+cast([ResCallCount] AS varchar(10)),10)";
                         break;
 
                     case "$I":
