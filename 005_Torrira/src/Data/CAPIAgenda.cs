@@ -14,16 +14,16 @@ namespace Torrira.Data
     {
         /// <summary>
         /// Counts activities for the agent that overlap the open window around the appointment.
-        /// With an interval of 30 the bounds are RVDate -29 min and +29 min; each of the two bounds
-        /// and RVDate itself is tested against every activity's start-to-end span.
+        /// With an interval of 30 the bounds are RVDate -29 min and +29 min; every activity whose
+        /// start-to-end span overlaps that window is counted.
         /// </summary>
         public static int GetNumberOfActivitiesInRange(int _agentID, DateTime _rvDate, int _intervalInMinutes)
         {
             VxDbClient db = BaseBusinessClass.CreateSystemDbClient();
 
-            // Only the two bounds and the centre are tested, so an activity lying fully between
-            // them without covering any of those three points is not counted.
-            string sql = "declare @MinDate DateTime declare @MaxDate DateTime set @minDate = DateAdd(mi,-@IntervalInMinutes+1,@RVDate) set @maxDate = DateAdd(mi,@IntervalInMinutes-1,@RVDate) select count(*) from Activity a inner join ActivityResource ar on a.ActivityId=ar.ActivityId where ar.ResourceID=@ResourceId and ( @minDate between a.StartDateTimeUTC and DateAdd(ss,a.Duration,a.StartDateTimeUTC) or @maxDate between a.StartDateTimeUTC and DateAdd(ss,a.Duration,a.StartDateTimeUTC) or @RVDate between a.StartDateTimeUTC and DateAdd(ss,a.Duration,a.StartDateTimeUTC) ) ";
+            // An activity is counted when its start-to-end span overlaps the window between
+            // the two bounds, including one lying fully inside it.
+            string sql = "declare @MinDate DateTime declare @MaxDate DateTime set @minDate = DateAdd(mi,-@IntervalInMinutes+1,@RVDate) set @maxDate = DateAdd(mi,@IntervalInMinutes-1,@RVDate) select count(*) from Activity a inner join ActivityResource ar on a.ActivityId=ar.ActivityId where ar.ResourceID=@ResourceId and ( a.StartDateTimeUTC <= @maxDate and DateAdd(ss,a.Duration,a.StartDateTimeUTC) >= @minDate ) ";
             
             VxDbParameter[] parms = new VxDbParameter[] {
                                         new VxDbParameter(VxDbType.SqlServer, "@ResourceId", _agentID),
