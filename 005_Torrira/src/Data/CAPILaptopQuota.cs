@@ -104,6 +104,8 @@ namespace Torrira.Data
 
                 DataTable dtQuota;
                 dtQuota = dsQuota.Tables[0];
+                for (int i = 1; i < dsQuota.Tables.Count; i++)
+                    dtQuota.Merge(dsQuota.Tables[i]);
                 dtQuota.TableName = "Quota";
                 dsQuota.Tables.Clear();
                 dsProjects.Tables.Add(dtQuota);
