@@ -245,6 +245,7 @@ namespace Torrira.Data
                 {
                     if (drFind[0]["ActionID"] != drResultCodeAction["ActionID"])
                     {
+                        if (drResultCodeAction["ActionID"].ToString().Trim() == "") drResultCodeAction["ActionID"] = 0;
                         query = "update CAPIResultCodeActions set ActionID = " + drResultCodeAction["ActionID"].ToString() + " where INTCode = '" + drResultCodeAction["Code"].ToString().Replace("'", "''") + "'";
                     }
                 }
