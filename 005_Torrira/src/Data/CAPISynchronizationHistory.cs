@@ -90,8 +90,8 @@ namespace Torrira.Data
                 prmt[0] = new VxDbParameter(VxDbType.Number, "@ID", newHistoryID);
                 prmt[1] = new VxDbParameter(VxDbType.Number, "@AgentID", _agentID);
                 prmt[2] = new VxDbParameter(VxDbType.Number, "@SynchronizationID", _synchronizationID);
-                prmt[3] = new VxDbParameter(VxDbType.Number, "@DatetimeCreated", DateTime.Now.ToUniversalTime());
-                prmt[4] = new VxDbParameter(VxDbType.Number, "@HistoryText", _historyText);
+                prmt[3] = new VxDbParameter(VxDbType.DateTime, "@DatetimeCreated", DateTime.Now.ToUniversalTime());
+                prmt[4] = new VxDbParameter(VxDbType.String, "@HistoryText", _historyText);
                 
                 dbClient.ExecuteQuery(query, prmt);
 

@@ -25,6 +25,9 @@ namespace Torrira.Common.DataAccessLayer
         String,
         Text,
         Char,
-        Parameterized
+        Parameterized,
+        DateTime,
+        NVarChar,
+        VarChar
     }
 }
