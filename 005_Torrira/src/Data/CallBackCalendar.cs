@@ -45,7 +45,14 @@ namespace Torrira.Data
             VxDbClient client = CreateProjectDbClient((int)_projectId);
             // Adds a table named "Calendar" to the dataset, so calling this twice on the same
             // dataset, or after Fill, throws because the name is already taken.
-            client.ExecuteQuery(SqlCalendarTimeZone, _dataset.Tables.Add(_tableCalendar));
+            try
+            {
+                client.ExecuteQuery(SqlCalendarTimeZone, _dataset.Tables.Add(_tableCalendar));
+            }
+            finally
+            {
+                client.Dispose();
+            }
         }
 
 
@@ -53,8 +60,15 @@ namespace Torrira.Data
         {
             VxDbClient client = CreateProjectDbClient((int)_projectID);
             // Always returns one row; each key missing from the table comes back as DBNull.
-            client.ExecuteQuery(SqlCalendar, _dataset.Tables.Add(_tableCalendar));
-            client.ExecuteQuery(_sqlDisabledDates, _dataset.Tables.Add(_tableDisabledDates));
+            try
+            {
+                client.ExecuteQuery(SqlCalendar, _dataset.Tables.Add(_tableCalendar));
+                client.ExecuteQuery(_sqlDisabledDates, _dataset.Tables.Add(_tableDisabledDates));
+            }
+            finally
+            {
+                client.Dispose();
+            }
         }
 
 
