@@ -51,7 +51,7 @@ namespace Torrira.Data
 			int count = _dataTable.Rows.Count;
 			// Existing shifts are marked deleted rather than cleared, so the save removes them
 			// from the database.
-			for (int i = 0; i < count; i++)
+			for (int i = count - 1; i >= 0; i--)
 			{
 				_dataTable.Rows[i].Delete();
 			}
