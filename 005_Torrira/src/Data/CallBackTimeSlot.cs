@@ -76,9 +76,9 @@ namespace Torrira.Data
                 // and yields only the table's column definition.
                 add = " where TslNumber <0";
             }
-            // The format string has no placeholders, so the time zone conversions are computed but
-            // never reach the query and times come back as stored.
-            string _sql = string.Format ("select * from TimeSlot " + add, 
+            // Start and end times are converted to the user's time zone, matching the conversion
+            // back to UTC in UpdateUnmodified.
+            string _sql = string.Format ("select TslNumber, TslWeekDay, {0}, {1}, TslTimeSlot, projectId, modifiedBy, modified, MaxCounter, ResetOnLevelChange, TimeSlotUsageRange, TimeSlotRestrictionOverride from TimeSlot " + add, 
                 InternationalService.Instance.ConvertSqlUTCDateTimeToUserDateTime("tslstarttime", "tslstarttime", true, _userTimeZone),
                 InternationalService.Instance.ConvertSqlUTCDateTimeToUserDateTime("tslendtime", "tslendtime", true, _userTimeZone));
             vXDb.ExecuteQuery(_sql, _dataset.Tables.Add(_tablename), true);
@@ -137,13 +137,12 @@ namespace Torrira.Data
         public int GetTimeSlotCounters(int _projectId,int _tslNumber)
         {
             VxDbClient vxdb = BaseBusinessClass.CreateProjectDbClient(_projectId);
-            // The result has a single column, so the [1] index in the return line is outside that
-            // row's columns.
+            // The result has a single column, read by the [0] index in the return line.
             string _sql = "Select TotalLevels = count(*) from TimeSlotCounter where tslNumber = " + _tslNumber;
             System.Data.DataSet ds = new DataSet();
             ds.Tables.Add(new System.Data.DataTable("Result"));
             vxdb.ExecuteQuery(_sql, ds.Tables[0], true);
-            return (int)ds.Tables[0].Rows[0][1];
+            return (int)ds.Tables[0].Rows[0][0];
         }
 
         public void Fill(uint _projectId, System.Data.DataSet _dataset, string _tablename,int _userTimeZone)
