@@ -69,7 +69,7 @@ namespace Torrira.Data
 
             VxDbParameter[] oParams = new VxDbParameter[] 
 			{
-				new VxDbParameter(VxDbType.Int,"@ActionType",_actionType)
+				new VxDbParameter(VxDbType.NVarChar,"@ActionType",_actionType)
 			};
 
             return database.ExecuteQuery(sQuery.ToString(), oParams);
