@@ -27,7 +27,7 @@ namespace Torrira.Data
         }
 
         /// <summary>
-        /// Joins all enabled criteria of the user with AND; e.g. "A" and "B" become "A AND B".
+        /// Joins all enabled criteria of the user with AND; e.g. "A" and "B" become "(A) AND (B)".
         /// Returns an empty string when the user has none.
         /// </summary>
         public string GetUserCaseRestrictionAcces(uint _projectId, int _userId)
@@ -45,11 +45,11 @@ namespace Torrira.Data
                 {
                     if (rownum == 0)
                     {
-                        cond.Append(dr["Criterion"]);
+                        cond.Append("(" + dr["Criterion"]?.ToString() + ")");
                     }
                     else
                     {
-                        cond.Append(" AND " + dr["Criterion"]?.ToString());
+                        cond.Append(" AND (" + dr["Criterion"]?.ToString() + ")");
                     }
 
                     rownum++;
