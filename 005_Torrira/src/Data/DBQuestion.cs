@@ -421,15 +421,11 @@ namespace Torrira.Data
             dt.Columns.Add(new DataColumn("AttD", Type.GetType("System.Boolean")));
 
             this.AssertQuestionData();
-            // The row count comes from the question's ChoiceCount column, not from the choices
-            // table. If that field is larger than choices.Rows.Count, choices.Rows[i] throws; if
-            // it is smaller, trailing codes are left out.
-            int choiceCount = VxDataSetAccessor.GetFieldIntValue(questionData, "ChoiceCount", 0);
-            for (int i = 0; i < choiceCount; i++)
+            // The row count comes from the loaded choices table, not from the question's
+            // ChoiceCount column, so every loaded code is listed.
+            for (int i = 0; i < choices.Rows.Count; i++)
             {
                 DataRow newRow = dt.NewRow();
-                // GetChoiceCode returns "" for an index past the loaded rows, and GetChoiceLabel
-                // then falls back through language lookups to "".
                 newRow["Code"] = GetChoiceCode(i);
                 newRow["Label"] = GetChoiceLabel(i, _language);
                 newRow["Language"] = _language;
