@@ -259,8 +259,8 @@ namespace Torrira.Data
               internal void AssertQuestionSerie()
               {
                      this.AssertQuestionList();
-                     // The series table is built once and is not cleared by Reset, so it keeps its
-                     // first contents until the object is reloaded.
+                     // The series table is built once and keeps its contents until Reset clears
+                     // it.
                      if (questionSeries == null)
                      {
                             questionSeries = new Hashtable();
@@ -372,15 +372,12 @@ namespace Torrira.Data
                      }
               }
 
-              // this method triggers the loading of the questionnaire from the database
-              // when needed.
-              // This allows the DBQuestionnaire object to be created (DBFactory.Open...)
-              // without going to the database. Any of its properties or methods will
-              // then trigger the reload if needed.
+              // A questionnaire is used once opened (Open/OpenFromProject); its tables are then
+              // loaded lazily by the other Assert methods. Unopened, there is no ID to load from.
               private void AssertQuestionnaireIsOpened()
               {
                      if (this.dirsrvQuestionnaire == null)
-                            this.Load(this.ID);
+                            throw new InvalidOperationException("The questionnaire is not opened.");
               }
               #endregion Assert Methods
 
@@ -563,9 +560,11 @@ namespace Torrira.Data
                      {
                             // Reset clears only the cached data. The directory-server
                             // questionnaire is kept, so the next access reloads everything from
-                            // the database for the same ID. Procedures, rotations and question
-                            // series are not cleared here.
+                            // the database for the same ID.
                             this.questionAliases = null;
+                            this.procedures = null;
+                            this.rotations = null;
+                            this.questionSeries = null;
                             this.languages = null;
                             primaryLanguage = null;
                             this.interruptionCodes = null;
@@ -640,11 +639,10 @@ namespace Torrira.Data
               {
                      List<DBQuestion> questions = new List<DBQuestion>();
                      this.AssertQuestionList();
-                     // Only questions that have already been created and cached are checked here,
-                     // not every row of the question list.
-                     foreach (DBQuestion question in this.questions.Values)
+                     // Every row of the question list is checked, in position order.
+                     foreach (DBQuestion question in this.QuestionList)
                      {
-                            if (question.IsCompletionQuestion)
+                            if (question != null && question.IsCompletionQuestion)
                                    questions.Add(question);
                      }
 
