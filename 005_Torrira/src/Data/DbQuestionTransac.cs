@@ -74,6 +74,20 @@ namespace Torrira.Data
 			VxDbClient systemDbClient = CreateSystemDbClient();
 			QuestionnaireTransactionManager mngr = new QuestionnaireTransactionManager(systemDbClient, questionBdId, questionAlias, _userId);
 
+			// A code that is still pending as new keeps its add entry, which takes the new label.
+			VxDbParameter[] pendingAddParameters = new VxDbParameter[4]
+			{
+				new VxDbParameter(VxDbType.Int32, "@questionnaireId", questionBdId),
+				new VxDbParameter(VxDbType.Int32, "@choiceCode", _choiceCode),
+				new VxDbParameter(VxDbType.Int32, "@questionAlias", questionAlias),
+				new VxDbParameter(VxDbType.Int32, "@Language", _languageId)
+			};
+			if (Convert.ToInt32(systemDbClient.ExecuteQuery(COUNT_PENDING_ADD, pendingAddParameters).Tables[0].Rows[0][0]) > 0)
+			{
+				AddNewCode(_choiceCode, _languageId, _choiceLabel, _userId);
+				return;
+			}
+
 			VxDbParameter[] deletePendingParameters = new VxDbParameter[4]
 			{
 				new VxDbParameter(VxDbType.Int32, "@questionnaireId", questionBdId),
@@ -250,8 +264,8 @@ namespace Torrira.Data
 
 
 		/// <summary>
-		/// Adds the number of pending ChangeCodeLabel transactions to the count passed in. For
-		/// example, 5 actual choices with 2 pending relabels returns 7.
+		/// Adds the number of pending AddNewCode transactions to the count passed in. For
+		/// example, 5 actual choices with 2 pending new codes returns 7.
 		/// </summary>
 		internal int GetPendingChoiceCount(int _actualChoiceCount)
 		{
@@ -265,7 +279,7 @@ namespace Torrira.Data
 				new VxDbParameter(VxDbType.Int32, "@questionnaireId", questionBdId),
 				new VxDbParameter(VxDbType.Int32, "@questionAlias", questionAlias),
 				new VxDbParameter(VxDbType.Int32, "@status", TransactionStatus.Pending),
-				new VxDbParameter(VxDbType.Int32, "@actionCommand", TransactionCommand.ChangeCodeLabel.ToString())
+				new VxDbParameter(VxDbType.Int32, "@actionCommand", TransactionCommand.AddNewCode.ToString())
 			};
 
 			DataSet dsTemp = client.ExecuteQuery(_strQuery, parameters);
@@ -328,7 +342,7 @@ namespace Torrira.Data
 				{
 					if (_languageValue == _language)
 					{
-						if (tp == TransactionParametere.Label)
+						if (tp == TransactionParametere.Label && _currenttransId == _lastTransId)
 						{
 							return (string)row["parameterValue"];
 						}
@@ -349,6 +363,7 @@ namespace Torrira.Data
 						_languageValue = (string)row["parameterValue"];
 						break;
 				}
+				_lastTransId = _currenttransId;
 				rowCount++;
 			}
 			return null;
@@ -370,6 +385,10 @@ namespace Torrira.Data
 			"\tT.questionAlias = @questionAlias AND" +
 			"\tT.questionnaireId= @questionnaireId AND" +
 			"\tT.status = 0";
+		const string COUNT_PENDING_ADD = "SELECT COUNT(*) FROM questionnaireTransaction T JOIN questionnaireTransactionParam P" +
+			" on P.transactionId = T.transactionId and P.parameterName = 'Language' and P.parameterValue = @Language" +
+			" JOIN questionnaireTransactionParam PP on PP.transactionId = T.transactionId and PP.parameterName = 'Id' and PP.parameterValue = @choiceCode" +
+			" WHERE T.questionAlias = @questionAlias AND T.questionnaireId = @questionnaireId AND T.status = 0 AND T.actionCommand = 'AddNewCode'";
 
 		#endregion
 
