@@ -50,8 +50,8 @@ namespace Torrira.Data
                 new VxDbParameter(VxDbType.Int,"@ServerId", _serverId)
                 , new VxDbParameter(VxDbType.Int,"@webSpaceId", _webSpaceId)
                 , new VxDbParameter(VxDbType.Int,"@ProjectId", _projectId)
-                , new VxDbParameter(VxDbType.Int,"@fromDate", oFromDate)
-                , new VxDbParameter(VxDbType.Int,"@toDate", oToDate)
+                , new VxDbParameter(VxDbType.DateTime,"@fromDate", oFromDate)
+                , new VxDbParameter(VxDbType.DateTime,"@toDate", oToDate)
             };
 
             return oDatabase.ExecuteStoredProc("sp_GetIntWebProjectStatsLog", oParameters);
@@ -73,8 +73,8 @@ namespace Torrira.Data
                 new VxDbParameter(VxDbType.Int,"@ServerId", _serverId)
                 , new VxDbParameter(VxDbType.Int,"@webSpaceId", _webSpaceId)
                 , new VxDbParameter(VxDbType.Int,"@ProjectId", _projectId)
-                , new VxDbParameter(VxDbType.Int,"@fromDate", oFromDate)
-                , new VxDbParameter(VxDbType.Int,"@toDate", oToDate)
+                , new VxDbParameter(VxDbType.DateTime,"@fromDate", oFromDate)
+                , new VxDbParameter(VxDbType.DateTime,"@toDate", oToDate)
                 , new VxDbParameter(VxDbType.Int,"@userTimeZone", _userTimeZone)
                 , new VxDbParameter(VxDbType.Int,"@pageSize", _pageSize)
                 , new VxDbParameter(VxDbType.Int,"@currentPage", _currentPage)
@@ -98,8 +98,8 @@ namespace Torrira.Data
                 new VxDbParameter(VxDbType.Int,"@ServerId", _serverId)
                 , new VxDbParameter(VxDbType.Int,"@webSpaceId", _webSpaceId)
                 , new VxDbParameter(VxDbType.Int,"@ProjectId", _projectId)
-                , new VxDbParameter(VxDbType.Int,"@fromDate", oFromDate)
-                , new VxDbParameter(VxDbType.Int,"@toDate", oToDate)
+                , new VxDbParameter(VxDbType.DateTime,"@fromDate", oFromDate)
+                , new VxDbParameter(VxDbType.DateTime,"@toDate", oToDate)
                 , new VxDbParameter(VxDbType.Int,"@userTimeZone", _userTimeZone)
                 , new VxDbParameter(VxDbType.Int,"@pageSize", _pageSize)
                 , new VxDbParameter(VxDbType.Int,"@currentPage", _currentPage)
