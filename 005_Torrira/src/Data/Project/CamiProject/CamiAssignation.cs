@@ -125,33 +125,35 @@ END ", (int)SyncStatus.Error, EscapeSql(_userId), moduleId);
         }
 
         /// <summary>
-        /// Builds one batch with an update-or-insert per respondent, filtered by userId only and
-        /// not by module. New rows get userType 1 and syncStatus 1, not the requested status. An
+        /// Builds one batch with an update-or-insert per respondent, filtered by userId and
+        /// module. New rows get userType 1 and the requested status. An
         /// empty table runs nothing.
         /// </summary>
         private void ChangeSyncStatus(DataTable _respondents, SyncStatus _status)
         {
             var insertQuery = @"UPDATE CAMI_Assignation
 SET syncStatus = " + ((int)_status).ToString() + @" 
-WHERE userId = '{0}'
+WHERE userId = '{0}' AND moduleId = {1}
 IF @@ROWCOUNT = 0 
 BEGIN 
 
 INSERT INTO CAMI_Assignation 
 ( userType,
 userId ,
-syncStatus ) 
+syncStatus,
+moduleId ) 
 VALUES 
 ( 1 ,
 '{0}' ,
-1 ) 
+" + ((int)_status).ToString() + @",
+{1} ) 
 
 END ";
 
             StringBuilder batchQuery = new StringBuilder();
             foreach (DataRow respondentRow in _respondents.Rows)
             {
-                batchQuery.Append(string.Format(insertQuery, EscapeSql(respondentRow["ResRespondent"].ToString())) + "\r\n ");
+                batchQuery.Append(string.Format(insertQuery, EscapeSql(respondentRow["ResRespondent"].ToString()), moduleId) + "\r\n ");
             }
             if (batchQuery.Length > 0)
                 projDb.ExecuteNonQuery(batchQuery.ToString());
