@@ -28,6 +28,9 @@ namespace Torrira.Data.Project.CamiProject
         private RespondentsCamiFields respondentsCamiFields = new RespondentsCamiFields();
 
         private string prylosApplicationInstallationMessage = "Cami installation";
+
+        [NonSerialized]
+        private bool lastApplicationSendSucceeded;
         
         /// <summary>
         /// Constructeur
@@ -215,8 +218,11 @@ namespace Torrira.Data.Project.CamiProject
                         if (_overideApplicationStatus || _agent.IsAppInstalled == false)
                         {
                             this.SendApplicationToUser(_agent.UserName, _agent.CamiPhoneNumber, _agent.CamiCountryId);
-                            _agent.IsAppInstalled = true;
-                            _agent.Save();
+                            if (this.lastApplicationSendSucceeded)
+                            {
+                                _agent.IsAppInstalled = true;
+                                _agent.Save();
+                            }
                         }
                     }
                 }
@@ -459,6 +465,7 @@ namespace Torrira.Data.Project.CamiProject
             xmlCommand.Append("</message>");
 
             ServiceProviderRetVal resultSend = SendData(xmlCommand.ToString(), camiConfig.PrylosSendApplicationUrl);
+            this.lastApplicationSendSucceeded = (resultSend.Code == 0);
             if (resultSend.Code == 0)
             {
                 CamiEntries.InsertEntry(module, "Application sent with success User(Agent)", "", userId, synchDate, syncId);
