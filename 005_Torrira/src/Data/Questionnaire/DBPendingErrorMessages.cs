@@ -91,9 +91,9 @@ namespace Torrira.Data.Questionnaire
             VxDbClient dbClient = BaseBusinessClass.CreateSystemDbClient();
 
             VxDbParameter[] parameters = {
-                    new VxDbParameter(VxDbType.Int, "@Language", _language),
+                    new VxDbParameter(VxDbType.VarChar, "@Language", _language),
                     new VxDbParameter(VxDbType.Int, "@questionnaireId", _questionnaireId),                
-                    new VxDbParameter(VxDbType.Int,"@actionCommand", _labelcommand.ToString()),
+                    new VxDbParameter(VxDbType.VarChar,"@actionCommand", _labelcommand.ToString()),
                     new VxDbParameter(VxDbType.Int,"@status", TransactionStatus.Pending)
             };
 
@@ -114,9 +114,9 @@ namespace Torrira.Data.Questionnaire
             VxDbParameter[] parameters = {
                     new VxDbParameter(VxDbType.Int, "@QuestionnaireId", _questionnaireId),
                     new VxDbParameter(VxDbType.Int, "@QuestionAlias", _errorId),                
-                    new VxDbParameter(VxDbType.Int,"@ActionCommand", TransactionCommand.ChangeErrorMessageText.ToString()),
+                    new VxDbParameter(VxDbType.VarChar,"@ActionCommand", TransactionCommand.ChangeErrorMessageText.ToString()),
                     new VxDbParameter(VxDbType.Int,"@Status", TransactionStatus.Pending),
-                    new VxDbParameter(VxDbType.Int, "@Language", _language)
+                    new VxDbParameter(VxDbType.VarChar, "@Language", _language)
                 };
 
             QuestionnaireTransactionManager tm = new QuestionnaireTransactionManager(dbClient, _questionnaireId, _errorId, _userId);
