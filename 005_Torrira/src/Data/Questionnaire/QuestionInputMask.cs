@@ -24,7 +24,7 @@ namespace Torrira.Data.Questionnaire
         /// letter, digit or '_', and '*' takes anything. Any other mask character must match
         /// exactly. Example: mask "99-AA" accepts "12-ab" and rejects "1a-ab".
         /// </summary>
-        public InputValidationResult ValidateInput(string input)
+        public override InputValidationResult ValidateInput(string input)
         {
             string questionMask = Mask;
             string inputString = input;
@@ -100,7 +100,7 @@ namespace Torrira.Data.Questionnaire
         /// <summary>
         /// Only the length is checked: 4, 6 or 8 characters pass whatever they contain.
         /// </summary>
-        public InputValidationResult ValidateInput(string input)
+        public override InputValidationResult ValidateInput(string input)
         {
             if (input.Length == 8 || input.Length == 6 || input.Length == 4)
             {
@@ -141,7 +141,7 @@ namespace Torrira.Data.Questionnaire
         {
         }
 
-        public InputValidationResult ValidateInput(string input)
+        public override InputValidationResult ValidateInput(string input)
         {
             int atIndex = input.IndexOf("@");
 
@@ -171,7 +171,7 @@ namespace Torrira.Data.Questionnaire
         /// second part, and values too large for Int32 such as 10 digits fail. Without a dot the
         /// decimal part defaults to "0".
         /// </summary>
-        public InputValidationResult ValidateInput(string input)
+        public override InputValidationResult ValidateInput(string input)
         {
 
             string wholeNumberPortion = "";
@@ -254,7 +254,7 @@ namespace Torrira.Data.Questionnaire
             }
         }
         
-        public InputValidationResult ValidateInput(string input)
+        public override InputValidationResult ValidateInput(string input)
         {
             int val=0;
 
@@ -446,11 +446,11 @@ namespace Torrira.Data.Questionnaire
         }
 
         /// <summary>
-        /// Subclasses hide this method rather than overriding it, so a call through a
-        /// QuestionInputMask reference, such as the result of factory(), always reaches this one
-        /// and succeeds.
+        /// Subclasses override this method, so a call through a QuestionInputMask reference,
+        /// such as the result of factory(), reaches the subclass version. By default every
+        /// input succeeds.
         /// </summary>
-        public InputValidationResult ValidateInput(string input)
+        public virtual InputValidationResult ValidateInput(string input)
         {
             return InputValidationResult.success;
         }
@@ -467,7 +467,7 @@ namespace Torrira.Data.Questionnaire
         /// <summary>
         /// Input is assume to be HHMM where HH is 00 to 24 and MM is 00 to 59
         /// </summary>
-        public InputValidationResult ValidateInput(string input)
+        public override InputValidationResult ValidateInput(string input)
         {
             // Hour 24 is accepted, so "2459" passes. A sign is allowed too, as in "-100".
             if (input.Length != 4)
