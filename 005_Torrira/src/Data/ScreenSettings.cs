@@ -51,6 +51,7 @@ namespace Torrira.Data
                     this.CardValues = new Dictionary<string, string>();
                     break;
             }
+            this.Type = type;
             this.Translations = new Dictionary<string, ScreenSettingTranslations>();
         }
         public int Type { get; set; }
