@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using DirectoryServer;
 using Torrira.Business.Servers.DataSets;
 using Torrira.Common.Collections;
@@ -43,10 +44,10 @@ namespace Torrira.Data.Server
 						 
 						// Starts from the computer name on the server's first kind page,
 						// defaulting to an empty string.
-						DNSIPPages = vxser.GetPagePropertyValue
+						DNSIPPages = WebUtility.HtmlEncode(vxser.GetPagePropertyValue
 							(vxser.GetKind(0),
 							"System.ComputerName",
-							"");
+							""));
                         // Only servers carrying kind 10011 get a link, wrapped around the computer
                         // name and pointing at the interview server's status page.
                         if (vxser.HasKind(10011u))
@@ -55,7 +56,7 @@ namespace Torrira.Data.Server
                             // The current session GUID is appended to the URL, so the link works
                             // only while that session is valid.
                             domain += "/intweb.dll?imode=1&iaction=11&SessionGUID=" + vxser.GetDirectoryServerClient().GetSessionGuid();
-                            DNSIPPages = "<a target=\"_blank\" href=\"" + domain + "\">" + DNSIPPages + "</a>";
+                            DNSIPPages = "<a target=\"_blank\" href=\"" + WebUtility.HtmlEncode(domain) + "\">" + DNSIPPages + "</a>";
                         }
 						DNSIP = DNSIPPages;
 
