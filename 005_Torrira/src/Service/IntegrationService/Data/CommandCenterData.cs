@@ -68,7 +68,7 @@ namespace Torrira.Service.IntegrationService.Data
             { 21,  "Greenland Standard Time" },
             { 22,  "Argentina Standard Time" },
             { 23,  "Mid-Atlantic Standard Time" },
-            { 24,  "Azores Standard Times" },
+            { 24,  "Azores Standard Time" },
             { 25,  "Cape Verde Standard Time" },
             { 26,  "Morocco Standard Time" },
             { 27,  "GMT Standard Time" },
