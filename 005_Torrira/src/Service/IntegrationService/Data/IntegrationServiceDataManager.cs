@@ -305,7 +305,7 @@ namespace Torrira.Service.IntegrationService.Data
             return result;
         }
         /// <summary>
-        /// Wrapped in ExecuteQuery, so SQL errors are retried without limit. The bool result is
+        /// Wrapped in ExecuteQuery, so SQL errors are retried a bounded number of times. The bool result is
         /// discarded.
         /// </summary>
         public void UpdateTaskSchedule(IntegrationTaskDTO integrationTaskDTO)
@@ -488,10 +488,10 @@ namespace Torrira.Service.IntegrationService.Data
         }
         #endregion
         /// <summary>
-        /// Recursive retry on SqlException with no upper bound. Calls up to attempt
-        /// NumberOfRetryBeforeWaiting + 1 retry at once, and later ones sleep first. With the
-        /// defaults, attempts 0 to 3 retry immediately, then each retry waits 10 minutes. Any other
-        /// exception propagates.
+        /// Recursive retry on SqlException. Calls up to attempt
+        /// NumberOfRetryBeforeWaiting + 1 retry at once, and the next one sleeps first. With the
+        /// defaults, attempts 0 to 3 retry immediately, then one retry waits 10 minutes; a failure
+        /// after that propagates. Any other exception propagates.
         /// </summary>
         private Return ExecuteQuery<Return>(Func<Return> query, int attempt = 0)
         {
@@ -501,6 +501,10 @@ namespace Torrira.Service.IntegrationService.Data
             }
             catch (SqlException sqlException)
             {
+                if (attempt > ConfigService.Instance.GetInt("NumberOfRetryBeforeWaiting", 3) + 1)
+                {
+                    throw;
+                }
                 // The sleep happens before logging, so the log line appears only after the wait
                 // has passed.
                 if (attempt > ConfigService.Instance.GetInt("NumberOfRetryBeforeWaiting", 3))
