@@ -385,8 +385,7 @@ namespace Torrira.Service.IntegrationService.Proxies
                 yield return answer;
             }
 
-            // Only one answer is ever appended: when the email answer is missing, a missing time
-            // zone answer is not added in the same pass.
+            // A missing email answer and a missing time zone answer are each appended.
             if ( hasEmailQuestion && !hasEmailQuestionAnswer )
             {
                 yield return new Answer()
@@ -408,7 +407,7 @@ namespace Torrira.Service.IntegrationService.Proxies
                     }
                 };
             }
-            else if ( hasTzoneQuestion && !hasTzoneQuestionAnswer )
+            if ( hasTzoneQuestion && !hasTzoneQuestionAnswer )
             {
                 var tzone = ConvertToCCTimeZone( respondent.TimeZone );
                 // Zones below 10 are padded to two digits, so 7 becomes "07" and 12 stays "12".
