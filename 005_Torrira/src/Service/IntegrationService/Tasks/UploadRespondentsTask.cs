@@ -245,9 +245,8 @@ namespace Torrira.Service.IntegrationService.Tasks {
 			}
 			public int? ManualDialing {
 				get {
-					// Read as non-nullable int, so a null ManualDialing value throws instead of
-					// yielding null.
-					return dr.Field<int>("ManualDialing");
+					// Read as nullable int, so a null ManualDialing value yields null.
+					return dr.Field<int?>("ManualDialing");
 				}
 			}
 			public string Phone {
