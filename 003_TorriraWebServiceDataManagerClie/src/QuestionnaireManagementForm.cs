@@ -758,6 +758,12 @@ namespace Torrira.WebService.DataManager.Client
 				//	save the form settings when closing so that the most recent actual settings are kept 
 				Instance.SaveOptions();
 
+				//	an exit or shutdown closes the form for good
+				if (_e.CloseReason != CloseReason.UserClosing)
+				{
+					isShown = false;
+					return;
+				}
 				// Shunt the close...
 				_e.Cancel = true;
 				// ...and hide the form instead.
