@@ -409,6 +409,10 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue
 
         protected virtual void OnUploadFinalizedWithHashCheck (object _sender, FinalizeUploadWithHashCompletedEventArgs _e)
         {
+            if (!object.Equals(_e.UserState, LastChunkTransferID + 10))
+            {
+                return;
+            }
             try
             {
                 NLog.LogManager.GetLogger("DataManagetClient").Trace("        Start Event FileUpload.OnUploadFinalizedWithHashCheck  localFileHash="+ localFileHash);

@@ -73,6 +73,10 @@ namespace Torrira.WebService.DataManager.Client.TransferQueue
         {
             try
             {
+                if (!object.Equals(_e.UserState, this.transferIDHashCode))
+                {
+                    return;
+                }
                 QuestionnaireManager.MethodResult methodResult;
                 //Check for WS explicit error
                 //Retrieve a WSMethodResult object, otherwise, rebuild the same structure with the exception.
