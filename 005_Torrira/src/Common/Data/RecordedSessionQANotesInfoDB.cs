@@ -42,6 +42,8 @@ namespace Torrira.Common.Data
 			providerFactory.ExecuteNonQuery(command);
 			DataPrimaryKey result = new DataPrimaryKey();
 			result.Fields.Add("SessionID", sessionID);
+			result.Fields.Add("ProjectID", projectID);
+			result.Fields.Add("Alias", alias);
 			return result;
 		}
 
@@ -85,12 +87,14 @@ namespace Torrira.Common.Data
 		public static int Delete(IDbTransaction transaction, DataPrimaryKey primaryKey)
 		{
 			var providerFactory = ProviderFactory.Instance;
-			// This removes every QA note of the session at once.
-			string sql = "DELETE FROM RecordedMonitoringSessionsQANotes WHERE SessionID = @SessionID";
+			// This deletes only the row of the given session, project and alias.
+			string sql = "DELETE FROM RecordedMonitoringSessionsQANotes WHERE SessionID = @SessionID AND ProjectID = @ProjectID AND Alias = @Alias";
 
 			IDbCommand command = providerFactory.GetSqlCommand(transaction.Connection, sql);
 			command.Transaction = transaction;
 			command.Parameters.Add(providerFactory.GetParameterValue("SessionID", DbType.Int32, primaryKey.Fields["SessionID"]));
+			command.Parameters.Add(providerFactory.GetParameterValue("ProjectID", DbType.Int32, primaryKey.Fields["ProjectID"]));
+			command.Parameters.Add(providerFactory.GetParameterValue("Alias", DbType.AnsiString, primaryKey.Fields["Alias"]));
 			return providerFactory.ExecuteNonQuery(command);
 		}
 
@@ -116,6 +120,8 @@ namespace Torrira.Common.Data
 					RecordedSessionQANotesInfo recordedSessionQANotesInfo = new RecordedSessionQANotesInfo();
 					DataPrimaryKey primaryKey = new DataPrimaryKey();
 					primaryKey.Fields.Add("SessionID", resultSet.GetInt32(sessionIDOrdinal));
+					primaryKey.Fields.Add("ProjectID", resultSet.GetInt32(projectIDOrdinal));
+					primaryKey.Fields.Add("Alias", resultSet.GetString(aliasOrdinal));
 					recordedSessionQANotesInfo.PrimaryKey = primaryKey;
 
 					recordedSessionQANotesInfo.SessionID = resultSet.GetInt32(sessionIDOrdinal);
