@@ -238,9 +238,9 @@ namespace Torrira.QLib.DataModel
             // a deleted language counts as missing.
             foreach (QLibChoiceText text in ChoiceTexts)
             {
-                // The compare is exact and case-sensitive. Texts built with the full constructor
-                // hold a lower-cased LangId, so the caller must pass lower case to find them.
-                if (text.State != QLibItemState.Deleted && text.LangId == _langId)
+                // Case-insensitive, since texts built with the full constructor hold a lower-cased
+                // LangId.
+                if (text.State != QLibItemState.Deleted && string.Equals(text.LangId, _langId, StringComparison.OrdinalIgnoreCase))
                     return text;
             }
             return null;
