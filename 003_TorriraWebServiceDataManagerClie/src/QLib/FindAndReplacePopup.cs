@@ -183,8 +183,8 @@ namespace Torrira.WebService.DataManager.Client.QLib
                     // Assigning Text rewrites the whole content of the box.
                     m_textBoxRef.Text = thetext;
                     // Example: "cat" (3) at 10 replaced by "tiger" (5) gives 10 - (3 - 5) = 12, so
-                    // the next search starts at 13.
-                    _lastIndexFound -= (textBox_FindWhat.Text.Length - textBox_ReplaceWith.Text.Length);
+                    // the next search starts at 13; it never starts before the top of the text.
+                    _lastIndexFound = Math.Max(-1, _lastIndexFound - (textBox_FindWhat.Text.Length - textBox_ReplaceWith.Text.Length));
                 }
                 
                 SelectNext();    
