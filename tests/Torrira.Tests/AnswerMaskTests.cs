@@ -11,6 +11,9 @@ namespace Torrira.Tests
             IntegerMask integer = (IntegerMask)new QuestionInputMask("$E 1 10").factory();
             Assert.Equal(InputValidationResult.success, integer.ValidateInput("7"));
             Assert.Equal(InputValidationResult.invalidinteger, integer.ValidateInput("11"));
+            // The mask's own check also runs when it is called as the QuestionInputMask that factory() gives.
+            QuestionInputMask mask = new QuestionInputMask("$E 1 10").factory();
+            Assert.Equal(InputValidationResult.invalidinteger, mask.ValidateInput("11"));
 
             CustomMask custom = (CustomMask)new QuestionInputMask("99-AA").factory();
             Assert.Equal(InputValidationResult.success, custom.ValidateInput("12-ab"));

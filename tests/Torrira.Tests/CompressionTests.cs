@@ -30,6 +30,11 @@ namespace Torrira.Tests
             Assert.Equal("alpha", File.ReadAllText(files[0]));
             Assert.False(File.Exists(Path.Combine(dir, "b.exe")));
 
+            // An entry in a folder of the archive goes into that folder, made as needed.
+            files = FileCompression.ExtractArchive(Zip("sub/c.txt", "gamma"), dir, ".txt,.csv");
+            Assert.Equal(new[] { Path.Combine(dir, "sub", "c.txt") }, files);
+            Assert.Equal("gamma", File.ReadAllText(files[0]));
+
             var e = Assert.Throws<LocalizableException>(() => FileCompression.ExtractArchive(Zip("../evil.txt", "x"), dir, ""));
             Assert.Equal("ZIPSlipError", e.ErrorCode);
             Assert.False(File.Exists(Path.Combine(dir, "..", "evil.txt")));

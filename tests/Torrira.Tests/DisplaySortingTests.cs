@@ -23,6 +23,13 @@ namespace Torrira.Tests
             Assert.Equal(3, list.RowCount());
             Assert.Equal(new[] { "Lyon", "Nantes", "Paris" }, new[] { list.GetRowStringValue(0, "Name"), list.GetRowStringValue(1, "Name"), list.GetRowStringValue(2, "Name") });
             Assert.Equal(2u, list.GetRowUIntValue(0, "ID"));
+
+            // A deleted row is left out of the sorted rows.
+            table.AcceptChanges();
+            table.Rows[0].Delete();
+            DisplaySorting.SortTorriraDataList(list, "ID");
+            Assert.Equal(2, list.RowCount());
+            Assert.Equal(new[] { "Paris", "Nantes" }, new[] { list.GetRowStringValue(0, "Name"), list.GetRowStringValue(1, "Name") });
         }
     }
 }

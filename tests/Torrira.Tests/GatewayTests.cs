@@ -5,14 +5,17 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Xml.Linq;
 using Torrira.Business;
 using Torrira.Business.Acuity;
 using Torrira.Business.Acuity.DTO;
+using Torrira.Data;
 using Torrira.Service.IntegrationService;
 using Torrira.Service.IntegrationService.Data;
 using Torrira.Service.IntegrationService.Proxies;
 using Torrira.Service.IntegrationService.Proxies.Acuity4DTO;
+using Torrira.Service.IntegrationService.Tasks;
 using Xunit;
 
 namespace Torrira.Tests
@@ -106,6 +109,22 @@ namespace Torrira.Tests
                 for (int reward = 0; reward < 3; reward++)
                     proxy.GivePanelistReward(7, PointsSource.SurveyCompletion, surveyId, PointsOperation.Credit, 10, "Thank you");
                 Assert.Equal(SurveyStatus.Active, proxy.GetSurvey(surveyId).Status);
+
+                // A row of the respondent upload task's query whose ManualDialing is still null goes up as
+                // read by the task; the project's languages are set as if read from the system database.
+                DataTable languages = new DataTable();
+                languages.Columns.Add("LangCode");
+                languages.Columns.Add("LangId", typeof(int));
+                languages.Rows.Add("EN", 1);
+                typeof(DBQuestionnaire).GetField("languages", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(QuestionnaireManager.GetQuestionnaireForProject(21), languages);
+                DataTable respondents = new DataTable();
+                respondents.Columns.AddRange(new[] { "ResRespondent", "ResCodeResult", "RspPIN" }.Select(c => new DataColumn(c)).ToArray());
+                respondents.Columns.AddRange(new[] { "ResLanguage", "ResTimeZone", "ManualDialing", "panelistid", "ResLastCompQuest" }.Select(c => new DataColumn(c, typeof(int))).ToArray());
+                respondents.Columns.AddRange(new[] { "ResCallBackDate", "ResLastCallDate" }.Select(c => new DataColumn(c, typeof(DateTime))).ToArray());
+                respondents.Columns.Add("ResActive", typeof(bool));
+                respondents.Rows.Add("1001", "CO", "4711", 1, 0, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, true);
+                RespondentBatchResult uploaded = proxy.UploadRespondents(21, moduleId, respondents.Rows.Cast<DataRow>().Select(r => new UploadRespondentsTask.RespondentDataRow(r)).ToArray(), DateTime.MinValue);
+                Assert.Equal("1001", uploaded.RespondentIdsMapping.Single().CCID);
 
                 DataTable questionnaire = new DataTable();
                 questionnaire.Columns.AddRange(new[] { "Item", "Name", "Text" }.Select(c => new DataColumn(c)).ToArray());

@@ -24,6 +24,11 @@ namespace Torrira.Tests
             Assert.True(eval.ParseExpression("(1 OR 2) AND 3"));
             Assert.Equal("#t4(#t3(1,2),3)", Tree(eval.RootNode));
 
+            Assert.True(eval.ParseExpression("( 1 OR 2 )"));
+            Assert.Equal("#t5(1,2)", Tree(eval.RootNode));
+            Assert.True(eval.ParseExpression("1 OR ( 2 OR 3 ) AND ( 4 OR 5 )"));
+            Assert.Equal("#t6(#t8(#t7(2,3),#t9(4,5)),1)", Tree(eval.RootNode));
+
             foreach (string wrong in new[] { "1 2", "1 AND", "1 AND x", null })
             {
                 Assert.False(eval.ParseExpression(wrong));

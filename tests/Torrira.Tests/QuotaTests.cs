@@ -58,6 +58,7 @@ namespace Torrira.Tests
                 DBQuestion q = questionnaire.GetQuestionByAlias(question[0]);
                 Set(q, "choices", codes);
                 Set(q, "choicesLabels", labels);
+                Set(q, "questionData", questions.Select("Alias = '" + question[0] + "'")[0]);
             }
             return questionnaire;
         }
@@ -119,6 +120,20 @@ namespace Torrira.Tests
             Assert.False(changes.HasPendingChanges());
             Assert.Equal(new[] { "Error saving change: Stratum 1, interviewer 7001: 10", "Error saving change: Stratum 2, interviewer 7001: 20" },
                 log.Logs.Where(_line => _line.Contains("interviewer 7001")));
+        }
+
+        [Fact]
+        public void ChoicesAreTheLoadedCodesWhateverTheChoiceCountOfTheQuestion()
+        {
+            // AGE still counts 3 choices, but only codes 1 and 2 are loaded.
+            DBQuestion age = Questionnaire().GetQuestionByAlias("AGE");
+            DataTable codes = new DataTable();
+            codes.Columns.Add("Code");
+            codes.Rows.Add("1");
+            codes.Rows.Add("2");
+            Set(age, "choices", codes);
+
+            Assert.Equal(new[] { "1|18-34", "2|35-54" }, age.GetChoices("en").Rows.Cast<DataRow>().Select(r => r["Code"] + "|" + r["Label"]));
         }
     }
 }

@@ -14,6 +14,9 @@ namespace Torrira.Tests
             filter.Add(new KeyWordFilter_OrEntrie { "late" });
 
             Assert.Equal("(r.text like N'%price%' OR r.text like N'%o''clock%') AND (r.text like N'%late%')", filter.ToSqlFilter("r.text"));
+            // An entry without keywords adds nothing.
+            filter.Add(new KeyWordFilter_OrEntrie());
+            Assert.Equal("(r.text like N'%price%' OR r.text like N'%o''clock%') AND (r.text like N'%late%')", filter.ToSqlFilter("r.text"));
             Assert.Equal("", new KeyWordFilter().ToSqlFilter("r.text"));
         }
     }
