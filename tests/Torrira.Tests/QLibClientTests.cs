@@ -143,6 +143,7 @@ namespace Torrira.Tests
             string text = Path.GetTempFileName();
             File.WriteAllText(text, "<p>Welcome</p>");
             QuestionnaireLibraryService library = Library();
+            Seed(library, QLibItemType.Question, "Age");
             OpenFileDialog open = null;
             Host(() => SignedIn("demo").ManageQuestionnaireLibrairy("", "", "", "", Path.GetTempPath(), "en", 0),
                 On<QLibManagement>(_editor =>
@@ -152,6 +153,12 @@ namespace Torrira.Tests
                     questions.Selected = true;
                     Click(_editor, "ToolStripMenuItem_NewFolder");
                     UltraTreeNode folder = questions.Nodes.Single(_n => _n.Text == "Demographics");
+
+                    // a question begun in the folder, then cancelled
+                    folder.Selected = true;
+                    Click(_editor, "ToolStripMenuItem_NewQuestion");
+                    Click(_editor, "button_Cancel");
+                    Assert.False(Field<GroupBox>(_editor, "groupBox_Save").Visible);
 
                     // a choice list
                     tree.GetRootNodeByType(QLibItemType.ChoiceList).Selected = true;
@@ -212,8 +219,10 @@ namespace Torrira.Tests
                     tree.LastSelectedNode.EndEdit(false);
                     Assert.Equal("<p>Welcome</p>", ((QLibFile)Stored(library, QLibItemType.IncludeFile, "page header")).FileContent);
 
-                    // the question dragged into the folder, then the folder deleted with it
+                    // the questions dragged together into the folder, then the folder deleted with them
                     gender.Selected = true;
+                    // Age joins the selection as by a Ctrl+click (Mono's modifier keys can't be held from a test)
+                    Field<List<UltraTreeNode>>(nodes.SelectedNodes, "Nodes").Add(questions.Nodes.Single(_n => _n.Text == "Age"));
                     DataObject dragged = new DataObject(nodes.SelectedNodes);
                     Rectangle bounds = folder.Bounds;
                     Point target = nodes.PointToScreen(new Point(bounds.Left + 4, bounds.Top + bounds.Height / 2));
@@ -222,6 +231,7 @@ namespace Torrira.Tests
                     Assert.Same(folder, gender.Parent);
                     DataTable items = library.GetItems().Tables[0];
                     Assert.Equal(folder.Key, items.Select("Name='Gender'")[0]["ParentId"].ToString());
+                    Assert.Equal(folder.Key, items.Select("Name='Age'")[0]["ParentId"].ToString());
                     folder.Selected = true;
                     Click(_editor, "toolStripMenuItem_Delete");
                     Assert.Null(folder.TreeView);
@@ -387,6 +397,37 @@ namespace Torrira.Tests
 
             Assert.Equal("Found matching items: 1", m_messages.Single());
             Assert.Equal("Hello there, there", ((QLibFile)Stored(library, QLibItemType.IncludeFile, "greeting")).FileContent);
+            library.Logout();
+        }
+
+        [Fact]
+        public void FindNextAfterTheToolbarFindsTheTopMatchAndReplacingItByAShorterTextSearchesOn()
+        {
+            QuestionnaireLibraryService library = Library();
+            Seed(library, QLibItemType.IncludeFile, "welcome", "Hello world");
+            QLibManagement editor = null;
+            Host(() => SignedIn("demo").ManageQuestionnaireLibrairy("", "", "", "", Path.GetTempPath(), "en", 0),
+                On<QLibManagement>(_editor =>
+                {
+                    editor = _editor;
+                    Field<ItemTreeView>(_editor, "itemTreeView1").GetRootNodeByType(QLibItemType.IncludeFile).Nodes.Single(_n => _n.Text == "welcome").Selected = true;
+                    Click(_editor, "button_Edit");
+                    Click(Field<object>(_editor, "fileControl"), "ToolStripMenuItem_FindAndReplace");
+                }),
+                On<FindAndReplacePopup>(_replace =>
+                {
+                    Field<TextBox>(_replace, "textBox_FindWhat").Text = "Hello";
+                    Field<TextBox>(_replace, "textBox_ReplaceWith").Text = "Hi";
+                    Click(_replace, "toolStripButton_FindAndReplace");
+                    Click(_replace, "button_FindNext");
+                    Assert.Equal("Hello", _replace.TextBoxReference.SelectedText);
+                    Click(_replace, "button_Replace");
+                    Assert.Equal("Hi world", _replace.TextBoxReference.Text);
+                    _replace.Close();
+                    editor.Close();
+                }));
+
+            Assert.Equal("Cannot find 'Hello'", m_messages.Single());
             library.Logout();
         }
 

@@ -42,5 +42,14 @@ namespace Torrira.Tests
             Assert.Throws<NullReferenceException>(() => manager.GetToolHtml(99, null));
             Assert.Throws<Exception>(() => manager.GetToolHtml(1, null));
         }
+
+        [Fact]
+        public void SettingSetBeforeTheToolIsLoadedKeepsItsOtherStoredSettings()
+        {
+            TorriraSlider slider = (TorriraSlider)CatalogueManager().GetTool(1);
+            slider.SetSetting("orientation", "vertical");
+            Assert.False(slider.IsHorizontal);
+            Assert.Equal("$ImageFolder/slider_handle.png", slider.GetSetting("handleimage").Value);
+        }
     }
 }
