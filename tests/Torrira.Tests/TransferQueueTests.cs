@@ -214,6 +214,69 @@ namespace Torrira.Tests
         }
 
         [Fact]
+        public void PausingOrEmptyingTheQueueWhileAnUploadPublishesStartsNoOtherTransfer()
+        {
+            // the connection drops and comes back (Stop, then Start) while the first one publishes: the second waits its turn
+            FileTransfer first = new IncludeFileUpload(m_questionnaireId, "Survey", LocalFile("a.txt", 1000));
+            FileTransfer second = new IncludeFileUpload(m_questionnaireId, "Survey", LocalFile("b.txt", 1000));
+            TransferState secondWhilePublishing = TransferState.Error;
+            first.PropertyChanged += (_sender, _e) =>
+            {
+                if (_e.PropertyName == "Status" && first.Status == TransferState.Publishing)
+                {
+                    FileTransfersManager.Instance.Stop();
+                    FileTransfersManager.Instance.Start();
+                    secondWhilePublishing = second.Status;
+                }
+            };
+            Transfer(first, second);
+            Assert.Equal(TransferState.Pending, secondWhilePublishing);
+            Assert.Equal(TransferState.Completed, first.Status);
+            Assert.Equal(TransferState.Completed, second.Status);
+
+            // the queue is emptied (as on signing in again) while the third one publishes: the fourth is dropped unstarted
+            FileTransfer third = new IncludeFileUpload(m_questionnaireId, "Survey", LocalFile("c.txt", 1000));
+            FileTransfer fourth = new IncludeFileUpload(m_questionnaireId, "Survey", LocalFile("d.txt", 1000));
+            TransferState fourthAtClear = TransferState.Error;
+            third.PropertyChanged += (_sender, _e) =>
+            {
+                if (_e.PropertyName == "Status" && third.Status == TransferState.Publishing)
+                {
+                    FileTransfersManager.Instance.Clear();
+                    fourthAtClear = fourth.Status;
+                }
+            };
+            // queued as Transfer does, but waiting for the third one's publication to end
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            FileTransfersManager.Instance.Add(third);
+            FileTransfersManager.Instance.Add(fourth);
+            Wait(() => third.Status == TransferState.Completed);
+            SynchronizationContext.SetSynchronizationContext(context);
+            Assert.Equal(TransferState.Pending, fourthAtClear);
+            Assert.Empty(FileTransfersManager.Instance);
+            Assert.Equal(TransferState.Pending, fourth.Status);
+        }
+
+        [Fact]
+        public void UploadThatFailedOnALockedFileGoesUpWholeWhenStartedAgain()
+        {
+            string includeFile = LocalFile("texts.txt", 2500000);
+            FileTransfer include = new IncludeFileUpload(m_questionnaireId, "Survey", includeFile);
+            using (new FileStream(includeFile, FileMode.Open, FileAccess.Read, FileShare.None))
+                Transfer(include);
+            Assert.Equal(TransferState.Error, include.Status);
+            Assert.IsType<FileIOException>(include.LastException);
+
+            // the file free again, the upload started anew sends each chunk once
+            FileTransfersManager.Instance.Remove(include);
+            include.RestartCancelled();
+            Transfer(include);
+            Assert.Equal(TransferState.Completed, include.Status);
+            Assert.Equal(File.ReadAllBytes(includeFile), File.ReadAllBytes(Stored("Questionnaires", m_questionnaireId.ToString(), "texts.txt")));
+        }
+
+        [Fact]
         public void QueOfAQuestionnaireLockedByAnotherUserIsRefused()
         {
             QuestionnaireManagerService guest = new QuestionnaireManagerService { Url = m_server.Url + "/QuestionnaireManagerService.asmx", CookieContainer = new CookieContainer() };
