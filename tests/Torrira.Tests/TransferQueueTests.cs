@@ -110,13 +110,29 @@ namespace Torrira.Tests
         /// </summary>
         private static void Transfer(params FileTransfer[] _transfers)
         {
+            FileTransfer last = _transfers[_transfers.Length - 1];
+            Transfer(() => last.Status == TransferState.Completed || last.Status == TransferState.Error || last.Status == TransferState.Cancelled, _transfers);
+        }
+
+        /// <summary>Queues the transfers and waits until the condition holds.</summary>
+        private static void Transfer(Func<bool> _done, params FileTransfer[] _transfers)
+        {
             SynchronizationContext context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(null);
             foreach (FileTransfer transfer in _transfers)
                 FileTransfersManager.Instance.Add(transfer);
-            FileTransfer last = _transfers[_transfers.Length - 1];
-            Wait(() => last.Status == TransferState.Completed || last.Status == TransferState.Error || last.Status == TransferState.Cancelled);
+            Wait(_done);
             SynchronizationContext.SetSynchronizationContext(context);
+        }
+
+        /// <summary>Runs the action once the transfer starts publishing.</summary>
+        private static void WhenPublishing(FileTransfer _transfer, Action _action)
+        {
+            _transfer.PropertyChanged += (_sender, _e) =>
+            {
+                if (_e.PropertyName == "Status" && _transfer.Status == TransferState.Publishing)
+                    _action();
+            };
         }
 
         /// <summary>Runs the action as a host does, answering Yes to the message boxes it shows.</summary>
@@ -220,15 +236,12 @@ namespace Torrira.Tests
             FileTransfer first = new IncludeFileUpload(m_questionnaireId, "Survey", LocalFile("a.txt", 1000));
             FileTransfer second = new IncludeFileUpload(m_questionnaireId, "Survey", LocalFile("b.txt", 1000));
             TransferState secondWhilePublishing = TransferState.Error;
-            first.PropertyChanged += (_sender, _e) =>
+            WhenPublishing(first, () =>
             {
-                if (_e.PropertyName == "Status" && first.Status == TransferState.Publishing)
-                {
-                    FileTransfersManager.Instance.Stop();
-                    FileTransfersManager.Instance.Start();
-                    secondWhilePublishing = second.Status;
-                }
-            };
+                FileTransfersManager.Instance.Stop();
+                FileTransfersManager.Instance.Start();
+                secondWhilePublishing = second.Status;
+            });
             Transfer(first, second);
             Assert.Equal(TransferState.Pending, secondWhilePublishing);
             Assert.Equal(TransferState.Completed, first.Status);
@@ -238,21 +251,13 @@ namespace Torrira.Tests
             FileTransfer third = new IncludeFileUpload(m_questionnaireId, "Survey", LocalFile("c.txt", 1000));
             FileTransfer fourth = new IncludeFileUpload(m_questionnaireId, "Survey", LocalFile("d.txt", 1000));
             TransferState fourthAtClear = TransferState.Error;
-            third.PropertyChanged += (_sender, _e) =>
+            WhenPublishing(third, () =>
             {
-                if (_e.PropertyName == "Status" && third.Status == TransferState.Publishing)
-                {
-                    FileTransfersManager.Instance.Clear();
-                    fourthAtClear = fourth.Status;
-                }
-            };
-            // queued as Transfer does, but waiting for the third one's publication to end
-            SynchronizationContext context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            FileTransfersManager.Instance.Add(third);
-            FileTransfersManager.Instance.Add(fourth);
-            Wait(() => third.Status == TransferState.Completed);
-            SynchronizationContext.SetSynchronizationContext(context);
+                FileTransfersManager.Instance.Clear();
+                fourthAtClear = fourth.Status;
+            });
+            // the fourth one never starts, so the wait is for the third one's publication to end
+            Transfer(() => third.Status == TransferState.Completed, third, fourth);
             Assert.Equal(TransferState.Pending, fourthAtClear);
             Assert.Empty(FileTransfersManager.Instance);
             Assert.Equal(TransferState.Pending, fourth.Status);
