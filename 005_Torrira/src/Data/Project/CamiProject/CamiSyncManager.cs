@@ -238,7 +238,7 @@ namespace Torrira.Data.Project.CamiProject
             synchDate = DateTime.Now;
             syncId = Guid.NewGuid();
 
-            if (_overideQuestionnaireStatus)
+            if (_overideQuestionnaireStatus || !this.camiAssignation.IsQuestionnaireSent)
             {
                 ServiceProviderRetVal result = SendQuestionnaire();
                 this.camiAssignation.IsQuestionnaireSent = (result.Code == 0);
