@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using Torrira.Business.Respondents.BatchChange;
 using Torrira.Data.BusinessProcess;
 using Torrira.Resources.ResourceManager;
 using Xunit;
@@ -70,6 +71,18 @@ namespace Torrira.Tests
             Assert.Null(ProjectUpdater.GetProjectUpdaterTask(ProjectId));
 
             Assert.Throws<Exception>(() => RespondentUpdater.AddRespondentToDNC(13, 10, ProjectId, "0000000001"));
+        }
+
+        [Fact]
+        public void UnflaggingOneRespondentAndChangingEveryRespondentGoToTheProjectDatabase()
+        {
+            RespondentUnflagTask unflag = new RespondentUnflagTask(null, 13, ProjectId, "0000000001", false);
+            unflag.Execute();
+            Assert.IsType<SqlException>(unflag.ExecutionError);
+
+            RespondentBatchChange change = new RespondentBatchChange(ProjectId, 13);
+            change.NewChanges.Add("ResActive", false);
+            Assert.Throws<SqlException>(() => change.Execute());
         }
 
         [Fact]

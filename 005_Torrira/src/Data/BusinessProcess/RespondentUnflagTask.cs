@@ -19,14 +19,20 @@ namespace Torrira.Data.BusinessProcess
 
 		private void UnflagRespondent()
 		{
-			if (this.filterDefinition == null)
+			if (this.filterDefinition == null && this.resrespondent == null)
 				return;
 
 			try
 			{
-				
-				var generator = new RespondentSqlStatementGeneratorFromFilter(projectId, filterDefinition, this.userTimeZone);
-				var filter = generator.GetFilteredRespondentQuery(true);
+				// A task of one respondent unflags that respondent, given as a parameter.
+				string filter = "@Respondent";
+				VxDbParameter[] parameters = { new VxDbParameter(VxDbType.VarChar, "@Respondent", this.resrespondent) };
+				if (this.filterDefinition != null)
+				{
+					var generator = new RespondentSqlStatementGeneratorFromFilter(projectId, filterDefinition, this.userTimeZone);
+					filter = generator.GetFilteredRespondentQuery(true);
+					parameters = new VxDbParameter[0];
+				}
 
 				string qry = "SELECT COUNT(*) FROM Respondent WHERE  [ResCompleted] = 1 AND ResRespondent IN (" + filter + ")";
 				string MaxRecCnt = ((Service.IConfiguration)Service.ConfigService.Instance).GetString("ValueMaxDelete", "1");
@@ -59,8 +65,8 @@ namespace Torrira.Data.BusinessProcess
                                         ON quota.qtquotaid = UsedStratum.strquotaid
                                         WHERE qtstratum >0;
                                         UPDATE Quota SET QtFrequence = QtFrequence - (SELECT COUNT(*) FROM #UnflagedRecords) FROM Quota WHERE QtStratum = 0;";
-				filteredUnflagClient.ExecuteNonQuery(SQL_TmpUflagQuery);
-                if (filteredUnflagClient.ExecuteQuery(qry).Tables[0].Rows[0][0].ToString() != "0")
+				filteredUnflagClient.ExecuteNonQuery(SQL_TmpUflagQuery, parameters);
+                if (filteredUnflagClient.ExecuteQuery(qry, parameters).Tables[0].Rows[0][0].ToString() != "0")
                 {
                     UnflagRespondent();
                 }

@@ -10,7 +10,7 @@ namespace Torrira.Business.Respondents.BatchChange
         /// <summary>
         /// Use this when you want to change all respondents in the batch
         /// </summary>
-        public RespondentBatchChange(int _projectId, int _userId) : base(_projectId, _userId, "Respondent", "ResRespondent", "") { }
+        public RespondentBatchChange(int _projectId, int _userId) : base(_projectId, _userId, "Respondent", "ResRespondent", "SELECT * FROM Respondent") { }
 
         /// <summary>
         /// Use this when you don't want to change all respondents in the batch
