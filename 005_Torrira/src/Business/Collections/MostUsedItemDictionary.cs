@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 namespace Torrira.Business.Collections
@@ -12,7 +11,7 @@ namespace Torrira.Business.Collections
     /// </summary>
     /// <typeparam name="TKey"></typeparam>
     /// <typeparam name="TValue"></typeparam>
-    public class MostUsedItemDictionary<TKey, TValue> : ConcurrentDictionary<TKey, TValue> where TValue : IMostUsedItem
+    public class MostUsedItemDictionary<TKey, TValue> : IDictionary<TKey, TValue> where TValue : IMostUsedItem
     {
         #region Public Event
 
@@ -261,7 +260,7 @@ namespace Torrira.Business.Collections
         /// </summary>
         public ICollection<TKey> Keys
         {
-            // Live key collection of the inner dictionary, not the base ConcurrentDictionary.
+            // Live key collection of the inner dictionary.
             get { return cache.Keys; }
         }
 
@@ -426,9 +425,14 @@ namespace Torrira.Business.Collections
         /// Gives an enumarator
         /// </summary>
         /// <returns>an inner dictionary enumerator</returns>
-        public new IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
+        public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
         {
             // Enumerates the inner dictionary; changing it while enumerating throws.
+            return cache.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
             return cache.GetEnumerator();
         }
 
