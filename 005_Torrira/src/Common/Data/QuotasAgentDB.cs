@@ -170,16 +170,17 @@ namespace Torrira.Common.Data
 
 
         /// <summary>
-        /// Removes the rows of every agent for the stratum, inside the caller's transaction, which
-        /// the caller must commit or roll back.
+        /// Removes the agent's row for the stratum, inside the caller's transaction, which the
+        /// caller must commit or roll back.
         /// </summary>
-        public static void Delete(IDbTransaction transaction, int stratum)
+        public static void Delete(IDbTransaction transaction, int stratum, int agentid)
         {
-            string sqlstatement = "DELETE FROM QuotasAgent WHERE (Stratum = @Stratum)";
+            string sqlstatement = "DELETE FROM QuotasAgent WHERE (Stratum = @Stratum AND AgentId = @AgentId)";
             IProviderFactory factory = ProviderFactory.Instance;
             IDbCommand command = factory.GetSqlCommand(transaction.Connection, sqlstatement);
             command.Transaction = transaction;
             command.Parameters.Add(factory.GetParameterValue("Stratum", DbType.Int32, stratum));
+            command.Parameters.Add(factory.GetParameterValue("AgentId", DbType.Int32, agentid));
             factory.ExecuteNonQuery(command);
         }
 

@@ -36,9 +36,7 @@ namespace Torrira.Common.Data
 
         public override void Delete(IDbTransaction transaction)
         {
-            // Only the stratum is passed, not the agent id, so the delete is scoped by stratum
-            // alone.
-            QuotasAgentDB.Delete(transaction, this.qaStratum);
+            QuotasAgentDB.Delete(transaction, this.qaStratum, this.qaAgentId);
         }
 
         public override void Insert(IDbTransaction transaction)
