@@ -162,9 +162,9 @@ namespace Torrira.Data
             prmt[0] = new VxDbParameter(VxDbType.Number, "@MessageID", messageID);
             prmt[1] = new VxDbParameter(VxDbType.Number, "@Priority", _priority);
             prmt[2] = new VxDbParameter(VxDbType.Number, "@FromID", _fromID);
-            prmt[3] = new VxDbParameter(VxDbType.Number, "@MessageSubject", _messageSubject);
-            prmt[4] = new VxDbParameter(VxDbType.Number, "@MessageText", _messageText);
-            prmt[5] = new VxDbParameter(VxDbType.Number, "@SendDate", DateTime.Now);
+            prmt[3] = new VxDbParameter(VxDbType.Text, "@MessageSubject", _messageSubject);
+            prmt[4] = new VxDbParameter(VxDbType.Text, "@MessageText", _messageText);
+            prmt[5] = new VxDbParameter(VxDbType.DateTime, "@SendDate", DateTime.Now);
             toParameters.CopyTo(prmt, 6);
 
             dbClient.ExecuteQuery(query, prmt);

@@ -1008,12 +1008,10 @@ CONSTRAINT [PK_Stratum] PRIMARY KEY CLUSTERED
 			// path. Only a non-empty id does.
 			if ((this.resrespondent != null) && (this.resrespondent.Length > 0))
 			{
-				// The respondent id is sent with an Integer parameter type even though the
-				// procedure declares varchar(10).
 				dbClient.ExecuteStoredProc("sp_RecomputeStratumAndQuotasRespondent",
 					new VxDbParameter(VxDbType.Integer, "@ProjectId", this.projectId),
 					new VxDbParameter(VxDbType.Integer, "@UserId", this.userId),
-					new VxDbParameter(VxDbType.Integer, "@ResRespondent", this.resrespondent)
+					new VxDbParameter(VxDbType.VarChar, "@ResRespondent", this.resrespondent)
 				);
 				return;
 			}
