@@ -133,7 +133,7 @@ namespace Torrira.Business.Respondents.Views
             }
 
             //Add the selected respondent
-            respondentQuery = respondentQuery + " where resps.ResRespondent = " + respondentId.ToString() + " ";
+            respondentQuery = "select * from (" + respondentQuery + ") resps where resps.ResRespondent = " + respondentId.ToString() + " ";
 
             // we add the condition on the question
             string questionWhere = "";
