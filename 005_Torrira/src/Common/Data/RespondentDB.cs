@@ -108,11 +108,14 @@ namespace Torrira.Common.Data
 			IProviderFactory provider = ProviderFactory.Instance;
 			IDbCommand Command = provider.GetSqlCommand( connection, sqlquery);
 			Command.Parameters.Add(provider.GetParameterValue("respondent", DbType.String, respondent));
-			// This opens and closes the connection itself, so the connection must be closed on
-			// entry. Session temp tables such as #TmpRespondent end when the connection closes.
-			connection.Open();
+			// A closed connection is opened and closed again here. Session temp tables such as
+			// #TmpRespondent end when the connection closes, so callers keep it open around them.
+			bool opened = connection.State == ConnectionState.Closed;
+			if (opened)
+				connection.Open();
 			Command.ExecuteNonQuery();
-			connection.Close();
+			if (opened)
+				connection.Close();
 		}
 
 		public static void CreateTmpRespondent(IDbConnection connection, string respondent)
