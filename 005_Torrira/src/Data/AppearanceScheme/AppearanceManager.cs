@@ -25,6 +25,10 @@ namespace Torrira.Data.AppearanceScheme
                 client.RollBackTransaction();
                 throw;
             }
+            finally
+            {
+                client.Dispose();
+            }
         }
 
         public void Update(AppearanceSettings _appearanceSettings, int _moduleId, int _projectId, int _userId)
@@ -55,6 +59,10 @@ namespace Torrira.Data.AppearanceScheme
                 client.RollBackTransaction();
                 throw;
             }
+            finally
+            {
+                client.Dispose();
+            }
         }
 
         public void Update(DataSet _appearanceSet, int _moduleId, int _projectId)
@@ -80,6 +88,10 @@ namespace Torrira.Data.AppearanceScheme
                 client.RollBackTransaction();
                 throw;
             }
+            finally
+            {
+                client.Dispose();
+            }
         }
 
         public void Delete(int _moduleId, int _projectId)
@@ -94,6 +106,10 @@ namespace Torrira.Data.AppearanceScheme
             {
                 client.RollBackTransaction();
                 throw;
+            }
+            finally
+            {
+                client.Dispose();
             }
         }
     }
