@@ -96,7 +96,8 @@ namespace Torrira.Business.Respondents.Views
         {
             VxDbClient projectDbClient = BaseBusinessClass.CreateProjectDbClient(viewConfig.ProjectId);
             string queryRps = GetExtractionQuery(respondentId, mentionId);
-            DataSet respondentsDS = projectDbClient.ExecuteQuery(queryRps);
+            DataSet respondentsDS = projectDbClient.ExecuteQuery(queryRps, new VxDbParameter(VxDbType.Integer, "@Questionnaire", viewConfig.QuestionnaireId),
+                new VxDbParameter(VxDbType.VarChar, "@Alias", viewConfig.QuestionID));
             respondentsDS.Tables[0].Columns.Add(new DataColumn("IsModified", Type.GetType("System.String")));
             respondentsDS.Tables[0].Columns.Add(new DataColumn("PreCode", Type.GetType("System.String")));
             respondentsDS.Tables[0].Columns.Add(new DataColumn("EditablePreCode", Type.GetType("System.String")));
@@ -119,7 +120,7 @@ namespace Torrira.Business.Respondents.Views
             }
             else
             {
-                respondentQuery = "select resrespondent from respondent";
+                respondentQuery = "select * from respondent";
             }
 
             //insert the question in the query
@@ -160,7 +161,8 @@ namespace Torrira.Business.Respondents.Views
             var sqlResult = new StringBuilder();
             GenerateResponseQuery(new KeyWordFilter(), respondentQuery, questionWhere, sqlResult, false, false);
             string responseQuery = sqlResult.ToString();
-            return ("SELECT * FROM (" + responseQuery + ") source ");
+            // The response query marks recoded answers against the question's choices.
+            return ("CREATE TABLE #TempChoiceTable (Choice char(10)); INSERT INTO #TempChoiceTable SELECT Code FROM QuestionCode WHERE Questionnaire = @Questionnaire AND Alias = @Alias AND AttO = 1; SELECT * FROM (" + responseQuery + ") source ");
         }
 
         private string GetExtractionQuery(KeyWordFilter filterExpression, bool withOpenCode, RespondentFilterGeneratorOptions options)
@@ -202,7 +204,7 @@ END
             }
             else
             {
-                respondentQuery = "select resrespondent from respondent";
+                respondentQuery = "select * from respondent";
             }
 
             //insert the question in the query
@@ -497,7 +499,7 @@ END
             }
             else
             {
-                respondentQuery = "select resrespondent from respondent";
+                respondentQuery = "select * from respondent";
             }
             //insert the question in the query
             if (SelectedQuestions != null && SelectedQuestions.Count > 0)
